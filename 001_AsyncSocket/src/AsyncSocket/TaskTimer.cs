@@ -1,0 +1,45 @@
+using System;
+using System.Threading;
+
+namespace AsyncSocket
+{
+    class TaskTimer : IDisposable
+    {        
+        private Timer timer;
+        private TaskTimerDelegate taskTimerDelegate;
+        private bool lockCallback = false;
+
+        public TaskTimer(TaskTimerDelegate taskTimerDelegate, int interval)
+        {
+            this.taskTimerDelegate = taskTimerDelegate;
+            timer = new Timer(Callback, null, 0, interval);
+        }
+
+        private void Callback(object obj)
+        {
+            if (taskTimerDelegate != null)
+            {
+                if (!lockCallback)
+                {
+                    try
+                    {
+                        lockCallback = true;
+                        taskTimerDelegate();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                    finally
+                    {
+                        lockCallback = false;
+                    }
+                }
+            }
+        }
+
+        public void Dispose()
+        { 
+            
+        }
+    }
+}

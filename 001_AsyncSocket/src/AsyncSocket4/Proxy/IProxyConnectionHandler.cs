@@ -1,0 +1,14 @@
+using System.Net.Sockets;
+using PCLLogger;
+
+namespace AsyncSocket4.Proxy
+{
+    /// <summary>
+    /// Implementers are handed raw byte chunks, with one method for each direction.
+    /// </summary>
+    public interface IProxyConnectionHandler
+    {
+        void OnReceiveData(byte[] data);
+        void OnSendData(byte[] data);
+    }
+}

@@ -1,0 +1,124 @@
+using System;
+using DrabeLio.Radios.Common.Models;
+
+namespace DrabeLio.Radios.Common.RadioFeatures
+{
+    /// <summary>
+    /// Gives typed remote commands and a boolean, untyped IRemoteEnabledRadio view that maps each
+    /// response through DetermineIfResultIsSuccess.
+    /// </summary>
+    public abstract class RemoteEnabledRadioBase<TRadioIdType, TCommandResponseType> : IGenericRemoteEnabledRadio<TRadioIdType, TCommandResponseType>, IRemoteEnabledRadio
+        where TRadioIdType : class, IGenericRadioId
+        where TCommandResponseType : struct, IConvertible
+    {
+        #region Command Methods
+
+        protected abstract TCommandResponseType DoMonitor(TRadioIdType targetId, bool silent, int timeoutInSeconds);
+        protected abstract TCommandResponseType DoStun(TRadioIdType targetId, bool txOnly);
+        protected abstract TCommandResponseType DoRevive(TRadioIdType targetId);
+        protected abstract TCommandResponseType DoAlert(TRadioIdType targetId);
+        protected abstract TCommandResponseType DoGetRemoteRadioStatus(TRadioIdType targetId);
+
+        #endregion
+
+        protected abstract bool DetermineIfResultIsSuccess(TCommandResponseType response);
+
+        #region Implementation
+
+        public TCommandResponseType Monitor(TRadioIdType targetId)
+        {
+            // The default monitor is silent and lasts 5 seconds.
+            return DoMonitor(targetId, true, 5);
+        }
+
+        public TCommandResponseType Monitor(TRadioIdType targetId, bool silent, int timeoutInSeconds)
+        {
+            // Only this overload checks the timeout. The default overload always passes 5.
+            if (timeoutInSeconds < 1) throw new ArgumentOutOfRangeException("timeoutInSeconds", "You must monitor for at least 1 second.");
+
+            return DoMonitor(targetId, silent, timeoutInSeconds);
+        }
+
+        /// <summary>
+        /// By default a stun disables both transmit and receive, not transmit only.
+        /// </summary>
+        public TCommandResponseType Stun(TRadioIdType targetId)
+        {
+            return DoStun(targetId, false);
+        }
+
+        public TCommandResponseType Stun(TRadioIdType targetId, bool txOnly)
+        {
+            return DoStun(targetId, txOnly);
+        }
+
+        public TCommandResponseType Revive(TRadioIdType targetId)
+        {
+            return DoRevive(targetId);
+        }
+
+        public TCommandResponseType Alert(TRadioIdType targetId)
+        {
+            return DoAlert(targetId);
+        }
+
+        public TCommandResponseType GetRemoteRadioStatus(TRadioIdType targetId)
+        {
+            return DoGetRemoteRadioStatus(targetId);
+        }
+
+        #endregion
+
+        #region IGenericRemoteEnabledRadio Support
+
+        /// <summary>
+        /// An id that is not a TRadioIdType becomes null through "as", so the subclass receives
+        /// null instead of getting a cast error.
+        /// </summary>
+        bool IRemoteEnabledRadio.Alert(IGenericRadioId targetId)
+        {
+            return DetermineIfResultIsSuccess(Alert(targetId as TRadioIdType));
+        }
+
+        bool IRemoteEnabledRadio.Monitor(IGenericRadioId targetId)
+        {
+            return DetermineIfResultIsSuccess(Monitor(targetId as TRadioIdType));
+        }
+
+        bool IRemoteEnabledRadio.Monitor(IGenericRadioId targetId, bool silent, int timeoutInSeconds)
+        {
+            return DetermineIfResultIsSuccess(Monitor(targetId as TRadioIdType, silent, timeoutInSeconds));
+        }
+
+        bool IRemoteEnabledRadio.Revive(IGenericRadioId targetId)
+        {
+            return DetermineIfResultIsSuccess(Revive(targetId as TRadioIdType));
+        }
+
+        bool IRemoteEnabledRadio.Stun(IGenericRadioId targetId)
+        {
+            return DetermineIfResultIsSuccess(Stun(targetId as TRadioIdType));
+        }
+
+        bool IRemoteEnabledRadio.Stun(IGenericRadioId targetId, bool txOnly)
+        {
+            return DetermineIfResultIsSuccess(Stun(targetId as TRadioIdType, txOnly));
+        }
+
+        bool IRemoteEnabledRadio.GetRemoteRadioStatus(IGenericRadioId targetId)
+        {
+            return DetermineIfResultIsSuccess(GetRemoteRadioStatus(targetId as TRadioIdType));
+        }
+
+        /// <summary>
+        /// Does nothing by default. Subclasses override this when they have a remote session to
+        /// reload.
+        /// </summary>
+        public virtual void ReloadRemoteSession()
+        {
+
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,21 @@
+using DrabeLio.Radios.Kenwood.DataTypes;
+using DrabeLio.Radios.Kenwood.Exceptions;
+using DrabeLio.Radios.Kenwood.Protocol.Outgoing.BasePackets;
+
+namespace DrabeLio.Radios.Kenwood.Protocol.Outgoing
+{
+    /// <summary>
+    /// A TX packet to send the radio a request to poll gps data given the target radio ID.
+    /// </summary>
+    public class Gps_DigitalPollRequestPacket : _TargetedDigitalTxPacket
+    {
+        /// <summary>
+        /// Creates a new instance of this class.
+        /// </summary>
+        /// <param name="target_type"></param>
+        /// <param name="target_id"></param>
+        public Gps_DigitalPollRequestPacket(DigitalIdType target_type, int target_id) : base(target_type, target_id)
+        {
+        }
+    }
+}

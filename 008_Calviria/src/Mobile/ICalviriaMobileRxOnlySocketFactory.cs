@@ -1,0 +1,10 @@
+namespace Calviria.Mobile
+{
+    /// <summary>
+    /// Creates a receive-only mobile socket listening on the given port.
+    /// </summary>
+    public interface ICalviriaMobileRxOnlySocketFactory
+    {
+        IReceiveOnlyMobileSocket CreateSocket(int port);
+    }
+}

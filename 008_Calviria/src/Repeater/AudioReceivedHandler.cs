@@ -1,0 +1,8 @@
+namespace Calviria.Repeater
+{
+    /// <summary>
+    /// Handler to signify time to send the audio out some other interface.
+    /// </summary>
+    /// <param name="audio">the audio file to transmit</param>
+    public delegate void AudioReceivedHandler(ICalviriaRepeaterServiceConnection client, byte[] audio);
+}

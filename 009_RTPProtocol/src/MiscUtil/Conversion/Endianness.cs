@@ -1,0 +1,11 @@
+namespace MiscUtil.Conversion
+{
+    /// <summary>
+    /// Byte order used when reading or writing multi-byte values.
+    /// </summary>
+    public enum Endianness
+    {
+        LittleEndian,
+        BigEndian,
+    }
+}
