@@ -7,6 +7,7 @@ using System.Text;
 namespace CustomSerializer
 {
   public class NULL_PLACEHOLDER {}
+  public class ENUM_PLACEHOLDER {}
 
   public class CompactSerializer
   {

@@ -35,5 +35,11 @@ namespace AsyncSocket
         /// COMPRESSED gives 0x6. 0x80 is the highest bit a byte holds.
         /// </summary>
         PROTOBUF_SERIALIZED = 0x80,
+
+        /// <summary>
+        /// The names TurboVUiProtocol uses for REPLY and NET_SERIALIZED.
+        /// </summary>
+        ISREPLY = REPLY,
+        SERIALIZED = NET_SERIALIZED,
     }
 }

@@ -179,7 +179,9 @@ namespace AsyncSocket
                 socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, true);
             }
             socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.PacketInformation, true);
-            socket.IOControl((IOControlCode)SIO_UDP_CONNRESET, new byte[4], null);
+            // Windows only: the control code throws elsewhere, and the socket would never bind.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                socket.IOControl((IOControlCode)SIO_UDP_CONNRESET, new byte[4], null);
 
             try
             {

@@ -10,6 +10,8 @@ using System.Threading;
 using ConsoleColor = System.ConsoleColor;
 using Console = System.Console;
 using System.IO;
+using ILogger = ValneTia.Logging.ILogger;
+using Logger = NLog.Logger;
 
 
 namespace ValneTia.Windows.Logging

@@ -1,0 +1,19 @@
+#!/usr/bin/env bash
+# Installs what is missing, builds every project and runs the tests under Mono.
+set -euo pipefail
+cd "$(dirname "$0")"
+
+need=""
+for pkg in mono-complete xvfb xauth socat libgsm1; do
+  dpkg -s "$pkg" >/dev/null 2>&1 || need="$need $pkg"
+done
+if [ -n "$need" ]; then
+  SUDO=""; [ "$(id -u)" = 0 ] || SUDO=sudo
+  $SUDO apt-get update -qq
+  DEBIAN_FRONTEND=noninteractive $SUDO apt-get install -y -qq $need
+fi
+
+dotnet build TurboVUi.sln -v q -nologo
+export LC_ALL=C
+runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+mono "$runner" tests/bin/Debug/net48/Tests.dll -parallel none
