@@ -13,6 +13,10 @@ if [ -n "$need" ]; then
   DEBIAN_FRONTEND=noninteractive $SUDO apt-get install -y -qq $need
 fi
 
+# Native stand-ins (stubs/native, README).
+gcc -shared -fPIC -o stubs/native/libWdInterface.so stubs/native/wdinterface.c
+gcc -shared -fPIC -o stubs/native/libmodemshim.so stubs/native/modemshim.c -ldl
+
 dotnet build TurboVUi.sln -v q -nologo
 export LC_ALL=C
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
