@@ -4,7 +4,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 
 need=""
-for pkg in mono-complete xvfb xauth socat libgsm1; do
+for pkg in mono-complete xvfb xauth socat libgsm1 iproute2; do
   dpkg -s "$pkg" >/dev/null 2>&1 || need="$need $pkg"
 done
 if [ -n "$need" ]; then

@@ -58,6 +58,11 @@ namespace TurboProxyService
 			// returned to dispose them.
 			proxySockets = new List<IDisposable>();
 
+			// 0.0.0.0 means no second gateway, as None does: on Linux a send to it comes back to
+			// these sockets and is relayed again without end.
+			if (IPAddress.Any.Equals(secondGateway))
+				secondGateway = IPAddress.None;
+
 			Repeater = repeater;
 			SecondGW = secondGateway;
 

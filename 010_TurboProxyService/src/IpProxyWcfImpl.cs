@@ -4,11 +4,12 @@ using System.ServiceModel;
 using System.Net;
 using System.IO;
 using FileLogLib;
+using WCF_IPProxyService;
 
 namespace TurboProxyService
 {
 	/// <summary>
-	/// Single instance: every pipe client shares one proxy and one settings object.
+	/// Single instance: every client shares one proxy and one settings object.
 	/// </summary>
 	[ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
 	public class IpProxyWcfImpl : WCF_IPProxyService.IProxyService

@@ -33,8 +33,8 @@ namespace TurboProxyService
 				x.SetDisplayName("TurboVUi_Proxy_Server");
 				x.SetServiceName("TurboVUi_Proxy_Server");
 
-				// Running as LocalSystem lets the service bind the fixed UDP ports and the named
-				// pipe.
+				// Running as LocalSystem lets the service bind the fixed UDP ports and the WCF
+				// endpoint.
 				x.RunAsLocalSystem();
 			});
 		}
@@ -74,13 +74,13 @@ namespace TurboProxyService
 				Debug("Service starting (v" + Version + ")");
 				Debug("******************************");
 
-				// Passing a type, not an instance, lets WCF create IpProxyWcfImpl, so settings
-				// load when the host opens.
-				host = new ServiceHost(typeof(IpProxyWcfImpl));
+				// The host is handed the instance, so settings load (and the saved proxy is
+				// rebuilt) at start, not at the first call.
+				host = new ServiceHost(new IpProxyWcfImpl());
 
-				// Named pipes reach only processes on this machine, which limits configuration to
-				// local clients.
-				host.AddServiceEndpoint(typeof(WCF_IPProxyService.IProxyService), new NetNamedPipeBinding(), "net.pipe://localhost/TurboVUiProxyService");
+				// The endpoint listens on loopback only, which limits configuration to local
+				// clients.
+				host.AddServiceEndpoint(typeof(WCF_IPProxyService.IProxyService), WCF_IPProxyService.ProxyServiceEndpoint.CreateBinding(), WCF_IPProxyService.ProxyServiceEndpoint.Address);
 				host.Open();
 
 				Debug("Proxy service started successfully");
