@@ -1,5 +1,5 @@
 using System;
-using ZenroBex;
+using TurboVUi;
 using NAudio.Wave;
 using Shared;
 

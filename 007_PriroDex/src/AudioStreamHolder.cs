@@ -1,6 +1,6 @@
 using System;
 using NAudio.Wave;
-using ZenroBex;
+using TurboVUi;
 namespace PriroDex
 {
     /// <summary>
@@ -15,9 +15,9 @@ namespace PriroDex
         public static event Action<AudioStreamHolder> OnAudioStopped;
         IAudioOutputStream player;
 
-        public ZenroBex.AudioID AudioId { get; private set; }
+        public TurboVUi.AudioID AudioId { get; private set; }
 
-        public AudioStreamHolder(ZenroBex.AudioID aid, IAudioOutputStream outputStream, bool muted)
+        public AudioStreamHolder(TurboVUi.AudioID aid, IAudioOutputStream outputStream, bool muted)
         {
             AudioId = aid;
             player = outputStream;

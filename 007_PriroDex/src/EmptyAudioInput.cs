@@ -1,4 +1,4 @@
-using ZenroBex;
+using TurboVUi;
 
 namespace PriroDex
 {
@@ -20,7 +20,7 @@ namespace PriroDex
 
         public event OnRecorderStateChangeDel OnRecorderStateChange;
 
-        public void StartRecording(ZenroBex.AudioID audioId)
+        public void StartRecording(TurboVUi.AudioID audioId)
         {
             //do nothing
         }

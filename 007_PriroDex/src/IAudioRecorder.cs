@@ -9,6 +9,7 @@ namespace PriroDex
     {
         RECORDING,
         IDLE,
+        STOPPED = IDLE,
     }
 
     /// <summary>

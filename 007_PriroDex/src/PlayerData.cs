@@ -1,5 +1,5 @@
 using NAudio.Wave;
-using ZenroBex;
+using TurboVUi;
 using System.Diagnostics;
 using System.Collections.Generic;
 using AudioCodecManager;

@@ -5,6 +5,12 @@ using System.Collections.Concurrent;
 
 namespace PriroDex
 {
+    public enum FILESTREAMERSTATE
+    {
+        STOPPED,
+        STREAMING,
+    }
+
     public delegate void OnInvokeDel();
     /// <summary>
     /// The pos argument carries a float position alongside each streamed buffer.

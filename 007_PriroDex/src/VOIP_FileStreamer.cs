@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using NAudio.Wave;
-using RalmeLixUi;
+using TurboVUi;
 using System.Threading;
 
 namespace PriroDex
@@ -12,7 +12,7 @@ namespace PriroDex
     /// </summary>
     public class VOIP_FileStreamer
     {
-        public RalmeLixUi.AudioID audioId = new RalmeLixUi.AudioID();
+        public TurboVUi.AudioID audioId = new TurboVUi.AudioID();
         uint recordingPosition = 0;
         public FILESTREAMERSTATE state = FILESTREAMERSTATE.STOPPED;
         int packetCounter = 0;
@@ -68,7 +68,7 @@ namespace PriroDex
         public event OnFileStreamerNewDataDel OnFileStreamerNewData;
 
         public WaveFormat waveFormat = new WaveFormat();
-        public VOIP_FileStreamer(RalmeLixUi.AudioID aid, string filePath)
+        public VOIP_FileStreamer(TurboVUi.AudioID aid, string filePath)
         {
             IsStreaming = false;
             pcmData = null;

@@ -50,7 +50,8 @@ namespace PriroDex
                     InputList.Add(devInfo);
                 }
                 // Index -1 is the WinMM mapper device, so the loop covers it as well as the
-                // numbered devices.
+                // numbered devices. Where WinMM is absent (not Windows) there is nothing to number.
+                try {
                 for (int n = -1; n < WaveIn.DeviceCount; n++)
                 {
                     // A device that fails to report capabilities is skipped so the rest of the
@@ -77,6 +78,7 @@ namespace PriroDex
                     {
                     }
                 }
+                } catch (DllNotFoundException) { }
             }
         }
 
@@ -94,6 +96,7 @@ namespace PriroDex
                     OutputList.Add(devInfo);
                 }
 
+                try {
                 for (int n = -1; n < WaveOut.DeviceCount; n++)
                 {
                     try
@@ -114,6 +117,7 @@ namespace PriroDex
                     {                           
                     }
                 }
+                } catch (DllNotFoundException) { }
             }
         }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using ZenroBex;
+using TurboVUi;
 using NAudio.Wave;
 using System.IO;
 using AudioCodecManager;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using SlimDirectSoundAudio;
 using System.Threading;
-using RalmeLixUi;
+using TurboVUi;
 using SlimDX.DirectSound;
 
 namespace PriroDex
@@ -12,7 +12,7 @@ namespace PriroDex
     /// and raises OnRecordNewData with a packet number that restarts at zero on every
     /// StartRecording.
     /// </summary>
-    public class RalmeLixUiRecorder : IAudioInput, IDisposable
+    public class TurboVUiRecorder : IAudioInput, IDisposable
     {
         public bool LogDebug = false;
         int packetCounter = 0;
@@ -44,7 +44,7 @@ namespace PriroDex
         public bool IsRecording { get; private set; }
 
 
-        public RalmeLixUiRecorder(PCMAudioFormat audioFormat, bool keepMicOpen)
+        public TurboVUiRecorder(PCMAudioFormat audioFormat, bool keepMicOpen)
             : this(audioFormat, TimeSpan.FromMilliseconds(200), keepMicOpen)
         {
         }
@@ -56,7 +56,7 @@ namespace PriroDex
         DSPUtility.Filters.AudioFilterCollection filterCollection = new DSPUtility.Filters.AudioFilterCollection();
 
         /// <param name="bufferLen">Length of audio buffer. 100ms is a good choice.</param>
-        public RalmeLixUiRecorder(PCMAudioFormat audioFormat, TimeSpan bufferLen,bool keepMicOpen)
+        public TurboVUiRecorder(PCMAudioFormat audioFormat, TimeSpan bufferLen,bool keepMicOpen)
         {
             if (audioFormat == null)
             {
@@ -84,7 +84,7 @@ namespace PriroDex
         /// <summary>
         /// The finalizer calls Dispose, which also stops recording and releases the capture device.
         /// </summary>
-        ~RalmeLixUiRecorder()
+        ~TurboVUiRecorder()
         {
             Dispose();
         }
