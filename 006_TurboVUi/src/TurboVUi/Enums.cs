@@ -141,20 +141,27 @@ namespace TurboVUi
         OUTBOUND,
     }
 
-    public enum TextAlign
+    /// <summary>
+    /// A byte: the radio's display codes 0, 1, 2 are Left, Right, Center (RadioDisplayMsg's byte
+    /// constructor casts them).
+    /// </summary>
+    public enum TextAlign : byte
     {
         Left,
-        Center,
         Right,
+        Center,
     }
 
-    public enum TextSize
+    /// <summary>
+    /// A byte: the radio's display codes 0, 1, 2 are Normal, Double, Triple.
+    /// </summary>
+    public enum TextSize : byte
     {
         Normal,
-        Small,
-        Large,
         Double,
         Triple,
+        Small,
+        Large,
         Size2,
         SizeA,
         SizeB,
