@@ -163,6 +163,9 @@ namespace TurboVUi
 
             public void Stop()
             {
+                // Closing the window stops the gateway (Form1 stops it when closed).
+                if (form != null)
+                    form.Invoke(new Action(form.Close));
                 FileLogLib.FileLog.Debug ("Service stopped");
             }
         }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using SettingsManager = TurboVUi.Configuration.SettingsManager;
+using SettingsManager = TurboVUi.SettingsManager;
 using System.Timers;
 
 using MototrboProtocols;

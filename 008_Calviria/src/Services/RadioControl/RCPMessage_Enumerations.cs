@@ -9,6 +9,7 @@ namespace Calviria.Services.RadioControl
     public enum CallType : byte
     {
         Private = 0,
+        PRIVATE = Private,
         Group,
         AllCall,
         EmergencyGroup,

@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using AsyncSocket;
+using TurboVUi;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The gateway exe started as README starts it: under xvfb-run, in a folder with the shipped
+    /// ServerSettings.cfg.
+    /// </summary>
+    public sealed class GatewayProcess : IDisposable
+    {
+        public const int Port = 48222;
+        readonly Process xvfbRun;
+        public readonly string Dir = Programs.NewTempDir();
+
+        public GatewayProcess()
+        {
+            string exe = Programs.Exe("011_TurboVUi", "TurboVUi.exe");
+            File.Copy(Path.Combine(Path.GetDirectoryName(exe), "ServerSettings.cfg"), Path.Combine(Dir, "ServerSettings.cfg"));
+            xvfbRun = Programs.Start("xvfb-run", "-a mono " + exe, Dir, new Dictionary<string, string> { ["MONO_REGISTRY_PATH"] = Path.Combine(Dir, "registry") });
+            Assert.True(Net.WaitFor(Listening, 30000), "gateway is not listening");
+        }
+
+        public static bool Listening()
+        {
+            try { using (var c = new TcpClient("127.0.0.1", Port)) return true; }
+            catch (SocketException) { return false; }
+        }
+
+        /// <summary>
+        /// Ctrl+C to the gateway (mono under xvfb-run); its exit code.
+        /// </summary>
+        public int Interrupt()
+        {
+            var pgrep = Process.Start(new ProcessStartInfo("pgrep", "-P " + xvfbRun.Id + " -x mono") { UseShellExecute = false, RedirectStandardOutput = true });
+            string pid = pgrep.StandardOutput.ReadToEnd().Trim();
+            pgrep.WaitForExit();
+            Process.Start("kill", "-INT " + pid).WaitForExit();
+            Assert.True(xvfbRun.WaitForExit(15000), "gateway did not stop");
+            return xvfbRun.ExitCode;
+        }
+
+        public void Dispose()
+        {
+            if (!xvfbRun.HasExited)
+                Interrupt();
+        }
+    }
+
+    /// <summary>
+    /// A dispatch client's connection: keeps pinging and collects what the gateway sends.
+    /// </summary>
+    public sealed class GatewaySession : IDisposable
+    {
+        public readonly SocketConnection Connection = Net.Connect(GatewayProcess.Port);
+        readonly List<object> received = new List<object>();
+        readonly Timer pinger;
+
+        public GatewaySession()
+        {
+            Connection.OnReceiveMessage += (c, obj, header, data) => { lock (received) received.Add(obj); };
+            pinger = new Timer(_ => Connection.SendPing(), null, 1000, 1000);
+        }
+
+        public T Wait<T>(int ms = 5000) where T : class
+        {
+            T found = null;
+            Net.WaitFor(() => { lock (received) return (found = received.OfType<T>().FirstOrDefault()) != null; }, ms);
+            return found;
+        }
+
+        public LoginReply Login(LICENSE_TYPE type, string user, string pass, int major, string licenceId)
+        {
+            var login = new LoginRequest(type, user, pass, "tester", "test-pc", new[] { "127.0.0.1" }, "00:00:5E:00:53:01", major, 0);
+            login.dispatchLicenseId = licenceId;
+            Connection.SendObject(login);
+            return Wait<LoginReply>();
+        }
+
+        public void Dispose()
+        {
+            pinger.Dispose();
+            Connection.Dispose();
+        }
+    }
+
+    public class GatewayLoginTests : IClassFixture<GatewayProcess>
+    {
+        public GatewayLoginTests(GatewayProcess gateway) { MessageTypes.RegisterAll(); }
+
+        [Fact]
+        public void UnlicensedGatewayGivesDemoLogins()
+        {
+            using (var session = new GatewaySession())
+            {
+                Assert.Equal(TurboVUi_Gateway_Server.MajVersion, session.Wait<ServerConnectVersionMsg>().serverMajorVersion);
+                var reply = session.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-1");
+                Assert.Equal(LOGIN_REPLY.DEMO_SUCCESSFUL, reply.response);
+                Assert.Equal(new SettingsManager().GetDemoTimeout(), reply.trialTimeout);
+                Assert.Contains("activation period has expired", session.Wait<ClientNotifyMsg>().message);
+            }
+            // SOLO: the seeded admin account; no solo licences, so a demo too.
+            using (var session = new GatewaySession())
+                Assert.Equal(LOGIN_REPLY.DEMO_SUCCESSFUL, session.Login(LICENSE_TYPE.SOLO, "admin", "admin", 5, "").response);
+        }
+
+        [Fact]
+        public void FailedLoginsGetTheirReplies()
+        {
+            using (var session = new GatewaySession())
+                Assert.Equal(LOGIN_REPLY.FAILED_USERNAME, session.Login(LICENSE_TYPE.CONSOLE, "admin", "wrong", 8, "licence-2").response);
+            using (var session = new GatewaySession())
+                Assert.Equal(LOGIN_REPLY.FAILED_BAD_VERSION, session.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 7, "licence-3").response);
+            using (var session = new GatewaySession())
+                Assert.Equal(LOGIN_REPLY.NO_LICENSE_KEY, session.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "").response);
+            using (var session = new GatewaySession())
+                Assert.Equal(LOGIN_REPLY.FAILED_BAD_VERSION, session.Login(LICENSE_TYPE.SOLO, "admin", "admin", 4, "").response);
+        }
+
+        [Fact]
+        public void PatchLoginFromAnotherGatewayOnlyAndNotFromItself()
+        {
+            string ownMac = NetworkManagement.GetNetworkSettings(NetworkManagement.GetAllNetworkAdapterNames()[0]).MACAddress;
+            foreach (var mac in new[] { "00005E005302", ownMac })
+            {
+                var client = new TurboVUi_Gateway_Client(TurboVUiEndPoint.Parse("127.0.0.1"), 9);
+                client.MACOverride = mac;
+                LoginReply reply = null;
+                client.OnConnect += (c, r) => reply = r;
+                client.Connect();
+                Assert.True(Net.WaitFor(() => reply != null, 5000));
+                // Unlicensed, an accepted login is a demo login.
+                Assert.Equal(mac == ownMac ? LOGIN_REPLY.FAILED_INVALID_MAC : LOGIN_REPLY.DEMO_SUCCESSFUL, reply.response);
+                client.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void ClientThatNeverLogsInIsDropped()
+        {
+            using (var session = new GatewaySession())
+            {
+                Assert.NotNull(session.Wait<ExitClientApplicationMsg>(20000));
+                Assert.True(Net.WaitFor(() => session.Connection.Closed, 5000));
+            }
+        }
+    }
+
+    public class GatewayStartStopTests
+    {
+        [Fact]
+        public void CtrlCStopsTheGatewayCleanly()
+        {
+            var gateway = new GatewayProcess();
+            Assert.Equal(0, gateway.Interrupt());
+            Assert.False(GatewayProcess.Listening());
+            string log = File.ReadAllText(Directory.GetFiles(Path.Combine(gateway.Dir, "logs"), "Log *.txt").Single());
+            Assert.Contains("Gateway started: radio None", log);
+            Assert.Contains("Gateway stopped", log);
+        }
+    }
+}
