@@ -10,6 +10,35 @@ using DrabeLio.Radios.Common.RadioFeatures;
 
 namespace DrabeLio.Radios.Common.RadioFeatures
 {
+    /// <summary>
+    /// A radio whose keys can be set; raises ButtonStateChanged when the radio reports a key.
+    /// </summary>
+    public abstract class ButtonEnabledRadioBase<TKeyCodeType, TKeyStateType, TCommandResponseType> : IGenericButtonEnabledRadio<TKeyCodeType, TKeyStateType, TCommandResponseType>
+        where TKeyCodeType : struct, System.IConvertible
+        where TKeyStateType : struct, System.IConvertible
+        where TCommandResponseType : struct, System.IConvertible
+    {
+        public delegate void ButtonStateChangedHandler(object sender, TKeyCodeType key, TCommandResponseType state);
+
+        public event ButtonStateChangedHandler ButtonStateChanged;
+
+        protected void OnButtonStateChanged(TKeyCodeType key, TCommandResponseType state)
+        {
+            if (ButtonStateChanged != null)
+                ButtonStateChanged(this, key, state);
+        }
+
+        public TCommandResponseType SetButtonState(TKeyCodeType key, TKeyStateType state)
+        {
+            return DoSetButtonState(key, state);
+        }
+
+        protected abstract TCommandResponseType DoSetButtonState(TKeyCodeType key, TKeyStateType state);
+        public abstract string[] GetKeys();
+        public abstract bool PressButton(string buttonId);
+        public virtual void ReloadButtonSession() { }
+    }
+
     #region Delegates
 
     /// <summary>

@@ -33,9 +33,9 @@ namespace DrabeLio.Radios.Kenwood.RadioFeatures
             this.voiceConnection = voiceConnection;
             this.dataConnection = dataConnection;
             if (this.voiceConnection != null)
-                this.voiceConnection.DataReceived += new KenwoodManagedConnection.PacketDataReceivedHandler(connection_DataReceived);
+                this.voiceConnection.DataReceived += new KenwoodConnection.PacketDataReceivedHandler(connection_DataReceived);
             if (this.dataConnection != null)
-                this.dataConnection.DataReceived += new KenwoodManagedConnection.PacketDataReceivedHandler(connection_DataReceived);
+                this.dataConnection.DataReceived += new KenwoodConnection.PacketDataReceivedHandler(connection_DataReceived);
             this.channels = channels;
             this.config = config;
         }
@@ -47,9 +47,9 @@ namespace DrabeLio.Radios.Kenwood.RadioFeatures
         public void Dispose()
         {
             if (voiceConnection != null)
-                voiceConnection.DataReceived -= new KenwoodManagedConnection.PacketDataReceivedHandler(connection_DataReceived);
+                voiceConnection.DataReceived -= new KenwoodConnection.PacketDataReceivedHandler(connection_DataReceived);
             if (dataConnection != null)
-                dataConnection.DataReceived -= new KenwoodManagedConnection.PacketDataReceivedHandler(connection_DataReceived);
+                dataConnection.DataReceived -= new KenwoodConnection.PacketDataReceivedHandler(connection_DataReceived);
         }
 
         /// <summary>

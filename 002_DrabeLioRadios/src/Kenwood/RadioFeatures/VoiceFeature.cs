@@ -29,7 +29,7 @@ namespace DrabeLio.Radios.Kenwood.RadioFeatures
 			this.voiceConnection = voiceConnection;
 			// The handler is attached only when a connection is given, so Dispose detaches it
 			// under the same condition.
-			if (voiceConnection != null) this.voiceConnection.DataReceived += new KenwoodManagedConnection.PacketDataReceivedHandler(connection_DataReceived);
+			if (voiceConnection != null) this.voiceConnection.DataReceived += new KenwoodConnection.PacketDataReceivedHandler(connection_DataReceived);
 			this.channels = channels;
 			this.config = config;
 			this.LastCall = new KenwoodRadioId();
@@ -37,7 +37,7 @@ namespace DrabeLio.Radios.Kenwood.RadioFeatures
 
 		public void Dispose()
 		{
-			if (voiceConnection != null) voiceConnection.DataReceived -= new KenwoodManagedConnection.PacketDataReceivedHandler(connection_DataReceived);
+			if (voiceConnection != null) voiceConnection.DataReceived -= new KenwoodConnection.PacketDataReceivedHandler(connection_DataReceived);
 		}
 
 		void connection_DataReceived(object sender, KenwoodRxPacket packet)

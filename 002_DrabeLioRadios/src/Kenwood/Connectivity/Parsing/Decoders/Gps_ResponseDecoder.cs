@@ -52,8 +52,8 @@ namespace DrabeLio.Radios.Kenwood.Connectivity.Parsing.Decoders
                     // Digital ids may come prefixed with "U"; dropping it lets them parse as ints.
                     var allStuff = GetIntsFromEndOfGpsString(gpsSentence.Replace(",U", ","), indexFromEnd: 3, count: 2);
                     var allGps = ProcessGprmcData(gpsSentence);
-                    toReturn = new Gps_DigitalResponsePacket(sourceRID: allStuff[0],
-                                                             destRID: allStuff[1],
+                    toReturn = new Gps_DigitalResponsePacket(sourceId: allStuff[0],
+                                                             statusId: allStuff[1],
                                                              baseResponse: allGps);
                     break;
                 }
@@ -77,8 +77,8 @@ namespace DrabeLio.Radios.Kenwood.Connectivity.Parsing.Decoders
                     {
                         var allStuff = GetIntsFromEndOfGpsString(gpsSentence.Replace(",U", ","), indexFromEnd: 1, count: 1);
                         var allGps = ProcessGpgllcData(gpsSentence);
-                        toReturn = new Gps_DigitalResponsePacket(sourceRID: allStuff[0],
-                                                                 destRID: -1,
+                        toReturn = new Gps_DigitalResponsePacket(sourceId: allStuff[0],
+                                                                 statusId: -1,
                                                                  baseResponse: allGps);
                         break;
                     }

@@ -59,6 +59,11 @@ namespace DrabeLio.Radios.Kenwood.Connectivity.Parsing.Decoders
 
         public abstract KenwoodRxPacket Decode(ref string command, Type packet_type, byte[] data);
 
+        protected static object DecodeObject(byte[] data, Type type)
+        {
+            return KenwoodObjectDecoder.DecodeObject(data, type);
+        }
+
         ///<summary>Parses the command from the given byte array.
         /// <para>This method uses a variable length history to increase the accuracy of a command being correctly derived.</para></summary>
         private string ParseCommand(byte[] data)
