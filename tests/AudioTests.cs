@@ -30,21 +30,21 @@ namespace Tests
             return Enumerable.Range(0, count).Select(i => (short)(dc + 5000 * Math.Sin(2 * Math.PI * 440 * i / 11025) + 2000 * Math.Sin(2 * Math.PI * 1100 * i / 11025))).ToArray();
         }
 
-        static byte[] Bytes(short[] samples)
+        internal static byte[] Bytes(short[] samples)
         {
             var b = new byte[samples.Length * 2];
             Buffer.BlockCopy(samples, 0, b, 0, b.Length);
             return b;
         }
 
-        static short[] Samples(byte[] bytes)
+        internal static short[] Samples(byte[] bytes)
         {
             var s = new short[bytes.Length / 2];
             Buffer.BlockCopy(bytes, 0, s, 0, s.Length * 2);
             return s;
         }
 
-        static double Correlation(short[] a, short[] b)
+        internal static double Correlation(short[] a, short[] b)
         {
             double ma = a.Average(x => (double)x), mb = b.Average(x => (double)x), ab = 0, aa = 0, bb = 0;
             for (int i = 0; i < a.Length; i++)

@@ -1,0 +1,55 @@
+using System.IO;
+using MiscUtil.Conversion;
+
+namespace MiscUtil.IO
+{
+    /// <summary>
+    /// Reads values in the converter's byte order from the stream. Running out of data throws
+    /// EndOfStreamException.
+    /// </summary>
+    public class EndianBinaryReader
+    {
+        private readonly EndianBitConverter bitConverter;
+        private readonly Stream stream;
+        private readonly byte[] buffer = new byte[8];
+
+        public EndianBinaryReader(EndianBitConverter bitConverter, Stream stream)
+        {
+            this.bitConverter = bitConverter;
+            this.stream = stream;
+        }
+
+        public byte ReadByte()
+        {
+            int value = stream.ReadByte();
+            if (value < 0) throw new EndOfStreamException();
+            return (byte)value;
+        }
+
+        public byte[] ReadBytes(int count)
+        {
+            byte[] bytes = new byte[count];
+            ReadExactly(bytes, count);
+            return bytes;
+        }
+
+        public ushort ReadUInt16() { return (ushort)ReadValue(2); }
+        public uint ReadUInt32() { return (uint)ReadValue(4); }
+
+        private ulong ReadValue(int byteCount)
+        {
+            ReadExactly(buffer, byteCount);
+            return bitConverter.FromBytes(buffer, 0, byteCount);
+        }
+
+        private void ReadExactly(byte[] bytes, int count)
+        {
+            for (int read = 0; read < count; )
+            {
+                int n = stream.Read(bytes, read, count - read);
+                if (n <= 0) throw new EndOfStreamException();
+                read += n;
+            }
+        }
+    }
+}
