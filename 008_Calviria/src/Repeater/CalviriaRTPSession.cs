@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Net;
-using PelneRa.Conversion;
+using MiscUtil.Conversion;
 
 using RTPProtocol;
 using RTPProtocol.RTPHeader;

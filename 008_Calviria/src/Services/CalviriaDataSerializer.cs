@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using PelneRa.Conversion;
-using PelneRa.IO;
+using MiscUtil.Conversion;
+using MiscUtil.IO;
 
 using Calviria.Services.RadioControl;
 using Calviria.Services.TextMessaging;

@@ -67,7 +67,7 @@ namespace RTPProtocol
             int padding = header.Padding ? bytes[bytes.Length - 1] : 0;
             int length = bytes.Length - offset - padding;
             if (length < 0)
-                throw new InvalidDataException("RTP padding runs past the payload");
+                throw new InvalidDataException("RTP packet shorter than its headers and padding");
             byte[] audio = new byte[length];
             Array.Copy(bytes, offset, audio, 0, length);
             return new RTPPacket(header, extension, audio);

@@ -1,6 +1,6 @@
 using System;
-using PelneRa.IO;
-using PelneRa.Conversion;
+using MiscUtil.IO;
+using MiscUtil.Conversion;
 using System.Net;
 
 

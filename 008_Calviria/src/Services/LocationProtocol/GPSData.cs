@@ -1,5 +1,5 @@
 using PelneRa;
-using PelneRa.IO;
+using MiscUtil.IO;
 using System;
 
 namespace Calviria.Services.LocationProtocol

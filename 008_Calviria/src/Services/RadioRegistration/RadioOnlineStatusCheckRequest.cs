@@ -1,8 +1,8 @@
 using Calviria.Services.RadioControl;
 using Calviria.Services;
 using System.IO;
-using PelneRa.Conversion;
-using PelneRa.IO;
+using MiscUtil.Conversion;
+using MiscUtil.IO;
 using System.Net;
 
 namespace Calviria.Services.RadioRegistration {

@@ -22,6 +22,13 @@ namespace MiscUtil.Conversion
             }
         }
 
+        public byte[] GetBytes(ushort value)
+        {
+            byte[] bytes = new byte[2];
+            CopyBytes(value, 2, bytes, 0);
+            return bytes;
+        }
+
         /// <summary>
         /// Reads byteCount bytes from buffer at index as an unsigned value.
         /// </summary>

@@ -1,11 +1,12 @@
+using System;
 using System.IO;
 using MiscUtil.Conversion;
 
 namespace MiscUtil.IO
 {
     /// <summary>
-    /// Reads values in the converter's byte order from the stream. Running out of data throws
-    /// EndOfStreamException.
+    /// Reads values in the converter's byte order from the stream. Running out of data in a value
+    /// throws EndOfStreamException.
     /// </summary>
     public class EndianBinaryReader
     {
@@ -26,10 +27,17 @@ namespace MiscUtil.IO
             return (byte)value;
         }
 
+        /// <summary>
+        /// Returns fewer bytes than asked for when the stream ends first.
+        /// </summary>
         public byte[] ReadBytes(int count)
         {
             byte[] bytes = new byte[count];
-            ReadExactly(bytes, count);
+            int read = 0;
+            for (int n; read < count && (n = stream.Read(bytes, read, count - read)) > 0; )
+                read += n;
+            if (read < count)
+                Array.Resize(ref bytes, read);
             return bytes;
         }
 
