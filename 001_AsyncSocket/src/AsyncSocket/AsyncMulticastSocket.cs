@@ -4,7 +4,7 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Timers;
 using System.Net;
-using PCLLogger;
+using ValneTia.Logging;
 
 namespace AsyncSocket
 {

@@ -5,7 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Timers;
 
-using PCLLogger;
+using ValneTia.Logging;
 
 namespace AsyncSocket
 {

@@ -2,7 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using PCLLogger;
+using ValneTia.Logging;
 using System.Timers;
 using System.Collections.Generic;
 

@@ -1,5 +1,5 @@
 using System.Net.Sockets;
-using PCLLogger;
+using ValneTia.Logging;
 
 namespace AsyncSocket4.Proxy
 {
