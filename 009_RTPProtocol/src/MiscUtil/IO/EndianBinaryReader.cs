@@ -12,7 +12,6 @@ namespace MiscUtil.IO
     {
         private readonly EndianBitConverter bitConverter;
         private readonly Stream stream;
-        private readonly byte[] buffer = new byte[8];
 
         public EndianBinaryReader(EndianBitConverter bitConverter, Stream stream)
         {
@@ -46,18 +45,9 @@ namespace MiscUtil.IO
 
         private ulong ReadValue(int byteCount)
         {
-            ReadExactly(buffer, byteCount);
-            return bitConverter.FromBytes(buffer, 0, byteCount);
-        }
-
-        private void ReadExactly(byte[] bytes, int count)
-        {
-            for (int read = 0; read < count; )
-            {
-                int n = stream.Read(bytes, read, count - read);
-                if (n <= 0) throw new EndOfStreamException();
-                read += n;
-            }
+            byte[] bytes = ReadBytes(byteCount);
+            if (bytes.Length < byteCount) throw new EndOfStreamException();
+            return bitConverter.FromBytes(bytes, 0, byteCount);
         }
     }
 }
