@@ -13,7 +13,7 @@ namespace Tests
 {
     /// <summary>
     /// The gateway exe started as README starts it: under xvfb-run, in a folder with the shipped
-    /// ServerSettings.cfg.
+    /// ServerSettings.cfg, with the watchdog board stand-in.
     /// </summary>
     public sealed class GatewayProcess : IDisposable
     {
@@ -25,7 +25,12 @@ namespace Tests
         {
             string exe = Programs.Exe("011_TurboVUi", "TurboVUi.exe");
             File.Copy(Path.Combine(Path.GetDirectoryName(exe), "ServerSettings.cfg"), Path.Combine(Dir, "ServerSettings.cfg"));
-            xvfbRun = Programs.Start("xvfb-run", "-a mono " + exe, Dir, new Dictionary<string, string> { ["MONO_REGISTRY_PATH"] = Path.Combine(Dir, "registry") });
+            xvfbRun = Programs.Start("xvfb-run", "-a mono " + exe, Dir, new Dictionary<string, string>
+            {
+                ["MONO_REGISTRY_PATH"] = Path.Combine(Dir, "registry"),
+                ["LD_LIBRARY_PATH"] = Path.Combine(Programs.RepoRoot(), "stubs", "native"),
+                ["WDINTERFACE_LOG"] = Path.Combine(Dir, "wd.log"),
+            });
             Assert.True(Net.WaitFor(Listening, 30000), "gateway is not listening");
         }
 
@@ -157,9 +162,13 @@ namespace Tests
     public class GatewayStartStopTests
     {
         [Fact]
-        public void CtrlCStopsTheGatewayCleanly()
+        public void WatchdogIsKickedAndCtrlCStopsTheGatewayCleanly()
         {
             var gateway = new GatewayProcess();
+            // The kick timer opens and configures the board, then keeps its watch thread alive.
+            string wdLog = Path.Combine(gateway.Dir, "wd.log");
+            Assert.True(Net.WaitFor(() => File.Exists(wdLog) && File.ReadAllText(wdLog).Contains("ThreadKeepAliveWd 0 1"), 10000));
+            Assert.StartsWith("Open", File.ReadAllLines(wdLog)[0]);
             Assert.Equal(0, gateway.Interrupt());
             Assert.False(GatewayProcess.Listening());
             string log = File.ReadAllText(Directory.GetFiles(Path.Combine(gateway.Dir, "logs"), "Log *.txt").Single());

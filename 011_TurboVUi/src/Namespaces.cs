@@ -1,3 +1,6 @@
+// Shared.TaskTimer, which the watchdog, USB update and MotoTrbo connection name, is 001's timer.
+global using TaskTimer = AsyncSocket.TaskTimer;
+
 // Namespaces that using lines name and whose files are not in the build yet (or hold no
 // types): declared here so those using lines resolve.
 namespace TurboVUi.Radio_Adapters.MotoTrbo { }
@@ -7,3 +10,6 @@ namespace TurboVUi.Radio_Adapters.Calviria.Repeater { }
 namespace TurboVUi.Radio_Adapters.Calviria.Mobile { }
 namespace Calviria.Repeater { }
 namespace mototrbo_lib.library { }
+namespace ValneTia.DSPUtility.WaveLibMixer { }
+namespace ValneTia.AudioUtility { }
+namespace ValneTia.Serialization { }

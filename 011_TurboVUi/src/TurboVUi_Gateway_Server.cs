@@ -1,6 +1,7 @@
 using System;
 using FileLogLib;
 using TurboVUi.Radio_Adapters;
+using TurboVUi.Radio_Adapters.Analog4Wire;
 using TurboVUi.Radio_Adapters.EmptyAdapter;
 using TurboVUi.Radio_Adapters.ProxyAdapter;
 using Shared.GlobalAudioSettings;
@@ -23,6 +24,8 @@ namespace TurboVUi
         public static PatchManager patchManager;
         public static ProxyRadio iRadioProxy;
 
+        readonly Watchdog watchdog = new Watchdog();
+
         public UserAvailabilityManager UserAvailabilityManager { get; private set; }
         public TurboVUiSocketListener Listener { get; private set; }
 
@@ -34,23 +37,33 @@ namespace TurboVUi
             accountManager = new AccountManager();
             radioAliasManager = new RadioAliasManager();
             UserAvailabilityManager = new UserAvailabilityManager(radioAliasManager);
+            watchdog.StartKickTimer();
 
             Listener = new TurboVUiSocketListener();
             patchManager = new PatchManager(Listener.MAC);
             Listener.Start(GlobalServerSettings.ServerSettings.ServerPort);
 
-            IRadio radio = CreateRadio(settingsManager.GetRadioConnectionType());
-            iRadioProxy = new ProxyRadio(radio, new DemoDataGpsAdapter(radio.GPS, new DemoDataGpsAdapter.RadioPathAndId[0]));
+            StartRadio(settingsManager.GetRadioConnectionType());
             FileLog.Debug("Gateway started: radio " + settingsManager.GetRadioConnectionType() + ", clients on port " + Listener.Port);
         }
 
         /// <summary>
-        /// The radio of the licensed type.
+        /// The part of the start past the licence check: the radio of the given type (Start passes
+        /// the licensed one) behind iRadioProxy.
         /// </summary>
-        static IRadio CreateRadio(RadioConnectionType type)
+        internal void StartRadio(RadioConnectionType type)
         {
+            IRadio radio = CreateRadio(type);
+            iRadioProxy = new ProxyRadio(radio, new DemoDataGpsAdapter(radio.GPS, new DemoDataGpsAdapter.RadioPathAndId[0]));
+        }
+
+        IRadio CreateRadio(RadioConnectionType type)
+        {
+            var settings = GlobalServerSettings.ServerSettings;
             switch (type)
             {
+                case RadioConnectionType.Analog4Wire:
+                    return new Analog4WireRadio(watchdog, settings.Analog4Wire);
                 default:
                     return new EmptyRadio(new PCMAudioFormat(AudioSettings.SamplesPerSecond, AudioSettings.BitsPerSample, AudioFormatCompression.None));
             }

@@ -16,6 +16,15 @@ namespace TurboVUi
         [DllImport("WdInterface.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "Open")]
         public static extern unsafe int WatchdogOpen(int * RevInOut,int ct);
 
+        /// <summary>
+        /// The form Watchdog calls: the revision by reference, ct 0 as 012 passes it.
+        /// </summary>
+        public static unsafe int WatchdogOpen(ref int RevInOut)
+        {
+            fixed (int* rev = &RevInOut)
+                return WatchdogOpen(rev, 0);
+        }
+
         #region bool WatchdogConfig(...)
         [DllImport("WdInterface.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "Config")]
         public static extern bool WatchdogConfig(float fMaxTime, float fMinTime, float fRstHold, float[] fMaxOutTime);
@@ -26,6 +35,12 @@ namespace TurboVUi
         /// </summary>
         [DllImport("WdInterface.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "SetWdBits")]
         public static extern unsafe bool WatchdogSetWdBits(byte* bits);
+
+        public static unsafe bool WatchdogSetWdBits(ref byte bits)
+        {
+            fixed (byte* b = &bits)
+                return WatchdogSetWdBits(b);
+        }
         /// <summary>
         /// The returned id must be passed to the keep-alive and stop calls for that thread.
         /// </summary>

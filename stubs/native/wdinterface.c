@@ -3,6 +3,9 @@
  * driver that cannot be had. Mono loads this library for "WdInterface.dll". It keeps the board's
  * state in memory (configuration, started watch threads, output bits) and appends one line per
  * call to the file named by $WDINTERFACE_LOG (nothing is logged when it is unset).
+ * The board's input lines (bit 0 COR, bit 6 ignition) are the number in the file named by
+ * $WDINTERFACE_INPUT (decimal or 0x hex), read on each status call; 0 when unset or absent.
+ * A status call reads back the output bits with the input bits over them.
  * Build: gcc -shared -fPIC -o libWdInterface.so wdinterface.c
  */
 #include <stdarg.h>
@@ -36,6 +39,19 @@ static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static WD_CONFIG config;
 static uint16_t threadMask;
 static uint8_t outputBits;
+
+static uint8_t readInputs(void)
+{
+    const char *path = getenv("WDINTERFACE_INPUT");
+    FILE *f = path ? fopen(path, "r") : NULL;
+    char text[32] = "";
+    if (!f)
+        return 0;
+    if (!fgets(text, sizeof text, f))
+        text[0] = 0;
+    fclose(f);
+    return (uint8_t)strtol(text, NULL, 0);
+}
 
 static void logCall(const char *fmt, ...)
 {
@@ -72,8 +88,10 @@ bool Config(float maxTime, float minTime, float rstHold, float *maxOutTime)
 
 bool SetWdBits(uint8_t *bits)
 {
+    uint8_t inputs = readInputs();
     pthread_mutex_lock(&lock);
-    outputBits = *bits;
+    /* Bits that an input drives now are not latched as outputs. */
+    outputBits = *bits & ~inputs;
     pthread_mutex_unlock(&lock);
     logCall("SetWdBits %d", *bits);
     return true;
@@ -112,12 +130,13 @@ bool ThreadKeepAliveWd(uint16_t id)
 
 bool GetWdStatus(WD_STATUS *status)
 {
+    uint8_t inputs = readInputs();
     pthread_mutex_lock(&lock);
     memset(status, 0, sizeof(*status));
     status->Cfg = config;
     status->Cfg.EnableThreadMask = threadMask;
     status->State = threadMask ? WD_RUNNING : WD_WAITING;
-    status->IO = outputBits;
+    status->IO = outputBits | inputs;
     pthread_mutex_unlock(&lock);
     logCall("GetWdStatus");
     return true;

@@ -1,7 +1,7 @@
 namespace AsyncSocket
 {
     /// <summary>
-    /// Takes no arguments and returns nothing; internal to this assembly.
+    /// Takes no arguments and returns nothing; public, so other parts' callbacks convert to it.
     /// </summary>
-    internal delegate void TaskTimerDelegate();
+    public delegate void TaskTimerDelegate();
 }

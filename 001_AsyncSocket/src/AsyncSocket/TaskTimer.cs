@@ -3,7 +3,7 @@ using System.Threading;
 
 namespace AsyncSocket
 {
-    class TaskTimer : IDisposable
+    public class TaskTimer : IDisposable
     {        
         private Timer timer;
         private TaskTimerDelegate taskTimerDelegate;
@@ -13,6 +13,11 @@ namespace AsyncSocket
         {
             this.taskTimerDelegate = taskTimerDelegate;
             timer = new Timer(Callback, null, 0, interval);
+        }
+
+        public TaskTimer(TaskTimerDelegate taskTimerDelegate, TimeSpan interval)
+            : this(taskTimerDelegate, (int)interval.TotalMilliseconds)
+        {
         }
 
         private void Callback(object obj)

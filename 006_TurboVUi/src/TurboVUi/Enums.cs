@@ -49,6 +49,7 @@ namespace TurboVUi
     public enum RadioConnectionType
     {
         None,
+        Analog4Wire,
     }
 
     public enum ICU_ERROR

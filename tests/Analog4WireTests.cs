@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using NAudio.Wave;
+using TurboVUi;
+using TurboVUi.Radio_Adapters.ProxyAdapter;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The analog 4-wire radio started by the server's radio part past the licence check, over the
+    /// watchdog board stand-in (stubs/native/libWdInterface.so): its input lines come from a file,
+    /// its output bits are read from its log.
+    /// </summary>
+    public class Analog4WireTests : IDisposable
+    {
+        readonly string dir = Programs.NewTempDir();
+
+        public Analog4WireTests()
+        {
+            Environment.SetEnvironmentVariable("WDINTERFACE_INPUT", Path.Combine(dir, "input"));
+            Environment.SetEnvironmentVariable("WDINTERFACE_LOG", Path.Combine(dir, "wd.log"));
+            Environment.SetEnvironmentVariable("TURBOVUI_AUDIO_DIR", dir);
+        }
+
+        public void Dispose()
+        {
+            foreach (var name in new[] { "WDINTERFACE_INPUT", "WDINTERFACE_LOG", "TURBOVUI_AUDIO_DIR" })
+                Environment.SetEnvironmentVariable(name, null);
+        }
+
+        static ProxyRadio StartRadio(IOActiveState rx, bool transmitInterrupt = false, float? voxThresholdDb = null)
+        {
+            var settings = GlobalServerSettings.ServerSettings.Analog4Wire;
+            settings.RxActiveState = rx;
+            settings.TransmitInterrupt = transmitInterrupt;
+            settings.EnableVOX = voxThresholdDb.HasValue;
+            settings.VOXThresholdDb = voxThresholdDb ?? 0;
+            new TurboVUi_Gateway_Server().StartRadio(RadioConnectionType.Analog4Wire);
+            return TurboVUi_Gateway_Server.iRadioProxy;
+        }
+
+        void Inputs(int bits) { File.WriteAllText(Path.Combine(dir, "input"), bits.ToString()); }
+
+        bool Ptt()
+        {
+            string last = File.ReadAllLines(Path.Combine(dir, "wd.log")).Last(l => l.StartsWith("SetWdBits"));
+            return (int.Parse(last.Split(' ')[1]) & 0x20) != 0;
+        }
+
+        static bool WaitDirection(ProxyRadio radio, RadioCallDirection direction)
+        {
+            return Net.WaitFor(() => radio.Call.GetCurrentCallInfo().CallDirection == direction, 5000);
+        }
+
+        [Fact]
+        public void CorInputGivesReceiveAndCallsKeyPtt()
+        {
+            Inputs(0);
+            var radio = StartRadio(IOActiveState.Low);
+            int displayChanges = 0;
+            radio.Functions.OnDisplayChange += r => displayChanges++;
+
+            Assert.True(radio.Call.DefaultCall());
+            Assert.True(Ptt());
+            Assert.Equal("Transmitting", radio.Functions.GetRadioDisplay().Lines[0].Text);
+            Assert.True(radio.Call.EndCall());
+            Assert.False(Ptt());
+
+            Inputs(1);
+            Assert.True(WaitDirection(radio, RadioCallDirection.Rx));
+            Assert.Equal("Receiving", radio.Functions.GetRadioDisplay().Lines[0].Text);
+            Assert.True(Net.WaitFor(() => displayChanges == 3, 5000));
+            Inputs(0);
+            Assert.True(WaitDirection(radio, RadioCallDirection.None));
+        }
+
+        [Fact]
+        public void PolarityAndTransmitInterruptRules()
+        {
+            // Active high: COR is active while the board reads bit 0 low.
+            Inputs(1);
+            var radio = StartRadio(IOActiveState.ActiveHigh);
+            Thread.Sleep(500);
+            Assert.Equal(RadioCallDirection.None, radio.Call.GetCurrentCallInfo().CallDirection);
+            Inputs(0);
+            Assert.True(WaitDirection(radio, RadioCallDirection.Rx));
+            // Receiving, and TransmitInterrupt off: no keying.
+            Assert.False(radio.Call.DefaultCall());
+            Assert.False(Ptt());
+
+            Inputs(1);
+            radio = StartRadio(IOActiveState.Low, transmitInterrupt: true);
+            Assert.True(WaitDirection(radio, RadioCallDirection.Rx));
+            Assert.True(radio.Call.GroupCall(5));
+            Assert.True(Ptt());
+            Assert.True(radio.Call.EndCall());
+            Inputs(0);
+        }
+
+        [Fact]
+        public void VoxReceivesWhileCaptureIsOverTheThreshold()
+        {
+            // One second of a tone at about -9 dB, then the capture stand-in's silence.
+            using (var wav = new WaveFileWriter(Path.Combine(dir, "capture.wav"), new WaveFormat(11025, 16, 1)))
+                for (int i = 0; i < 11025; i++)
+                    wav.WriteSample((float)(0.5 * Math.Sin(2 * Math.PI * 440 * i / 11025)));
+
+            var quiet = StartRadio(IOActiveState.Low, voxThresholdDb: -3);
+            var loud = StartRadio(IOActiveState.Low, voxThresholdDb: -20);
+            Assert.True(WaitDirection(loud, RadioCallDirection.Rx));
+            Assert.Equal(RadioCallDirection.None, quiet.Call.GetCurrentCallInfo().CallDirection);
+            Assert.True(WaitDirection(loud, RadioCallDirection.None));
+        }
+    }
+}
