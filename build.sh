@@ -20,5 +20,5 @@ gcc -shared -fPIC -o stubs/native/libmodemshim.so stubs/native/modemshim.c -ldl
 dotnet build TurboVUi.sln -v q -nologo
 export LC_ALL=C
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
-# The in-process tests load the watchdog board stand-in as the gateway does.
-LD_LIBRARY_PATH="$PWD/stubs/native" mono "$runner" tests/bin/Debug/net48/Tests.dll -parallel none
+# The in-process tests load the watchdog board stand-in and open ptys as the gateway does.
+LD_LIBRARY_PATH="$PWD/stubs/native" LD_PRELOAD="$PWD/stubs/native/libmodemshim.so" mono "$runner" tests/bin/Debug/net48/Tests.dll -parallel none

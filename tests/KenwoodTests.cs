@@ -10,15 +10,16 @@ using DrabeLio.Radios.Kenwood.Connectivity;
 using DrabeLio.Radios.Kenwood.DataTypes;
 using DrabeLio.Radios.Kenwood.Exceptions;
 using DrabeLio.Radios.Kenwood.Models;
+using Stubs;
 using Xunit;
 
 namespace Tests
 {
     public class KenwoodTests
     {
-        static KenwoodRadioStandIn Radio()
+        static MemoryKenwoodRadio Radio()
         {
-            var radio = new KenwoodRadioStandIn();
+            var radio = new MemoryKenwoodRadio();
             var a = new KenwoodRadioStandIn.Zone { Name = "ZONE A" };
             a.Channels.Add(new KenwoodRadioStandIn.Channel { Name = "CH A1", Mode = '0' });
             a.Channels.Add(new KenwoodRadioStandIn.Channel { Name = "CH A2", Mode = '1' });
@@ -34,7 +35,7 @@ namespace Tests
         /// As the transceiver factory joins them: connection (with the version probe), managed
         /// connection, transceiver (reads the ESN, loads zones from the radio).
         /// </summary>
-        static KenwoodTransceiver Transceiver(KenwoodRadioStandIn radio)
+        static KenwoodTransceiver Transceiver(MemoryKenwoodRadio radio)
         {
             var connection = new KenwoodConnection(radio.Pc);
             connection.Open();
@@ -91,8 +92,8 @@ namespace Tests
 
             int before = displayUpdates;
             radio.Unsolicited("TE0NEW TEXT\0\0ZONE A");
-            Assert.True(Net.WaitFor(() => transceiver.DisplayObject.Text == "NEW TEXT", 3000));
-            Assert.True(displayUpdates > before);
+            // The text is set before the update is raised: wait for both.
+            Assert.True(Net.WaitFor(() => transceiver.DisplayObject.Text == "NEW TEXT" && displayUpdates > before, 3000));
             transceiver.Dispose();
         }
 
@@ -123,6 +124,135 @@ namespace Tests
             var silent = Radio();
             silent.Silent = true;
             Assert.Throws<KenwoodConnectionException>(() => Transceiver(silent));
+        }
+    }
+}
+
+namespace Tests
+{
+    using System.Diagnostics;
+    using System.IO;
+    using TurboVUi;
+    using TurboVUi.Radio_Adapters.GenericRadio;
+    using TurboVUi.Radio_Adapters.Kenwood;
+    using TurboVUi.Radio_Adapters.ProxyAdapter;
+
+    /// <summary>
+    /// The Kenwood radio started by the server's radio part past the licence check, on the serial
+    /// port ComPortConfig.dat names (in the working directory): a pty pair whose other end the
+    /// stand-in radio serves.
+    /// </summary>
+    public class KenwoodRadioTests : IDisposable
+    {
+        readonly List<Process> processes = new List<Process>();
+        readonly List<IDisposable> radios = new List<IDisposable>();
+
+        public void Dispose()
+        {
+            foreach (var radio in radios)
+                radio.Dispose();
+            foreach (var p in processes)
+                Programs.Stop(p);
+            File.Delete("ComPortConfig.dat");
+        }
+
+        ProxyRadio StartRadio(string port)
+        {
+            File.WriteAllText("ComPortConfig.dat", "Voice=" + port + "\n");
+            new TurboVUi_Gateway_Server().StartRadio(RadioConnectionType.Kenwood);
+            radios.Add((IDisposable)TurboVUi_Gateway_Server.iRadioProxy.IRadio);
+            return TurboVUi_Gateway_Server.iRadioProxy;
+        }
+
+        KenwoodRadioStandIn StandIn(string port)
+        {
+            processes.Add(Programs.StartSerialPair(Directory.GetCurrentDirectory(), port));
+            var radio = KenwoodRadioStandIn.Serve(port + "peer");
+            var zone = new KenwoodRadioStandIn.Zone { Name = "ZONE A" };
+            zone.Channels.Add(new KenwoodRadioStandIn.Channel { Name = "CH A1", Mode = '0' });
+            radio.Zones.Add(zone);
+            zone = new KenwoodRadioStandIn.Zone { Name = "ZONE B" };
+            zone.Channels.Add(new KenwoodRadioStandIn.Channel { Name = "CH B1", Mode = '1' });
+            zone.Channels.Add(new KenwoodRadioStandIn.Channel { Name = "CH B2", Mode = '0' });
+            radio.Zones.Add(zone);
+            return radio;
+        }
+
+        [Fact]
+        public void ConnectsLoadsChangesChannelAndKeys()
+        {
+            var standIn = StandIn("com5");
+            var radio = StartRadio("com5");
+            IRadio connected = null;
+            radio.Connection.Connected += r => connected = r;
+            Assert.True(Net.WaitFor(() => connected != null, 30000), "not connected");
+            Assert.True(radio.Connection.IsRadioConnected());
+            Assert.Equal("TK-5720K2", radio.Connection.GetRadioModel());
+            Assert.Equal("B1234567", radio.Connection.GetRadioSerialNumber());
+            Assert.Equal(new[] { "ZONE A", "ZONE B" }, radio.Functions.GetAllZonesChans().Select(z => z.Name));
+            Assert.True(Net.WaitFor(() => radio.Functions.GetRadioDisplay().Lines[1].Text == "CH A1", 5000));
+
+            int zoneChannelChanges = 0;
+            radio.Functions.OnZoneChannelChange += r => zoneChannelChanges++;
+            Assert.True(radio.Functions.SetZoneChan(2, 1));
+            Assert.Equal(new[] { 2, 1 }, new[] { standIn.ZoneNumber, standIn.ChannelNumber });
+            Assert.Equal("CH B1", radio.Functions.GetCurrentChan().Name);
+            Assert.True(zoneChannelChanges > 0);
+
+            Assert.True(radio.Call.DefaultCall());
+            Assert.True(standIn.Keyed);
+            Assert.True(radio.Call.EndCall());
+            Assert.False(standIn.Keyed);
+
+            // On the digital channel: a group call and a text from unit 20.
+            RadioCallInfo call = null;
+            radio.Call.OnCurrentCallInfoChange += r => call = r.Call.GetCurrentCallInfo();
+            standIn.Unsolicited("dB1G00010U00020");
+            Assert.True(Net.WaitFor(() => call != null && call.CallDirection == RadioCallDirection.Incomming, 5000));
+            string text = null;
+            radio.TextMsg.OnReceivePrivateTextMessage += (id, message) => text = id.Id + ":" + message;
+            standIn.Unsolicited("dSU00020U00001hello");
+            Assert.True(Net.WaitFor(() => text != null, 5000));
+            Assert.Equal("20:hello", text);
+        }
+
+        [Fact]
+        public void LimboAndConverterRules()
+        {
+            // A port that does not exist: retried in the background, and until then the radio
+            // answers as an empty one.
+            var missing = StartRadio("com-missing");
+            Thread.Sleep(2000);
+            Assert.False(missing.Connection.IsRadioConnected());
+            Assert.Empty(missing.Functions.GetAllZonesChans());
+            Assert.False(missing.Call.DefaultCall());
+
+            // Attached once loaded; back in limbo when the radio stops answering (the heartbeat
+            // after 10 s of silence fails), attached again when it answers.
+            var standIn = StandIn("com6");
+            var radio = StartRadio("com6");
+            int connects = 0, disconnects = 0;
+            radio.Connection.Connected += r => connects++;
+            radio.Connection.Disconnected += r => disconnects++;
+            Assert.True(Net.WaitFor(() => connects == 1, 30000), "not connected");
+            standIn.Silent = true;
+            Assert.True(Net.WaitFor(() => disconnects == 1, 30000), "not disconnected");
+            Assert.False(radio.Connection.IsRadioConnected());
+            Assert.Empty(radio.Functions.GetAllZonesChans());
+            standIn.Silent = false;
+            Assert.True(Net.WaitFor(() => connects == 2, 30000), "not reconnected");
+            Assert.Equal(2, radio.Functions.GetAllZonesChans().Length);
+
+            // Ids: digital private ids take U, all-call 0xFFFFFF is group 0; analog fleet 0 is a group.
+            var ids = new KenwoodRadioIdConverter();
+            Assert.Equal("U00020", ((KenwoodRadioId)ids.ConvertToGenericRadioId(20, RadioIdType.Private, true)).DigitalID);
+            Assert.Equal("G00000", ((KenwoodRadioId)ids.ConvertToGenericRadioId(0xFFFFFF, RadioIdType.Group, true)).DigitalID);
+            var analogGroup = ids.ConvertToRadioId(new KenwoodRadioId { AnalogID = "0001020" }, false);
+            Assert.Equal(RadioIdType.Group, analogGroup.IdType);
+            Assert.Equal(0xFFFFFFu, ids.ConvertToRadioId(new KenwoodRadioId { DigitalUnitIdType = DigitalIdType.AllCall }, true).Id);
+            // Buttons: the radio has one power key, a toggle.
+            var buttons = new KenwoodRadioButtonConverter();
+            Assert.Equal(buttons.ConvertRadioButtonId(GenericButtonId.PowerLevelHigh), buttons.ConvertRadioButtonId(GenericButtonId.PowerLevelLow));
         }
     }
 }

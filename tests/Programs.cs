@@ -56,9 +56,12 @@ namespace Tests
         /// </summary>
         public static Process StartSerialPair(string workDir, string name)
         {
-            var p = Start("socat", "pty,raw,echo=0,link=./" + name + " pty,raw,echo=0,link=./" + name + "peer", workDir);
             string link = Path.Combine(workDir, name);
-            for (int i = 0; i < 100 && !File.Exists(link); i++)
+            // Links that a killed socat left behind.
+            File.Delete(link);
+            File.Delete(link + "peer");
+            var p = Start("socat", "pty,raw,echo=0,link=./" + name + " pty,raw,echo=0,link=./" + name + "peer", workDir);
+            for (int i = 0; i < 100 && !(File.Exists(link) && File.Exists(link + "peer")); i++)
                 Thread.Sleep(50);
             return p;
         }

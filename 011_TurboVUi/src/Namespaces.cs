@@ -1,5 +1,7 @@
 // Shared.TaskTimer, which the watchdog, USB update and MotoTrbo connection name, is 001's timer.
 global using TaskTimer = AsyncSocket.TaskTimer;
+// DelayedCallback, which GenericRadioCall names with no using, is 003's.
+global using DelayedCallback = ValneTia.Timing.DelayedCallback;
 
 // Namespaces that using lines name and whose files are not in the build yet (or hold no
 // types): declared here so those using lines resolve.
@@ -13,3 +15,6 @@ namespace mototrbo_lib.library { }
 namespace ValneTia.DSPUtility.WaveLibMixer { }
 namespace ValneTia.AudioUtility { }
 namespace ValneTia.Serialization { }
+namespace TurboVUi.Serialization { }
+namespace TurboVUi.Tones { }
+namespace DrabeLio.Radios.Kenwood.Models.Sent { }

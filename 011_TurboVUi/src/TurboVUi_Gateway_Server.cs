@@ -3,6 +3,7 @@ using FileLogLib;
 using TurboVUi.Radio_Adapters;
 using TurboVUi.Radio_Adapters.Analog4Wire;
 using TurboVUi.Radio_Adapters.EmptyAdapter;
+using TurboVUi.Radio_Adapters.Kenwood;
 using TurboVUi.Radio_Adapters.ProxyAdapter;
 using Shared.GlobalAudioSettings;
 
@@ -64,6 +65,8 @@ namespace TurboVUi
             {
                 case RadioConnectionType.Analog4Wire:
                     return new Analog4WireRadio(watchdog, settings.Analog4Wire);
+                case RadioConnectionType.Kenwood:
+                    return new KenwoodRadioFactory().Create(settings.GenericRadio, settings.KenwoodRadio);
                 default:
                     return new EmptyRadio(new PCMAudioFormat(AudioSettings.SamplesPerSecond, AudioSettings.BitsPerSample, AudioFormatCompression.None));
             }

@@ -50,6 +50,7 @@ namespace TurboVUi
     {
         None,
         Analog4Wire,
+        Kenwood,
     }
 
     public enum ICU_ERROR

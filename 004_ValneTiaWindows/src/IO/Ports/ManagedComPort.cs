@@ -49,7 +49,7 @@ namespace ValneTia.Windows.IO.Ports
 				return;
 			// Read may return fewer bytes than BytesToRead reported.
 			if (len < sz)
-				data.Crop(0, len);
+				data = data.Crop(0, len);
 			// DataReceived is raised through the processor, not on the serial port's event thread.
 			data_processor.QueueData(data);
 		}
@@ -66,7 +66,8 @@ namespace ValneTia.Windows.IO.Ports
 			if (PortName == null)
 				throw new NullReferenceException("You must provide a port name.");
 			// The port name is matched ignoring case, e.g. "com3" matches "COM3".
-			if (!Array.Exists(GetPortNames(), port => port.ToUpper() == PortName.ToUpper()))
+			// A port that the system does not list may be a path (a pty off Windows).
+			if (!Array.Exists(GetPortNames(), port => port.ToUpper() == PortName.ToUpper()) && !System.IO.File.Exists(PortName))
 				throw new ArgumentException("An invalid port name was provided.");
 			if (connection.IsOpen)
 			{
@@ -79,6 +80,30 @@ namespace ValneTia.Windows.IO.Ports
 			connection.DataReceived += connection_DataReceived;
 			connection.ErrorReceived += connection_ErrorReceived;
 			connection.Open();
+			if (Type.GetType("Mono.Runtime") != null)
+				new System.Threading.Thread(PollReceived) { IsBackground = true, Name = "ManagedComPort " + PortName }.Start();
+		}
+
+		/// <summary>
+		/// Mono never raises SerialPort.DataReceived: there this thread raises the same handler
+		/// while bytes wait, until the port closes.
+		/// </summary>
+		void PollReceived()
+		{
+			try
+			{
+				while (connection.IsOpen)
+				{
+					if (connection.BytesToRead > 0)
+						connection_DataReceived(connection, null);
+					else
+						System.Threading.Thread.Sleep(5);
+				}
+			}
+			catch (Exception)
+			{
+				// Closed while reading.
+			}
 		}
 
 		public void Close()

@@ -74,12 +74,12 @@ namespace TurboVUi.Radio_Adapters.GenericRadio
         /// </summary>
         void transceiverVoice_SoundStateChanged(SoundState state)
         {
-            if (state == SoundState.Silent)
+            if (state == SoundState.Idle)
             {
                 StopDelayedCallback();
                 this.delayedCallerIdCallback = DelayedCallback.Invoke(TimeSpan.FromMilliseconds(200), new Action<SoundState>(ProcessCallerId), state);
             }
-            else if (state == SoundState.HearingHangTime)
+            else if (state == SoundState.Receiving)
             {
                 StopDelayedCallback();
                 this.delayedCallerIdCallback = DelayedCallback.Invoke(TimeSpan.FromMilliseconds(700), new Action<SoundState>(ProcessCallerId), state);
@@ -93,9 +93,6 @@ namespace TurboVUi.Radio_Adapters.GenericRadio
 
         void transceiverVoice_CallerIdChanged(object sender, IGenericRadioId fromRadioId, IGenericRadioId toRadioId, CallType type, bool isActivated, bool isIncoming)
         {
-            // Emergency calls are ignored here.
-            if (type == CallType.Emergency) return;
-
             if (isActivated)
             {
                 // Assumes a voice transceiver also has channel info; otherwise the cast gives null
@@ -105,12 +102,12 @@ namespace TurboVUi.Radio_Adapters.GenericRadio
                 detectedCall = new RadioCallInfo(isIncoming ? RadioCallDirection.Incomming : RadioCallDirection.Outgoing, idConverter.ConvertToRadioId(fromRadioId, areWeDigital), idConverter.ConvertToRadioId(toRadioId, areWeDigital));
                 // Caller-ID events act at once with a state that matches the direction, skipping
                 // the sound-state delay.
-                SoundState currentState = isIncoming ? SoundState.HearingHangTime : SoundState.Local;
+                SoundState currentState = isIncoming ? SoundState.Receiving : SoundState.Sending;
                 ProcessCallerId(currentState);
             }
             else
             {
-                ProcessCallerId(SoundState.Silent);
+                ProcessCallerId(SoundState.Idle);
             }
         }
 
@@ -131,7 +128,7 @@ namespace TurboVUi.Radio_Adapters.GenericRadio
             // this change.
             StopDelayedCallback();
 
-            if (state == SoundState.Silent)
+            if (state == SoundState.Idle)
             {
                 detectedCall = null;
                 currentCall = new RadioCallInfo(RadioCallDirection.None, new RadioId(), new RadioId());
@@ -142,7 +139,7 @@ namespace TurboVUi.Radio_Adapters.GenericRadio
                 // direction taken from the state.
                 if (detectedCall == null)
                 {
-                    RadioCallDirection direction = state == SoundState.HearingHangTime ? RadioCallDirection.Incomming : RadioCallDirection.Outgoing;
+                    RadioCallDirection direction = state == SoundState.Receiving ? RadioCallDirection.Incomming : RadioCallDirection.Outgoing;
                     detectedCall = new RadioCallInfo(direction, new RadioId(0, RadioIdType.Private, RadioIdDisplayType.Dec), new RadioId(0, RadioIdType.Default, RadioIdDisplayType.Dec));
                 }
                 currentCall = detectedCall;
@@ -208,7 +205,7 @@ namespace TurboVUi.Radio_Adapters.GenericRadio
         public bool IsCalling()
         {
             if (transceiverVoice == null) return false;
-            return transceiverVoice.State == SoundState.Local;
+            return transceiverVoice.State == SoundState.Sending;
         }
     }
 }

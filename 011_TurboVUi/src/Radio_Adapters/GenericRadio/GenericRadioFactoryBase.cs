@@ -13,6 +13,10 @@ using System.Windows.Forms;
 
 namespace TurboVUi.Radio_Adapters.GenericRadio
 {
+  // TurboVUi.Zone/Channel (the wire types) would hide the radio library's here.
+  using Zone = DrabeLio.Radios.Common.Models.Zone;
+  using Channel = DrabeLio.Radios.Common.Models.Channel;
+
   /// <summary>
   /// Builds the adapter synchronously and attaches its transceiver later on a background task, so
   /// callers receive an adapter before the radio is running.

@@ -24,9 +24,10 @@ namespace TurboVUi.Radio_Adapters.Kenwood
       var kenwoodDisplay = display as DrabeLio.Radios.Common.RadioFeatures.IGenericDisplayEnabledRadio<DrabeLio.Radios.Kenwood.Models.Received.Display>;
       var dic = new Dictionary<IndicatorIdType, bool>();
       var ledColor = kenwoodDisplay.DisplayObject.Led.Color;
-      dic.Add(IndicatorIdType.Emergency, ledColor == DrabeLio.Radios.Kenwood.Models.Received.Display_Led.LedColor.RED);
-      dic.Add(IndicatorIdType.Priority, ledColor == DrabeLio.Radios.Kenwood.Models.Received.Display_Led.LedColor.YELLOW);
-      dic.Add(IndicatorIdType.Phone, ledColor == DrabeLio.Radios.Kenwood.Models.Received.Display_Led.LedColor.GREEN_BLINKING);
+      dic.Add(IndicatorIdType.Emergency, ledColor == DrabeLio.Radios.Kenwood.Models.Received.Display_Led.LedColor.Red);
+      dic.Add(IndicatorIdType.Priority, ledColor == DrabeLio.Radios.Kenwood.Models.Received.Display_Led.LedColor.Orange);
+      // The radio library reports no blinking LED (only None, Red, Green, Orange).
+      dic.Add(IndicatorIdType.Phone, false);
       return dic;
     }
 

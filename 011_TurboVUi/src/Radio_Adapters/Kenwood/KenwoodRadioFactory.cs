@@ -11,6 +11,10 @@ using TurboVUi.Radio_Adapters.GenericRadio;
 
 namespace TurboVUi.Radio_Adapters.Kenwood
 {
+  // TurboVUi.Zone/Channel (the wire types) would hide the radio library's here.
+  using Zone = DrabeLio.Radios.Common.Models.Zone;
+  using Channel = DrabeLio.Radios.Common.Models.Channel;
+
   public class KenwoodRadioFactory : GenericRadioFactoryBase<KenwoodTransceiver>
   {
     #region GenericRadioFactory<KenwoodTransceiver> Members
