@@ -20,5 +20,6 @@ gcc -shared -fPIC -o stubs/native/libmodemshim.so stubs/native/modemshim.c -ldl
 dotnet build TurboVUi.sln -v q -nologo
 export LC_ALL=C
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
-# The in-process tests load the watchdog board stand-in and open ptys as the gateway does.
-LD_LIBRARY_PATH="$PWD/stubs/native" LD_PRELOAD="$PWD/stubs/native/libmodemshim.so" mono "$runner" tests/bin/Debug/net48/Tests.dll -parallel none
+# The in-process tests load the watchdog board stand-in and open ptys as the gateway does, and
+# keep the gateway's registry values in a folder of their own.
+LD_LIBRARY_PATH="$PWD/stubs/native" LD_PRELOAD="$PWD/stubs/native/libmodemshim.so" MONO_REGISTRY_PATH="$(mktemp -d)" mono "$runner" tests/bin/Debug/net48/Tests.dll -parallel none

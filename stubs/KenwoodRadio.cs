@@ -25,7 +25,8 @@ namespace Stubs
         public readonly List<Zone> Zones = new List<Zone>();
         public readonly List<string> Commands = new List<string>();
         public int ZoneNumber = 1, ChannelNumber = 1;
-        public bool Keyed, Silent, V1, WrongSequenceFirst;
+        public bool Keyed, Silent, V1, WrongSequenceFirst, Scanning = true;
+        bool displayReports, functionReports;
         public string Model = "TK-5720", Market = "K2", Serial = "B1234567";
         int radioSeq;
 
@@ -134,6 +135,20 @@ namespace Stubs
                 Unsolicited(packet);
         }
 
+        byte[] DisplayText()
+        {
+            return Ascii("TE0" + Current.Name + "\0\0" + Zones[ZoneNumber - 1].Name);
+        }
+
+        /// <summary>
+        /// The four function bytes: nothing in the first and third, the scan icon in the second,
+        /// a green LED in the fourth.
+        /// </summary>
+        byte[] FunctionBytes()
+        {
+            return new byte[] { 0x80, (byte)(0x80 | (Scanning ? 0x04 : 0)), 0x80, 0x81 };
+        }
+
         Channel Current
         {
             get
@@ -163,11 +178,17 @@ namespace Stubs
                     after.Add(Ascii("dK" + Current.Mode + "0"));
                     return true;
                 case "TIA":
-                    // Icons, then the function bytes: green LED and the scan icon.
-                    after.Add(Ascii("TI010000A").Concat(new byte[] { 0x80, 0x84, 0x80, 0x81 }).ToArray());
+                    // Icons, then the function bytes.
+                    after.Add(Ascii("TI010000A").Concat(FunctionBytes()).ToArray());
                     return true;
                 case "TE0":
-                    after.Add(Ascii("TE0" + Current.Name + "\0\0" + Zones[ZoneNumber - 1].Name));
+                    after.Add(DisplayText());
+                    return true;
+                case "M0f":
+                    // The scan key.
+                    Scanning = !Scanning;
+                    if (functionReports)
+                        after.Add(Ascii("TA").Concat(FunctionBytes()).ToArray());
                     return true;
                 case "A":
                     Keyed = true;
@@ -175,10 +196,14 @@ namespace Stubs
                 case "C":
                     Keyed = false;
                     return true;
+                case "T1E":
+                    displayReports = true;
+                    return true;
+                case "T1A":
+                    functionReports = true;
+                    return true;
                 case "OE":
                 case "T1[":
-                case "T1E":
-                case "T1A":
                     return true;
             }
             if (command.StartsWith("Z"))
@@ -188,6 +213,8 @@ namespace Stubs
                     return false;
                 ZoneNumber = zone;
                 ChannelNumber = channel;
+                if (displayReports)
+                    after.Add(DisplayText());
                 return true;
             }
             // Texts: analog "S" fleet unit text, digital "dS" type id text.

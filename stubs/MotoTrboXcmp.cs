@@ -47,8 +47,14 @@ namespace mototrbo_lib.XCMP
         Scan,
     }
 
+    /// <summary>
+    /// A line's region is its number (the MotoTrbo display handler casts a line count to it).
+    /// </summary>
     public enum DISPLAY_REGION
     {
+        LINE_1 = 1,
+        LINE_2,
+        LINE_3,
         LINE_4,
         OVERLAY,
     }

@@ -21,10 +21,15 @@ namespace Tests
         readonly Process xvfbRun;
         public readonly string Dir = Programs.NewTempDir();
 
-        public GatewayProcess()
+        public GatewayProcess() : this("") { }
+
+        /// <summary>
+        /// settings: lines added to the shipped ServerSettings.cfg.
+        /// </summary>
+        internal GatewayProcess(string settings)
         {
             string exe = Programs.Exe("011_TurboVUi", "TurboVUi.exe");
-            File.Copy(Path.Combine(Path.GetDirectoryName(exe), "ServerSettings.cfg"), Path.Combine(Dir, "ServerSettings.cfg"));
+            File.WriteAllText(Path.Combine(Dir, "ServerSettings.cfg"), File.ReadAllText(Path.Combine(Path.GetDirectoryName(exe), "ServerSettings.cfg")) + "\n" + settings);
             xvfbRun = Programs.Start("xvfb-run", "-a mono " + exe, Dir, new Dictionary<string, string>
             {
                 ["MONO_REGISTRY_PATH"] = Path.Combine(Dir, "registry"),
@@ -69,6 +74,8 @@ namespace Tests
         readonly List<object> received = new List<object>();
         readonly Timer pinger;
 
+        static GatewaySession() { MessageTypes.RegisterAll(); }
+
         public GatewaySession()
         {
             Connection.OnReceiveMessage += (c, obj, header, data) => { lock (received) received.Add(obj); };
@@ -77,9 +84,24 @@ namespace Tests
 
         public T Wait<T>(int ms = 5000) where T : class
         {
+            return Wait<T>(m => true, ms);
+        }
+
+        public T Wait<T>(Func<T, bool> match, int ms = 5000) where T : class
+        {
             T found = null;
-            Net.WaitFor(() => { lock (received) return (found = received.OfType<T>().FirstOrDefault()) != null; }, ms);
+            Net.WaitFor(() => { lock (received) return (found = received.OfType<T>().FirstOrDefault(match)) != null; }, ms);
             return found;
+        }
+
+        public List<object> Received()
+        {
+            lock (received) return received.ToList();
+        }
+
+        public void Clear()
+        {
+            lock (received) received.Clear();
         }
 
         public LoginReply Login(LICENSE_TYPE type, string user, string pass, int major, string licenceId)

@@ -158,13 +158,30 @@ namespace Tests
 
         ProxyRadio StartRadio(string port)
         {
+            return StartRadio(new TurboVUi_Gateway_Server(), port, radios);
+        }
+
+        /// <summary>
+        /// The server's radio part started as Kenwood (past the licence check) on the port.
+        /// </summary>
+        internal static ProxyRadio StartRadio(TurboVUi_Gateway_Server server, string port, List<IDisposable> radios)
+        {
             File.WriteAllText("ComPortConfig.dat", "Voice=" + port + "\n");
-            new TurboVUi_Gateway_Server().StartRadio(RadioConnectionType.Kenwood);
+            server.StartRadio(RadioConnectionType.Kenwood);
             radios.Add((IDisposable)TurboVUi_Gateway_Server.iRadioProxy.IRadio);
             return TurboVUi_Gateway_Server.iRadioProxy;
         }
 
         KenwoodRadioStandIn StandIn(string port)
+        {
+            return StandIn(port, processes);
+        }
+
+        /// <summary>
+        /// The stand-in radio on the far end of a pty pair in the working directory, with two zones
+        /// (ZONE B's first channel digital).
+        /// </summary>
+        internal static KenwoodRadioStandIn StandIn(string port, List<Process> processes)
         {
             processes.Add(Programs.StartSerialPair(Directory.GetCurrentDirectory(), port));
             var radio = KenwoodRadioStandIn.Serve(port + "peer");

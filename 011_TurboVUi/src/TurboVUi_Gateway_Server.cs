@@ -13,7 +13,7 @@ namespace TurboVUi
     /// The gateway: its managers, the client listener and the radio, started in the order their
     /// uses need. The statics are what the other parts read.
     /// </summary>
-    public class TurboVUi_Gateway_Server
+    public partial class TurboVUi_Gateway_Server
     {
         public static readonly int MajVersion = GatewayVersion.Major;
         public static readonly int MinVersion = GatewayVersion.Minor;
@@ -41,10 +41,13 @@ namespace TurboVUi
             watchdog.StartKickTimer();
 
             Listener = new TurboVUiSocketListener();
+            JoinClients();
             patchManager = new PatchManager(Listener.MAC);
             Listener.Start(GlobalServerSettings.ServerSettings.ServerPort);
 
             StartRadio(settingsManager.GetRadioConnectionType());
+            int refresh = GlobalServerSettings.ServerSettings.RefreshRadioStateInterval * 1000;
+            refreshRadioStateTimer = new System.Threading.Timer(_ => SendToDispatchers(RadioState()), null, refresh, refresh);
             FileLog.Debug("Gateway started: radio " + settingsManager.GetRadioConnectionType() + ", clients on port " + Listener.Port);
         }
 
@@ -55,7 +58,8 @@ namespace TurboVUi
         internal void StartRadio(RadioConnectionType type)
         {
             IRadio radio = CreateRadio(type);
-            iRadioProxy = new ProxyRadio(radio, new DemoDataGpsAdapter(radio.GPS, new DemoDataGpsAdapter.RadioPathAndId[0]));
+            iRadioProxy = new ProxyRadio(radio, new DemoDataGpsAdapter(radio.GPS, DemoPaths()));
+            JoinRadio(iRadioProxy);
         }
 
         IRadio CreateRadio(RadioConnectionType type)

@@ -23,7 +23,7 @@ namespace TurboVUi.Radio_Adapters.ProxyAdapter
             this.proxyRadio = radio;
 
             this.functions = functions;
-            // OnIndicatorGaugeUpdate is not subscribed, so this wrapper never raises it.
+            functions.OnIndicatorGaugeUpdate += functions_OnIndicatorGaugeUpdate;
             functions.OnDisplayChange += functions_OnDisplayChange;
             functions.OnEmergencyChange += functions_OnEmergencyChange;
             functions.OnMonitorChange += functions_OnMonitorChange;
@@ -43,6 +43,15 @@ namespace TurboVUi.Radio_Adapters.ProxyAdapter
             try
             {
                 if (OnIndicatorUpdate != null) OnIndicatorUpdate.Invoke(this.proxyRadio, indicatorIds, indicatorStates);
+            }
+            catch (Exception e) { FileLog.Error(e.ToString()); }
+        }
+
+        void functions_OnIndicatorGaugeUpdate(IRadio radio, IndicatorIdType[] indicatorIds, short[] indicatorValues)
+        {
+            try
+            {
+                if (OnIndicatorGaugeUpdate != null) OnIndicatorGaugeUpdate.Invoke(this.proxyRadio, indicatorIds, indicatorValues);
             }
             catch (Exception e) { FileLog.Error(e.ToString()); }
         }
