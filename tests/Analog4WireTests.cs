@@ -10,16 +10,18 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The analog 4-wire radio started by the server's radio part past the licence check, over the
+    /// The analog 4-wire radio started by the (in-process) server's radio part past the licence check, over the
     /// watchdog board stand-in (stubs/native/libWdInterface.so): its input lines come from a file,
     /// its output bits are read from its log.
     /// </summary>
-    public class Analog4WireTests : IDisposable
+    public class Analog4WireTests : IClassFixture<InProcessGateway>, IDisposable
     {
         readonly string dir = Programs.NewTempDir();
+        readonly TurboVUi_Gateway_Server server;
 
-        public Analog4WireTests()
+        public Analog4WireTests(InProcessGateway gateway)
         {
+            server = gateway.Server;
             Environment.SetEnvironmentVariable("WDINTERFACE_INPUT", Path.Combine(dir, "input"));
             Environment.SetEnvironmentVariable("WDINTERFACE_LOG", Path.Combine(dir, "wd.log"));
             Environment.SetEnvironmentVariable("TURBOVUI_AUDIO_DIR", dir);
@@ -31,14 +33,14 @@ namespace Tests
                 Environment.SetEnvironmentVariable(name, null);
         }
 
-        static ProxyRadio StartRadio(IOActiveState rx, bool transmitInterrupt = false, float? voxThresholdDb = null)
+        ProxyRadio StartRadio(IOActiveState rx, bool transmitInterrupt = false, float? voxThresholdDb = null)
         {
             var settings = GlobalServerSettings.ServerSettings.Analog4Wire;
             settings.RxActiveState = rx;
             settings.TransmitInterrupt = transmitInterrupt;
             settings.EnableVOX = voxThresholdDb.HasValue;
             settings.VOXThresholdDb = voxThresholdDb ?? 0;
-            new TurboVUi_Gateway_Server().StartRadio(RadioConnectionType.Analog4Wire);
+            server.StartRadio(RadioConnectionType.Analog4Wire);
             return TurboVUi_Gateway_Server.iRadioProxy;
         }
 

@@ -32,16 +32,20 @@ namespace Tests
         }
 
         /// <summary>
-        /// A client as the gateway's clients make one: TCPAsyncSocket + SocketConnection.
+        /// A client as the gateway's clients make one: TCPAsyncSocket + SocketConnection. A
+        /// receiver given is there before the first message can arrive.
         /// </summary>
-        public static SocketConnection Connect(int port)
+        public static SocketConnection Connect(int port, IPAddress address = null, OnReceiveMessageDel receiver = null)
         {
             var sock = new TCPAsyncSocket(10000, new LinkedListStream());
+            var connection = new SocketConnection(sock, TimeSpan.FromSeconds(10), TimeSpan.FromSeconds(3));
+            if (receiver != null)
+                connection.OnReceiveMessage += receiver;
             var connected = new ManualResetEvent(false);
             sock.OnConnectAttempt += s => connected.Set();
-            sock.ConnectAsync(IPAddress.Loopback, port, TimeSpan.FromSeconds(3));
+            sock.ConnectAsync(address ?? IPAddress.Loopback, port, TimeSpan.FromSeconds(3));
             Assert.True(connected.WaitOne(5000) && sock.Connected, "client did not connect");
-            return new SocketConnection(sock, TimeSpan.FromSeconds(10), TimeSpan.FromSeconds(3));
+            return connection;
         }
 
         public static bool WaitFor(Func<bool> condition, int ms)

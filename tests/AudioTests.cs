@@ -25,7 +25,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("TURBOVUI_AUDIO_DIR", null);
         }
 
-        static short[] Tone(int count, double dc)
+        internal static short[] Tone(int count, double dc)
         {
             return Enumerable.Range(0, count).Select(i => (short)(dc + 5000 * Math.Sin(2 * Math.PI * 440 * i / 11025) + 2000 * Math.Sin(2 * Math.PI * 1100 * i / 11025))).ToArray();
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using AsyncSocket;
@@ -26,17 +27,22 @@ namespace Tests
         /// <summary>
         /// settings: lines added to the shipped ServerSettings.cfg.
         /// </summary>
-        internal GatewayProcess(string settings)
+        /// <summary>
+        /// settings: lines added to the shipped ServerSettings.cfg; ns: a network namespace to run
+        /// it in.
+        /// </summary>
+        internal GatewayProcess(string settings, Netns ns = null)
         {
             string exe = Programs.Exe("011_TurboVUi", "TurboVUi.exe");
             File.WriteAllText(Path.Combine(Dir, "ServerSettings.cfg"), File.ReadAllText(Path.Combine(Path.GetDirectoryName(exe), "ServerSettings.cfg")) + "\n" + settings);
-            xvfbRun = Programs.Start("xvfb-run", "-a mono " + exe, Dir, new Dictionary<string, string>
+            var env = new Dictionary<string, string>
             {
                 ["MONO_REGISTRY_PATH"] = Path.Combine(Dir, "registry"),
                 ["LD_LIBRARY_PATH"] = Path.Combine(Programs.RepoRoot(), "stubs", "native"),
                 ["WDINTERFACE_LOG"] = Path.Combine(Dir, "wd.log"),
-            });
-            Assert.True(Net.WaitFor(Listening, 30000), "gateway is not listening");
+            };
+            xvfbRun = ns == null ? Programs.Start("xvfb-run", "-a mono " + exe, Dir, env) : Programs.Start("ip", "netns exec " + ns.Name + " xvfb-run -a mono " + exe, Dir, env);
+            Assert.True(Net.WaitFor(() => ns == null ? Listening() : ns.Run(Listening), 30000), "gateway is not listening");
         }
 
         public static bool Listening()
@@ -70,15 +76,15 @@ namespace Tests
     /// </summary>
     public sealed class GatewaySession : IDisposable
     {
-        public readonly SocketConnection Connection = Net.Connect(GatewayProcess.Port);
+        public readonly SocketConnection Connection;
         readonly List<object> received = new List<object>();
         readonly Timer pinger;
 
         static GatewaySession() { MessageTypes.RegisterAll(); }
 
-        public GatewaySession()
+        public GatewaySession(IPAddress address = null)
         {
-            Connection.OnReceiveMessage += (c, obj, header, data) => { lock (received) received.Add(obj); };
+            Connection = Net.Connect(GatewayProcess.Port, address, (c, obj, header, data) => { lock (received) received.Add(obj); });
             pinger = new Timer(_ => Connection.SendPing(), null, 1000, 1000);
         }
 
@@ -104,10 +110,11 @@ namespace Tests
             lock (received) received.Clear();
         }
 
-        public LoginReply Login(LICENSE_TYPE type, string user, string pass, int major, string licenceId)
+        public LoginReply Login(LICENSE_TYPE type, string user, string pass, int major, string licenceId, AudioFormatCompression audio = AudioFormatCompression.NONE)
         {
             var login = new LoginRequest(type, user, pass, "tester", "test-pc", new[] { "127.0.0.1" }, "00:00:5E:00:53:01", major, 0);
             login.dispatchLicenseId = licenceId;
+            login.receiveAudioCompression = audio;
             Connection.SendObject(login);
             return Wait<LoginReply>();
         }

@@ -142,10 +142,16 @@ namespace Tests
     /// port ComPortConfig.dat names (in the working directory): a pty pair whose other end the
     /// stand-in radio serves.
     /// </summary>
-    public class KenwoodRadioTests : IDisposable
+    public class KenwoodRadioTests : IClassFixture<InProcessGateway>, IDisposable
     {
         readonly List<Process> processes = new List<Process>();
         readonly List<IDisposable> radios = new List<IDisposable>();
+        readonly TurboVUi_Gateway_Server server;
+
+        public KenwoodRadioTests(InProcessGateway gateway)
+        {
+            server = gateway.Server;
+        }
 
         public void Dispose()
         {
@@ -158,7 +164,7 @@ namespace Tests
 
         ProxyRadio StartRadio(string port)
         {
-            return StartRadio(new TurboVUi_Gateway_Server(), port, radios);
+            return StartRadio(server, port, radios);
         }
 
         /// <summary>

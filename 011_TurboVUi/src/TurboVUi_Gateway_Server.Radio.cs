@@ -27,6 +27,7 @@ namespace TurboVUi
             l.OnUserUnavailable += info => l.SendObjectToAllDispatchers(new PCUserExUnavailableMsg(info.User));
             UserAvailabilityManager.OnUserStatusChange += status => SendToDispatchers(new UserStatusChangeMsgV2(status, true));
 
+            JoinAudio();
             l.RegisterObject<PressButtonMsg>((c, m, d) => PressButton(m.id));
             l.RegisterObject<ChannelZoneStateMsg>((c, m, d) => iRadioProxy.Functions.SetZoneChan(m.zone, m.chan));
             l.RegisterObject<ScanStateMsg>((c, m, d) => iRadioProxy.Functions.SetScanMode(m.enabled));
@@ -55,16 +56,14 @@ namespace TurboVUi
             Listener.SendObjectTo(others.Concat(new[] { to }).ToArray(), new PCUserExAvailableMsg(Listener.GetAllClientUsers(), true));
         }
 
-        /// <summary>
-        /// Null while only the radio part runs (the tests start it alone).
-        /// </summary>
         void SendToDispatchers(object msg)
         {
-            Listener?.SendObjectToAllDispatchers(msg);
+            Listener.SendObjectToAllDispatchers(msg);
         }
 
         void JoinRadio(ProxyRadio radio)
         {
+            JoinRadioAudio(radio);
             radio.Connection.Connected += r => SendToDispatchers(new RadioStateChangeMsg(true));
             radio.Connection.Disconnected += r => SendToDispatchers(new RadioStateChangeMsg(false));
             radio.Functions.OnDisplayChange += r => { foreach (var msg in DisplayMessages()) SendToDispatchers(msg); };

@@ -43,11 +43,13 @@ namespace TurboVUi
             Listener = new TurboVUiSocketListener();
             JoinClients();
             patchManager = new PatchManager(Listener.MAC);
+            if (settingsManager.AllowPersistentPatch())
+                StartPersistentPatch();
             Listener.Start(GlobalServerSettings.ServerSettings.ServerPort);
 
             StartRadio(settingsManager.GetRadioConnectionType());
             int refresh = GlobalServerSettings.ServerSettings.RefreshRadioStateInterval * 1000;
-            refreshRadioStateTimer = new System.Threading.Timer(_ => SendToDispatchers(RadioState()), null, refresh, refresh);
+            refreshRadioStateTimer = new System.Threading.Timer(Logged(() => SendToDispatchers(RadioState())), null, refresh, refresh);
             FileLog.Debug("Gateway started: radio " + settingsManager.GetRadioConnectionType() + ", clients on port " + Listener.Port);
         }
 
@@ -81,6 +83,8 @@ namespace TurboVUi
         /// </summary>
         public void Stop()
         {
+            refreshRadioStateTimer.Dispose();
+            audioLogCleanupTimer.Dispose();
             foreach (var connection in Listener.GetActiveConnections())
                 Listener.DisconnectClient(connection, "Gateway stopped");
             Listener.Dispose();
