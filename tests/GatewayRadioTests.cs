@@ -112,6 +112,14 @@ namespace Tests
                 // A digital emergency status (229) from unit 20.
                 standIn.Unsolicited("dUU00020U00001229");
                 Assert.Equal(20ul, client.Wait<EmergencyReceiveMsg>().user.id);
+
+                // Texts both ways on the digital channel.
+                client.Connection.SendObject(new SendTextMsg(User.CreateRadioId(XCMP_CALLCTRL_REMOTE_ADDR_TYPE.RADIO, 20, ""), "hello"));
+                Assert.True(client.Wait<AckTextMsg>(15000).success);
+                Assert.Contains("dSU00020hello", standIn.Commands);
+                standIn.Unsolicited("dSU00020U00001hi there");
+                var text = client.Wait<ReceiveTextMsg>();
+                Assert.Equal(new object[] { 20ul, "hi there" }, new object[] { text.user.id, text.text });
             }
         }
 

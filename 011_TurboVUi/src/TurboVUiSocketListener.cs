@@ -243,7 +243,7 @@ namespace TurboVUi
                 {
                     if (IsAdminPassword(msg) || IsDispatchUserPassword(msg))
                     {
-                        userInfo.Account = new UserAccount(msg.user, msg.pass, TurboVUi_Gateway_Server.accountManager.IsAdminPassword(msg.pass));
+                        userInfo.Account = new UserAccount(msg.user, msg.pass, IsAdminPassword(msg));
                         userInfo.MACAddress = msg.MACAddress;
                         userInfo.License_type = msg.license_type;
                         userInfo.User = GetUserId(msg, userInfo.Account);

@@ -28,6 +28,7 @@ namespace TurboVUi
             UserAvailabilityManager.OnUserStatusChange += status => SendToDispatchers(new UserStatusChangeMsgV2(status, true));
 
             JoinAudio();
+            JoinText();
             l.RegisterObject<PressButtonMsg>((c, m, d) => PressButton(m.id));
             l.RegisterObject<ChannelZoneStateMsg>((c, m, d) => iRadioProxy.Functions.SetZoneChan(m.zone, m.chan));
             l.RegisterObject<ScanStateMsg>((c, m, d) => iRadioProxy.Functions.SetScanMode(m.enabled));
@@ -64,6 +65,7 @@ namespace TurboVUi
         void JoinRadio(ProxyRadio radio)
         {
             JoinRadioAudio(radio);
+            JoinRadioText(radio);
             radio.Connection.Connected += r => SendToDispatchers(new RadioStateChangeMsg(true));
             radio.Connection.Disconnected += r => SendToDispatchers(new RadioStateChangeMsg(false));
             radio.Functions.OnDisplayChange += r => { foreach (var msg in DisplayMessages()) SendToDispatchers(msg); };

@@ -85,6 +85,7 @@ namespace TurboVUi
         {
             refreshRadioStateTimer.Dispose();
             audioLogCleanupTimer.Dispose();
+            textMessageManager.Dispose();
             foreach (var connection in Listener.GetActiveConnections())
                 Listener.DisconnectClient(connection, "Gateway stopped");
             Listener.Dispose();

@@ -213,9 +213,31 @@ namespace TurboVUi
 
     // Carried by messages whose values no code names yet.
     public enum AudioStreamType { }
-    public enum SERVER_REPLY { }
+    /// <summary>
+    /// A text's state in the gateway's queue.
+    /// </summary>
+    public enum GwTMSSStatus
+    {
+        tmsstScheduled,
+        tmsstQueued,
+        tmsstSending,
+        tmsstWaitingAck,
+        tmsstSuccess,
+        tmsstFail,
+        tmsstFailAckTimeout,
+    }
+
+    public enum SERVER_REPLY
+    {
+        SUCCESS,
+        FAILED,
+    }
     public enum SERVER_SETTINGS { }
-    public enum GatewaySettingsReplyEnum { }
+    public enum GatewaySettingsReplyEnum
+    {
+        SUCCESS,
+        FAILED,
+    }
 
     /// <summary>
     /// The group of an import that a settings field belongs to (ImportSettingGroupAttribute).

@@ -1,3 +1,4 @@
+using System;
 namespace TurboVUi
 {
     public class SetClientModeMsg
@@ -42,13 +43,28 @@ namespace TurboVUi
         }
     }
 
-    // Text-message kinds a background client still receives; no code gives their fields.
-    public class SendTextMsgV2 { }
+    // Text-message kinds a background client still receives. No code gives their fields: a V2 is
+    // its V1, and a gateway history event is what the gateway's text queue reports, by its id
+    // (RemoveHistoryEventMsg names the event to remove by it).
+    public class SendTextMsgV2 : SendTextMsg { }
     public class TextHistoryEvent { }
     public class TextHistoryEventV2 { }
-    public class GWHistoryEvent { }
-    public class GWTextHistoryEvent { }
-    public class GWTextHistoryEventV2 { }
+
+    public class GWHistoryEvent
+    {
+        public ushort id;
+        public DateTime dateTime;
+    }
+
+    public class GWTextHistoryEvent : GWHistoryEvent
+    {
+        public User fromUser = new User();
+        public User toUser = new User();
+        public string text = "";
+        public GwTMSSStatus status;
+    }
+
+    public class GWTextHistoryEventV2 : GWTextHistoryEvent { }
 
     /// <summary>
     /// Asks every interface unit on the network to answer with an ICUProbeResponse.
