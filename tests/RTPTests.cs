@@ -13,8 +13,8 @@ namespace Tests
 {
     public class RTPTests
     {
-        [DllImport("libgsm.so.1")] static extern IntPtr gsm_create();
-        [DllImport("libgsm.so.1")] static extern int gsm_decode(IntPtr gsm, byte[] frame, short[] samples);
+        [DllImport("libgsm.so.1")] internal static extern IntPtr gsm_create();
+        [DllImport("libgsm.so.1")] internal static extern int gsm_decode(IntPtr gsm, byte[] frame, short[] samples);
 
         static byte[] Sine(int rate, int count, int start = 0)
         {

@@ -235,7 +235,7 @@ namespace TurboVUi
                     resp.RadioAliases = (from r in TurboVUi_Gateway_Server.radioAliasManager.GetAllRadioAliases()
                                          select new ICURadioAlias
                                          {
-                                             RadioId = r.mototrboId,
+                                             RadioId = (uint)r.mototrboId,
                                              Alias = r.name,
                                              Type = r.isGroup ? ICURadioAliasType.GROUP : ICURadioAliasType.INDIVIDUAL,
                                          }).ToArray();

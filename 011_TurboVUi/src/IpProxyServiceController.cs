@@ -86,7 +86,7 @@ namespace TurboVUi
             try
             {
 
-                var pipeFactory = new ChannelFactory<IProxyService>(new NetNamedPipeBinding(), new EndpointAddress("net.pipe://localhost/TurboVUiProxyService"));
+                var pipeFactory = new ChannelFactory<IProxyService>(ProxyServiceEndpoint.CreateBinding(), new EndpointAddress(ProxyServiceEndpoint.Address));
                 var pipeProxy = pipeFactory.CreateChannel();
                 pipeProxy.DisableAllProxies();
                 // Set only after the remote call returns, so any exception leaves the flag false
@@ -133,7 +133,7 @@ namespace TurboVUi
             haveArgumentsBeenSet = false;
             try
             {
-                var pipeFactory = new ChannelFactory<IProxyService>(new NetNamedPipeBinding(), new EndpointAddress("net.pipe://localhost/TurboVUiProxyService"));
+                var pipeFactory = new ChannelFactory<IProxyService>(ProxyServiceEndpoint.CreateBinding(), new EndpointAddress(ProxyServiceEndpoint.Address));
                 var pipeProxy = pipeFactory.CreateChannel();
                 pipeProxy.ConfigureCalviriaProxy(thisGwSlot, repeaterIp, secondGwIp);
                 haveArgumentsBeenSet = true;

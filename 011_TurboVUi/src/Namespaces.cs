@@ -2,6 +2,8 @@
 global using TaskTimer = AsyncSocket.TaskTimer;
 // DelayedCallback, which GenericRadioCall names with no using, is 003's.
 global using DelayedCallback = ValneTia.Timing.DelayedCallback;
+// LinkedListStream, which the RTP client names with only Shared, is 003's.
+global using LinkedListStream = ValneTia.IO.Streaming.LinkedListStream;
 
 // Namespaces that using lines name and whose files are not in the build yet (or hold no
 // types): declared here so those using lines resolve.
@@ -18,3 +20,5 @@ namespace ValneTia.Serialization { }
 namespace TurboVUi.Serialization { }
 namespace TurboVUi.Tones { }
 namespace DrabeLio.Radios.Kenwood.Models.Sent { }
+namespace Calviria.Radio_Adapters.Calviria_Common { }
+namespace Radio_Adapters.Kenwood_NEXEDGE.Common_Functions.ICU_Testing { }

@@ -34,11 +34,13 @@ namespace TurboVUi
             public SocketConnection Source;
             public Timer Timeout;
             public ClientStream Stream;
+            public AudioStreamBeginMsg Begin;
         }
 
         readonly Dictionary<AudioID, TxCall> txCalls = new Dictionary<AudioID, TxCall>();
         ZenroBexAudioManager audioManager;
         AudioID rxAid;
+        AudioStreamBeginMsg rxBegin;
         ClientStream rxStream;
         ushort rxStreamId;
         Timer audioLogCleanupTimer;
@@ -103,6 +105,7 @@ namespace TurboVUi
                         return;
                 StreamData(rxStream, aid, (ushort)pNum, data);
                 patchManager.PatchAudioData(aid, data);
+                SendToRecorder(data, rxBegin.fromUser, rxBegin.toUser, aid);
             };
         }
 
@@ -123,8 +126,9 @@ namespace TurboVUi
                 if (receiving && rxAid == null)
                 {
                     rxAid = new AudioID { SourceMAC = Listener.MAC, SourceStreamId = ++rxStreamId };
-                    rxStream = StreamBegin(Listener.GetDispatchConnections(), new AudioStreamBeginMsg(rxAid, new PCMAudioFormat(AudioSettings.SamplesPerSecond, AudioSettings.BitsPerSample, AudioFormatCompression.NONE),
-                        default(AudioStreamType), ToUser(info.DstId), ToUser(info.SrcId), 0, 0));
+                    rxBegin = new AudioStreamBeginMsg(rxAid, new PCMAudioFormat(AudioSettings.SamplesPerSecond, AudioSettings.BitsPerSample, AudioFormatCompression.NONE),
+                        default(AudioStreamType), ToUser(info.DstId), ToUser(info.SrcId), 0, 0);
+                    rxStream = StreamBegin(Listener.GetDispatchConnections(), rxBegin);
                     patchManager.PatchCallBegin(rxAid);
                     radio.AudioInput.StartRecording(rxAid);
                 }
@@ -178,6 +182,7 @@ namespace TurboVUi
                 if (!txCalls.TryGetValue(m.aid, out tx) || tx.Source != c || tx.Stream != null)
                     return;
             audioManager.BeginAudio(m.aid, m.audioFormat, true, null, 0, 0, false);
+            tx.Begin = m;
             tx.Stream = StreamBegin(Listener.GetDispatchConnections().Where(x => x != c).ToArray(), m);
         }
 
@@ -192,6 +197,7 @@ namespace TurboVUi
                     return;
             audioManager.AddToPlaybackStream(m.aid, m.data, m.idx);
             StreamData(tx.Stream, m.aid, m.idx, m.data);
+            SendToRecorder(m.data, Listener.GetUserInformation(c).User, tx.Begin.toUser, m.aid);
             if (!FromPatch(c))
                 patchManager.PatchAudioData(m.aid, m.data);
         }

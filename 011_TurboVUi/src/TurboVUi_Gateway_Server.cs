@@ -26,6 +26,7 @@ namespace TurboVUi
         public static ProxyRadio iRadioProxy;
 
         readonly Watchdog watchdog = new Watchdog();
+        IpProxyServiceController proxyServiceController;
 
         public UserAvailabilityManager UserAvailabilityManager { get; private set; }
         public TurboVUiSocketListener Listener { get; private set; }
@@ -48,6 +49,13 @@ namespace TurboVUi
             Listener.Start(GlobalServerSettings.ServerSettings.ServerPort);
 
             StartRadio(settingsManager.GetRadioConnectionType());
+            proxyServiceController = new IpProxyServiceController();
+            proxyServiceController.DisableProxy();
+            USB_Update.Init();
+            if (settingsManager.AllowVoiceRecorder() && GlobalServerSettings.ServerSettings.RTPSettings.RTPEnabled)
+                StartRecorderFeed();
+            if (settingsManager.AllowMultispeak() && GlobalServerSettings.ServerSettings.MultiSpeak.Enabled)
+                StartMultiSpeakPush();
             int refresh = GlobalServerSettings.ServerSettings.RefreshRadioStateInterval * 1000;
             refreshRadioStateTimer = new System.Threading.Timer(Logged(() => SendToDispatchers(RadioState())), null, refresh, refresh);
             FileLog.Debug("Gateway started: radio " + settingsManager.GetRadioConnectionType() + ", clients on port " + Listener.Port);

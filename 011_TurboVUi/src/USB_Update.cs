@@ -36,9 +36,16 @@ namespace TurboVUi
 
         private static void BeepPcSpeaker()
         {
-            Beep(500, 100);
-            Beep(800, 100);
-            Beep(1000, 100);
+            try
+            {
+                Beep(500, 100);
+                Beep(800, 100);
+                Beep(1000, 100);
+            }
+            catch (Exception)
+            {
+                // No kernel32 (and no PC speaker) off Windows.
+            }
         }
 
         private static void SearchForServerSettings(DriveInfo drive)

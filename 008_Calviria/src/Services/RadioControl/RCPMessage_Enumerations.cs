@@ -12,6 +12,7 @@ namespace Calviria.Services.RadioControl
         PRIVATE = Private,
         Group,
         AllCall,
+        All = AllCall,
         EmergencyGroup,
         RemoteMonitor,
         /// <summary>
