@@ -61,6 +61,7 @@ namespace TurboVUi
             }
             if (thread != null)
                 thread.Abort();
+            tcpListener.Dispose();
         }
 
         #region UDP stuff

@@ -61,6 +61,14 @@ namespace TurboVUi
             timer.Start();
         }
 
+        /// <summary>
+        /// No more retries (the gateway stops).
+        /// </summary>
+        public void Stop()
+        {
+            timer.Stop();
+        }
+
         private void timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             // Once a call has succeeded the timer does nothing; a later failed call clears the
@@ -89,6 +97,8 @@ namespace TurboVUi
                 var pipeFactory = new ChannelFactory<IProxyService>(ProxyServiceEndpoint.CreateBinding(), new EndpointAddress(ProxyServiceEndpoint.Address));
                 var pipeProxy = pipeFactory.CreateChannel();
                 pipeProxy.DisableAllProxies();
+                // A net.tcp session left open holds the service from its other clients.
+                pipeFactory.Close();
                 // Set only after the remote call returns, so any exception leaves the flag false
                 // and the timer retries.
                 haveArgumentsBeenSet = true;
@@ -136,6 +146,7 @@ namespace TurboVUi
                 var pipeFactory = new ChannelFactory<IProxyService>(ProxyServiceEndpoint.CreateBinding(), new EndpointAddress(ProxyServiceEndpoint.Address));
                 var pipeProxy = pipeFactory.CreateChannel();
                 pipeProxy.ConfigureCalviriaProxy(thisGwSlot, repeaterIp, secondGwIp);
+                pipeFactory.Close();
                 haveArgumentsBeenSet = true;
             }
             catch(EndpointNotFoundException)

@@ -4,6 +4,8 @@ global using TaskTimer = AsyncSocket.TaskTimer;
 global using DelayedCallback = ValneTia.Timing.DelayedCallback;
 // LinkedListStream, which the RTP client names with only Shared, is 003's.
 global using LinkedListStream = ValneTia.IO.Streaming.LinkedListStream;
+// CurrentCallState names the SDK's XCMP namespace by its last part, under "using mototrbo_lib".
+global using XCMP = mototrbo_lib.XCMP;
 
 // Namespaces that using lines name and whose files are not in the build yet (or hold no
 // types): declared here so those using lines resolve.
@@ -22,3 +24,4 @@ namespace TurboVUi.Tones { }
 namespace DrabeLio.Radios.Kenwood.Models.Sent { }
 namespace Calviria.Radio_Adapters.Calviria_Common { }
 namespace Radio_Adapters.Kenwood_NEXEDGE.Common_Functions.ICU_Testing { }
+namespace mototrbo_lib.Primitives { }

@@ -49,6 +49,16 @@ namespace TurboVUi
         /// An address and mask that an adapter could take: IPv4, a contiguous mask, not 0.0.0.0;
         /// a gateway, when given, in the same subnet.
         /// </summary>
+        /// <summary>
+        /// The settings of each adapter whose name or description holds the text (any case).
+        /// </summary>
+        public static NetworkInfo[] GetMultipleNetworkSettings(string text)
+        {
+            return NetworkInterface.GetAllNetworkInterfaces()
+                .Where(n => (n.Name + " " + n.Description).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
+                .Select(n => GetNetworkSettings(n.Name)).Where(i => i != null).ToArray();
+        }
+
         public static bool IsNetworkValid(NetworkInfo info)
         {
             IPAddress ip, mask, gateway;

@@ -4,6 +4,7 @@ using TurboVUi.Radio_Adapters;
 using TurboVUi.Radio_Adapters.Analog4Wire;
 using TurboVUi.Radio_Adapters.EmptyAdapter;
 using TurboVUi.Radio_Adapters.Kenwood;
+using TurboVUi.Radio_Adapters.MotoTrbo;
 using TurboVUi.Radio_Adapters.ProxyAdapter;
 using Shared.GlobalAudioSettings;
 
@@ -27,6 +28,7 @@ namespace TurboVUi
 
         readonly Watchdog watchdog = new Watchdog();
         IpProxyServiceController proxyServiceController;
+        ICU icu;
 
         public UserAvailabilityManager UserAvailabilityManager { get; private set; }
         public TurboVUiSocketListener Listener { get; private set; }
@@ -49,6 +51,9 @@ namespace TurboVUi
             Listener.Start(GlobalServerSettings.ServerSettings.ServerPort);
 
             StartRadio(settingsManager.GetRadioConnectionType());
+            icu = new ICU(this);
+            // New settings: the radio part again, for the licensed type.
+            icu.OnApplyICUSettings += () => StartRadio(settingsManager.GetRadioConnectionType());
             proxyServiceController = new IpProxyServiceController();
             proxyServiceController.DisableProxy();
             USB_Update.Init();
@@ -79,6 +84,9 @@ namespace TurboVUi
             {
                 case RadioConnectionType.Analog4Wire:
                     return new Analog4WireRadio(watchdog, settings.Analog4Wire);
+                case RadioConnectionType.MotoTrbo:
+                    return new MotoTrboRadio(watchdog, new MototrboSettings(new MototrboConnectionSettings(settings.CAINetwork, settings.CAIGroupNetwork), settings.Zones,
+                        new MotoTrboTMSSettings((ushort)settings.TMSPort), new MotoTrboARSSettings((ushort)settings.ARSPort, settings.ARSRefreshRate)));
                 case RadioConnectionType.Kenwood:
                     return new KenwoodRadioFactory().Create(settings.GenericRadio, settings.KenwoodRadio);
                 default:
@@ -94,6 +102,8 @@ namespace TurboVUi
             refreshRadioStateTimer.Dispose();
             audioLogCleanupTimer.Dispose();
             textMessageManager.Dispose();
+            icu.Dispose();
+            proxyServiceController.Stop();
             foreach (var connection in Listener.GetActiveConnections())
                 Listener.DisconnectClient(connection, "Gateway stopped");
             Listener.Dispose();

@@ -51,6 +51,7 @@ namespace TurboVUi
         None,
         Analog4Wire,
         Kenwood,
+        MotoTrbo,
     }
 
     public enum ICU_ERROR

@@ -209,14 +209,14 @@ namespace TurboVUi
 
     public class Zone
     {
-        public int id;
+        public ushort id;
         public string name = "";
         public bool visible;
         public Channel[] channels = new Channel[0];
 
         public Zone() { }
 
-        public Zone(int id, string name, bool visible, Channel[] channels)
+        public Zone(ushort id, string name, bool visible, Channel[] channels)
         {
             this.id = id;
             this.name = name;
@@ -227,14 +227,14 @@ namespace TurboVUi
 
     public class Channel
     {
-        public int id;
+        public ushort id;
         public string name = "";
         public bool visible;
         public CHANNEL_TYPE type;
 
         public Channel() { }
 
-        public Channel(int id, string name, bool visible, CHANNEL_TYPE type)
+        public Channel(ushort id, string name, bool visible, CHANNEL_TYPE type)
         {
             this.id = id;
             this.name = name;

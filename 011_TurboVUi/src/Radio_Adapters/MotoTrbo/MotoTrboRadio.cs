@@ -171,7 +171,7 @@ namespace TurboVUi.Radio_Adapters.MotoTrbo
 		{
 			// Returns a new factory on each read, configured with the current global sample rate
 			// and bit depth.
-			get { return new DirectSoundAudioOutputStreamFactory(GlobalAudioSettings.AudioSettings.SamplesPerSecond, (ushort)GlobalAudioSettings.AudioSettings.BitsPerSample); }
+			get { return new DirectSoundAudioOutputStreamFactory(Shared.GlobalAudioSettings.AudioSettings.SamplesPerSecond, (ushort)Shared.GlobalAudioSettings.AudioSettings.BitsPerSample); }
 		}
 
 		public IAudioInput AudioInput { get; private set; }
