@@ -260,8 +260,9 @@ namespace Tests
             Assert.True(Net.WaitFor(() => connects == 1, 30000), "not connected");
             standIn.Silent = true;
             Assert.True(Net.WaitFor(() => disconnects == 1, 30000), "not disconnected");
+            // The parts go back to limbo right after the event.
+            Assert.True(Net.WaitFor(() => radio.Functions.GetAllZonesChans().Length == 0, 5000));
             Assert.False(radio.Connection.IsRadioConnected());
-            Assert.Empty(radio.Functions.GetAllZonesChans());
             standIn.Silent = false;
             Assert.True(Net.WaitFor(() => connects == 2, 30000), "not reconnected");
             Assert.Equal(2, radio.Functions.GetAllZonesChans().Length);

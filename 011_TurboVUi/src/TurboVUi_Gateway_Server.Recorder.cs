@@ -7,6 +7,7 @@ using System.Threading;
 using FileLogLib;
 using RTPProtocol;
 using RTPProtocol.Codec;
+using SpriteBox;
 using Shared.GlobalAudioSettings;
 using TurboVUi.MultiSpeak;
 using TurboVUi.RTP;
@@ -95,6 +96,43 @@ namespace TurboVUi
                     }
                 }
             }) { IsBackground = true, Name = "MultiSpeak" }.Start();
+        }
+
+        SpriteServiceWithSimulation sprite;
+
+        /// <summary>
+        /// The Sprite telemetry box's service (simulated radios with TelemetryUseDemoData): each
+        /// report makes its radio available, with its position when it has one.
+        /// </summary>
+        void StartSprite()
+        {
+            var s = GlobalServerSettings.ServerSettings;
+            sprite = new SpriteServiceWithSimulation(new SpriteService(s.NordafenSpritePort)) { ShouldSimulate = s.TelemetryUseDemoData };
+            sprite.OnReceivedSpriteUpdate += report =>
+            {
+                var user = ToUser(new RadioId(report.RadioID, RadioIdType.Private, RadioIdDisplayType.Dec));
+                if (report.LatLng.HasValue)
+                    UserAvailabilityManager.ChangeUserStatus(user, USER_AVAILABILITY_STATUS.UA_STATUS_ONLINE, report.LatLng.Value.X, report.LatLng.Value.Y, (float)(report.SpeedKPH.GetValueOrDefault() / 1.609344));
+                else
+                    UserAvailabilityManager.ChangeUserStatus(user, USER_AVAILABILITY_STATUS.UA_STATUS_ONLINE);
+            };
+            sprite.Start();
+        }
+
+        /// <summary>
+        /// Windows: the motherboard's audio configuration, then the saved mixer state.
+        /// </summary>
+        static void ConfigureWindowsAudio()
+        {
+            try
+            {
+                ConfigByMotherboard.Config();
+                new MixerState("MixerState.txt").LoadMixerState();
+            }
+            catch (Exception e)
+            {
+                FileLog.Error("Windows audio setup: " + e.Message);
+            }
         }
     }
 }

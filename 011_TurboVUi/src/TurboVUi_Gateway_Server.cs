@@ -38,6 +38,10 @@ namespace TurboVUi
             FileLog.Debug("Starting gateway " + MajVersion + "." + MinVersion + "." + BuildVersion);
             MessageTypes.RegisterAll();
             settingsManager = new SettingsManager();
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                ConfigureWindowsAudio();
+            else
+                FileLog.Debug("Windows-only setup (motherboard audio config, mixer state) skipped");
             accountManager = new AccountManager();
             radioAliasManager = new RadioAliasManager();
             UserAvailabilityManager = new UserAvailabilityManager(radioAliasManager);
@@ -61,6 +65,7 @@ namespace TurboVUi
                 StartRecorderFeed();
             if (settingsManager.AllowMultispeak() && GlobalServerSettings.ServerSettings.MultiSpeak.Enabled)
                 StartMultiSpeakPush();
+            StartSprite();
             int refresh = GlobalServerSettings.ServerSettings.RefreshRadioStateInterval * 1000;
             refreshRadioStateTimer = new System.Threading.Timer(Logged(() => SendToDispatchers(RadioState())), null, refresh, refresh);
             FileLog.Debug("Gateway started: radio " + settingsManager.GetRadioConnectionType() + ", clients on port " + Listener.Port);
@@ -104,6 +109,7 @@ namespace TurboVUi
             textMessageManager.Dispose();
             icu.Dispose();
             proxyServiceController.Stop();
+            sprite.Stop();
             foreach (var connection in Listener.GetActiveConnections())
                 Listener.DisconnectClient(connection, "Gateway stopped");
             Listener.Dispose();
