@@ -51,7 +51,16 @@ namespace Stubs
                 try
                 {
                     while ((n = input.Read(buffer, 0, buffer.Length)) > 0)
-                        radio.Receive(buffer.Take(n).ToArray());
+                    {
+                        try
+                        {
+                            radio.Receive(buffer.Take(n).ToArray());
+                        }
+                        catch (Exception e)
+                        {
+                            Console.Error.WriteLine("Kenwood radio: " + e.Message);
+                        }
+                    }
                 }
                 catch (IOException)
                 {

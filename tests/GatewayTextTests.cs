@@ -127,9 +127,9 @@ namespace Tests
             return queue;
         }
 
-        static QueuedTMS Text(User to, string text, int delayMs = 0)
+        static QueuedTMS Text(User to, string text, DateTime due = default(DateTime))
         {
-            return new QueuedTMS(to, User.CreateClientId(1, "tester"), text, DateTime.UtcNow.AddMilliseconds(delayMs), 0);
+            return new QueuedTMS(to, User.CreateClientId(1, "tester"), text, due, 0);
         }
 
         static bool Reached(List<Tuple<ushort, GwTMSSStatus>> states, GwTMSSStatus status, int ms)
@@ -155,10 +155,11 @@ namespace Tests
                 silentQueue.AddMessage(Text(radio, "unheard"));
                 // Due together, the group text goes before the private one queued before it (the
                 // queue sends to MotoTrbo users only).
-                queue.AddMessage(Text(radio, "private", 1000));
+                var due = DateTime.UtcNow.AddSeconds(1);
+                queue.AddMessage(Text(radio, "private", due));
                 var group = User.CreateGroupId(5, "");
                 group.isMototrboRadio = true;
-                queue.AddMessage(Text(group, "group", 1000));
+                queue.AddMessage(Text(group, "group", due));
                 Assert.True(Net.WaitFor(() => { lock (ordered.Sent) return ordered.Sent.Count == 2; }, 15000));
                 Assert.Equal(new[] { "group", "private" }, ordered.Sent);
                 Assert.True(Reached(orderedStates, GwTMSSStatus.tmsstSuccess, 5000));

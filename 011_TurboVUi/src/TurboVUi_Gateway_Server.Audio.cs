@@ -98,7 +98,8 @@ namespace TurboVUi
             audioManager = new ZenroBexAudioManager(new AudioOutputProcessing(radio.IAudioOutputStreamFactory), true) { AudioLogPath = GlobalServerSettings.ServerSettings.AudioLogPath };
             audioManager.OnSetAudioProperties += data => data.leftVol = data.rightVol = GlobalServerSettings.ServerSettings.AudioTxLevel;
             radio.Call.OnCurrentCallInfoChange += r => { if (r == iRadioProxy) OnCallInfoChange(); };
-            radio.AudioInput.OnRecordNewData += (s, aid, data, pNum) =>
+            // Raised on the sound device's timer thread, where an exception would end the program.
+            radio.AudioInput.OnRecordNewData += (s, aid, data, pNum) => Logged(() =>
             {
                 lock (txCalls)
                     if (!aid.Equals(rxAid))
@@ -106,7 +107,7 @@ namespace TurboVUi
                 StreamData(rxStream, aid, (ushort)pNum, data);
                 patchManager.PatchAudioData(aid, data);
                 SendToRecorder(data, rxBegin.fromUser, rxBegin.toUser, aid);
-            };
+            })(null);
         }
 
         /// <summary>

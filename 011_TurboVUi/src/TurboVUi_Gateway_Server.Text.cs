@@ -123,7 +123,8 @@ namespace TurboVUi
             if (textMessageManager == null)
             {
                 textMessageManager = new TextMessageManager(radio);
-                textMessageManager.TmsStatusUpdate += OnTmsStatusUpdate;
+                // Raised on the queue's thread, where an exception would end the program.
+                textMessageManager.TmsStatusUpdate += (msg, id, retry, status, client) => Logged(() => OnTmsStatusUpdate(msg, id, retry, status, client))(null);
                 textMessageManager.ReceiveTextMessage += (id, text) =>
                 {
                     var from = ToUser(id);

@@ -103,14 +103,22 @@ namespace DrabeLio.Radios.Kenwood.RadioFeatures
             get { return zones.AsReadOnly(); }
         }
 
+        /// <summary>
+        /// No response (the link failed or closed) is None.
+        /// </summary>
+        internal static ResponseCode ResponseOf(KenwoodTxPacketResponse response)
+        {
+            return response == null ? ResponseCode.None : response.Response;
+        }
+
         public ResponseCode GetChannelNumber()
         {
-            return voiceConnection.Send(new Channel_GetNumberPacket()).Response;
+            return ResponseOf(voiceConnection.Send(new Channel_GetNumberPacket()));
         }
 
         public ResponseCode GoToZoneAndChannel(int zone_num, int channel_num)
         {
-            ResponseCode response = voiceConnection.Send(new Channel_GoToPacket(zone_num, channel_num)).Response;
+            ResponseCode response = ResponseOf(voiceConnection.Send(new Channel_GoToPacket(zone_num, channel_num)));
             if (response == ResponseCode.Success)
                 SetCurrent(zone_num, channel_num);
             return response;

@@ -59,8 +59,8 @@ namespace DrabeLio.Radios.Kenwood.RadioFeatures
         /// </summary>
         public override bool RefreshDisplay()
         {
-            return voiceConnection.Send(new Status_GetIconDataPacket()).Response == ResponseCode.Success
-                && voiceConnection.Send(new Status_GetDisplayDataPacket()).Response == ResponseCode.Success;
+            return ChannelFeature.ResponseOf(voiceConnection.Send(new Status_GetIconDataPacket())) == ResponseCode.Success
+                && ChannelFeature.ResponseOf(voiceConnection.Send(new Status_GetDisplayDataPacket())) == ResponseCode.Success;
         }
 
         public override string[] GetDisplayLines()
