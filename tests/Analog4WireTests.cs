@@ -46,7 +46,12 @@ namespace Tests
 
         void Inputs(int bits) { File.WriteAllText(Path.Combine(dir, "input"), bits.ToString()); }
 
-        bool Ptt()
+        bool Ptt() { return Ptt(dir); }
+
+        /// <summary>
+        /// The PTT output bit (5) of the board stand-in's last write, logged in dir/wd.log.
+        /// </summary>
+        internal static bool Ptt(string dir)
         {
             string last = File.ReadAllLines(Path.Combine(dir, "wd.log")).Last(l => l.StartsWith("SetWdBits"));
             return (int.Parse(last.Split(' ')[1]) & 0x20) != 0;

@@ -114,11 +114,7 @@ namespace Tests
                 Environment.SetEnvironmentVariable(name, null);
         }
 
-        bool Ptt()
-        {
-            string last = File.ReadAllLines(Path.Combine(dir, "wd.log")).Last(l => l.StartsWith("SetWdBits"));
-            return (int.Parse(last.Split(' ')[1]) & 0x20) != 0;
-        }
+        bool Ptt() { return Analog4WireTests.Ptt(dir); }
 
         [Fact]
         public void ClientAudioKeysAndPlaysOnTheRadioAndCapturedAudioReachesTheClient()

@@ -76,15 +76,18 @@ namespace TurboVUi
         }
 
         /// <summary>
-        /// A timer's work, its failures logged (a timer thread's exception would end the program).
+        /// Work on a thread of a timer, device or queue, its failures logged (an exception there
+        /// would end the program).
         /// </summary>
+        static void RunLogged(Action work)
+        {
+            try { work(); }
+            catch (Exception e) { FileLog.Error(e.ToString()); }
+        }
+
         static TimerCallback Logged(Action work)
         {
-            return state =>
-            {
-                try { work(); }
-                catch (Exception e) { FileLog.Error(e.ToString()); }
-            };
+            return state => RunLogged(work);
         }
 
         bool FromPatch(SocketConnection c)
@@ -99,7 +102,7 @@ namespace TurboVUi
             audioManager.OnSetAudioProperties += data => data.leftVol = data.rightVol = GlobalServerSettings.ServerSettings.AudioTxLevel;
             radio.Call.OnCurrentCallInfoChange += r => { if (r == iRadioProxy) OnCallInfoChange(); };
             // Raised on the sound device's timer thread, where an exception would end the program.
-            radio.AudioInput.OnRecordNewData += (s, aid, data, pNum) => Logged(() =>
+            radio.AudioInput.OnRecordNewData += (s, aid, data, pNum) => RunLogged(() =>
             {
                 lock (txCalls)
                     if (!aid.Equals(rxAid))
@@ -107,7 +110,7 @@ namespace TurboVUi
                 StreamData(rxStream, aid, (ushort)pNum, data);
                 patchManager.PatchAudioData(aid, data);
                 SendToRecorder(data, rxBegin.fromUser, rxBegin.toUser, aid);
-            })(null);
+            });
         }
 
         /// <summary>

@@ -109,14 +109,14 @@ namespace TurboVUi
             var s = GlobalServerSettings.ServerSettings;
             sprite = new SpriteServiceWithSimulation(new SpriteService(s.NordafenSpritePort)) { ShouldSimulate = s.TelemetryUseDemoData };
             // Raised on the simulation's timer thread, where an exception would end the program.
-            sprite.OnReceivedSpriteUpdate += report => Logged(() =>
+            sprite.OnReceivedSpriteUpdate += report => RunLogged(() =>
             {
                 var user = ToUser(new RadioId(report.RadioID, RadioIdType.Private, RadioIdDisplayType.Dec));
                 if (report.LatLng.HasValue)
                     UserAvailabilityManager.ChangeUserStatus(user, USER_AVAILABILITY_STATUS.UA_STATUS_ONLINE, report.LatLng.Value.X, report.LatLng.Value.Y, (float)(report.SpeedKPH.GetValueOrDefault() / 1.609344));
                 else
                     UserAvailabilityManager.ChangeUserStatus(user, USER_AVAILABILITY_STATUS.UA_STATUS_ONLINE);
-            })(null);
+            });
             sprite.Start();
         }
 

@@ -124,7 +124,7 @@ namespace TurboVUi
             {
                 textMessageManager = new TextMessageManager(radio);
                 // Raised on the queue's thread, where an exception would end the program.
-                textMessageManager.TmsStatusUpdate += (msg, id, retry, status, client) => Logged(() => OnTmsStatusUpdate(msg, id, retry, status, client))(null);
+                textMessageManager.TmsStatusUpdate += (msg, id, retry, status, client) => RunLogged(() => OnTmsStatusUpdate(msg, id, retry, status, client));
                 textMessageManager.ReceiveTextMessage += (id, text) =>
                 {
                     var from = ToUser(id);
