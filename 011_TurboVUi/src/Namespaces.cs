@@ -12,9 +12,8 @@ global using XCMP = mototrbo_lib.XCMP;
 namespace TurboVUi.Radio_Adapters.MotoTrbo { }
 namespace TurboVUi.Radio_Adapters.GenericRadio { }
 namespace TurboVUi.Radio_Adapters.Kenwood { }
-namespace TurboVUi.Radio_Adapters.Calviria.Repeater { }
 namespace TurboVUi.Radio_Adapters.Calviria.Mobile { }
-namespace Calviria.Repeater { }
+namespace TurboVUi_Client { }
 namespace mototrbo_lib.library { }
 namespace ValneTia.DSPUtility.WaveLibMixer { }
 namespace ValneTia.AudioUtility { }

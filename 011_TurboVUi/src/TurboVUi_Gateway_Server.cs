@@ -1,7 +1,10 @@
 using System;
 using FileLogLib;
 using TurboVUi.Radio_Adapters;
+using System.Net;
+using WCF_IPProxyService;
 using TurboVUi.Radio_Adapters.Analog4Wire;
+using TurboVUi.Radio_Adapters.Calviria.Repeater;
 using TurboVUi.Radio_Adapters.EmptyAdapter;
 using TurboVUi.Radio_Adapters.Kenwood;
 using TurboVUi.Radio_Adapters.MotoTrbo;
@@ -54,12 +57,11 @@ namespace TurboVUi
                 StartPersistentPatch();
             Listener.Start(GlobalServerSettings.ServerSettings.ServerPort);
 
+            proxyServiceController = new IpProxyServiceController();
             StartRadio(settingsManager.GetRadioConnectionType());
             icu = new ICU(this);
             // New settings: the radio part again, for the licensed type.
             icu.OnApplyICUSettings += () => StartRadio(settingsManager.GetRadioConnectionType());
-            proxyServiceController = new IpProxyServiceController();
-            proxyServiceController.DisableProxy();
             USB_Update.Init();
             if (settingsManager.AllowVoiceRecorder() && GlobalServerSettings.ServerSettings.RTPSettings.RTPEnabled)
                 StartRecorderFeed();
@@ -78,6 +80,13 @@ namespace TurboVUi
         internal void StartRadio(RadioConnectionType type)
         {
             IRadio radio = CreateRadio(type);
+            // Only a repeater is reached through the proxy service.
+            var repeater = GlobalServerSettings.ServerSettings.CalviriaRepeater;
+            if (type == RadioConnectionType.CalviriaRepeater)
+                proxyServiceController.ConfigureCalviriaSettings(repeater.NetworkSettings.SlotTarget == FileRepeaterSlot.Slot2 ? CalviriaProxySlot.Slot2 : CalviriaProxySlot.Slot1,
+                    IPAddress.Parse(repeater.RepeaterIp), IPAddress.Parse(repeater.SecondaryGatewayIp));
+            else
+                proxyServiceController.DisableProxy();
             iRadioProxy = new ProxyRadio(radio, new DemoDataGpsAdapter(radio.GPS, DemoPaths()));
             JoinRadio(iRadioProxy);
         }
@@ -94,6 +103,8 @@ namespace TurboVUi
                         new MotoTrboTMSSettings((ushort)settings.TMSPort), new MotoTrboARSSettings((ushort)settings.ARSPort, settings.ARSRefreshRate)));
                 case RadioConnectionType.Kenwood:
                     return new KenwoodRadioFactory().Create(settings.GenericRadio, settings.KenwoodRadio);
+                case RadioConnectionType.CalviriaRepeater:
+                    return CalviriaRepeaterRadio.CreateFromSettings(settings.CalviriaRepeater);
                 default:
                     return new EmptyRadio(new PCMAudioFormat(AudioSettings.SamplesPerSecond, AudioSettings.BitsPerSample, AudioFormatCompression.None));
             }

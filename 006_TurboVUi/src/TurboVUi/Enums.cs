@@ -52,6 +52,8 @@ namespace TurboVUi
         Analog4Wire,
         Kenwood,
         MotoTrbo,
+        CalviriaRepeater,
+        CalviriaMobile,
     }
 
     public enum ICU_ERROR

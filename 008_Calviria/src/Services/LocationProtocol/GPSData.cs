@@ -1,6 +1,8 @@
 using PelneRa;
 using MiscUtil.IO;
 using System;
+using System.Globalization;
+using System.Text;
 
 namespace Calviria.Services.LocationProtocol
 {
@@ -89,6 +91,22 @@ namespace Calviria.Services.LocationProtocol
             }
             /// <summary>Converts speed in knots to speed in miles per hour</summary>
             private double KnotsToMph(double knots) { return knots * 1.151; }
+
+            /// <summary>Writes the fields in the order Unserialize reads them</summary>
+            public void Serialize(EndianBinaryWriter writer, GPSData gps)
+            {
+                var text = (gps.GPSAvailable ? "A" : "V") + gps.Date.ToString("HHmmssddMMyy", CultureInfo.InvariantCulture)
+                    + (gps.Latitude < 0 ? "S" : "N") + WriteDegrees(Math.Abs(gps.Latitude), "00")
+                    + (gps.Longitude < 0 ? "W" : "E") + WriteDegrees(Math.Abs(gps.Longitude), "000")
+                    + Math.Round(gps.SpeedMph / 1.151).ToString("000", CultureInfo.InvariantCulture) + gps.Azimuth.ToString("000");
+                writer.Write(Encoding.ASCII.GetBytes(text));
+            }
+
+            private string WriteDegrees(double value, string degreeFormat)
+            {
+                var degrees = Math.Floor(value);
+                return degrees.ToString(degreeFormat, CultureInfo.InvariantCulture) + ((value - degrees) * 60).ToString("00.0000", CultureInfo.InvariantCulture);
+            }
 
             /// <summary>Unserializes raw data according to Calviria's protocol</summary>
             public GPSData Unserialize(EndianBinaryReader reader)

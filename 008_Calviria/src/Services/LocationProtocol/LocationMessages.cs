@@ -55,7 +55,12 @@ namespace Calviria.Services.LocationProtocol
 
         public override void Serialize(T obj, Stream stream)
         {
-            throw new NotSupportedException();
+            var writer = new EndianBinaryWriter(EndianBitConverter.Big, stream);
+            writer.Write(obj.RequestId);
+            writer.Write(obj.RadioIp.GetAddressBytes());
+            writer.Write((ushort)obj.Result);
+            if (obj.Result == GPSResultCode.OK)
+                new GPSData.Serializer().Serialize(writer, obj.GPS);
         }
 
         public override T Unserialize(Stream stream)

@@ -50,16 +50,16 @@ namespace TurboVUi.Radio_Adapters.Calviria.Repeater
             RadioIdType mtype = RadioIdType.Default;
             switch (callType)
             {
-                case CallType.GROUP:
-                case CallType.EMERGENCY_GROUP:
-                case CallType.LINKED_GROUP_CALL:
-                case CallType.BROADCAST:
-                case CallType.EMERGENCY_BROADCAST:
+                case CallType.Group:
+                case CallType.EmergencyGroup:
+                case CallType.PriorityGroup:
+                case CallType.AllCall:
+                case CallType.PriorityAllCall:
                     mtype = RadioIdType.Group;
                     break;
-                case CallType.PRIVATE:
-                case CallType.MONITOR:
-                case CallType.EMERGENCY_PRIVATE:
+                case CallType.Private:
+                case CallType.RemoteMonitor:
+                case CallType.PriorityPrivate:
                     mtype = RadioIdType.Private;
                     break;
             }
@@ -67,7 +67,7 @@ namespace TurboVUi.Radio_Adapters.Calviria.Repeater
             RadioId src = new RadioId(srcId, RadioIdType.Private, RadioIdDisplayType.Dec);
             RadioId dst = new RadioId(dstId, mtype, RadioIdDisplayType.Dec);
             // Monitor calls ignore the status and always report Monitor.
-            if (callType == CallType.MONITOR)
+            if (callType == CallType.RemoteMonitor)
             {
                 currentCallInfo = new RadioCallInfo(RadioCallDirection.Monitor, src, dst);
             }
@@ -77,16 +77,16 @@ namespace TurboVUi.Radio_Adapters.Calviria.Repeater
                 // notified.
                 switch (status)
                 {
-                    case CalviriaRepeaterCallControl.RadioStatus.EMERGENCY_END:
+                    case CalviriaRepeaterCallControl.RadioStatus.Idle:
                         currentCallInfo = new RadioCallInfo(RadioCallDirection.None, src, dst);
                         break;
-                    case CalviriaRepeaterCallControl.RadioStatus.EMERGENCY_PTT:
+                    case CalviriaRepeaterCallControl.RadioStatus.Tx:
                         currentCallInfo = new RadioCallInfo(RadioCallDirection.Tx, src, dst);
                         break;
-                    case CalviriaRepeaterCallControl.RadioStatus.EMERGENCY_STANDY:
+                    case CalviriaRepeaterCallControl.RadioStatus.Rx:
                         currentCallInfo = new RadioCallInfo(RadioCallDirection.Rx, src, dst);
                         break;
-                    case CalviriaRepeaterCallControl.RadioStatus.EMERGENCY_REQUEST:
+                    case CalviriaRepeaterCallControl.RadioStatus.HangTime:
                         currentCallInfo = new RadioCallInfo(RadioCallDirection.Hang, src, dst);
                         break;
 
@@ -107,18 +107,18 @@ namespace TurboVUi.Radio_Adapters.Calviria.Repeater
 
         public bool PrivateCall(uint privateId)
         {
-            return callControl.RequestToKey(privateId, CallType.PRIVATE);
+            return callControl.RequestToKey(privateId, CallType.Private);
         }
 
         public bool GroupCall(uint groupId)
         {
-            return callControl.RequestToKey(groupId, CallType.GROUP);
+            return callControl.RequestToKey(groupId, CallType.Group);
         }
 
         public bool AllCall()
         {
             // All-call keys a broadcast to id 0.
-            return callControl.RequestToKey(0, CallType.BROADCAST);
+            return callControl.RequestToKey(0, CallType.AllCall);
         }
 
         public bool EndCall()

@@ -36,10 +36,10 @@ namespace TurboVUi.Radio_Adapters.Calviria.Repeater
         {
             bool wasConnected = IsRadioConnected();
 
-            if (serviceType == ServiceType.RadioControlApplicationService)
+            if (serviceType == ServiceType.RadioControlProtocol)
                 isRadioControlServiceConnected = connected;
 
-            else if (serviceType == ServiceType.Voice2Service)
+            else if (serviceType == ServiceType.Voice)
                 isVoiceServiceConnected = connected;
 
 

@@ -161,7 +161,7 @@ namespace TurboVUi.Radio_Adapters.Calviria.Repeater
             var style = new RadioDisplayStyle(Color.Black, TextSize.Small, TextAlign.Center, RadioDisplayStyleFlags.None);
 
             // The bottom line is blank when idle; otherwise it shows the status enum name as text.
-            if (callControl.CurrentCallInfo.RadioStatus == CalviriaRepeaterCallControl.RadioStatus.NotInCall)
+            if (callControl.CurrentCallInfo.RadioStatus == CalviriaRepeaterCallControl.RadioStatus.Idle)
             {
                 bottom = new RadioDisplayLine("", style);
             }

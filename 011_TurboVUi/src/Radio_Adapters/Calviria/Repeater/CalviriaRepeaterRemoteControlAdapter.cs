@@ -106,7 +106,7 @@ namespace TurboVUi.Radio_Adapters.Calviria.Repeater
 					// that radio's ack.
 					if (ack.RadioId == id)
 					{
-						if (ack.Result == RCPResultCode.Success)
+						if (ack.Result == RCPResultCode.OK)
 							success = true;
 						else
 						{
@@ -153,7 +153,7 @@ namespace TurboVUi.Radio_Adapters.Calviria.Repeater
 				{
 					if (ack.RadioId == id)
 					{
-						if (ack.Result == RCPResultCode.Success)
+						if (ack.Result == RCPResultCode.OK)
 							success = true;
 						else
 						{
@@ -196,7 +196,7 @@ namespace TurboVUi.Radio_Adapters.Calviria.Repeater
 				{
 					if (ack.RadioId == id)
 					{
-						if (ack.Result == RCPResultCode.Success)
+						if (ack.Result == RCPResultCode.OK)
 							success = true;
 						else
 						{
@@ -246,7 +246,7 @@ namespace TurboVUi.Radio_Adapters.Calviria.Repeater
 					// This handler does not filter on ack.RadioId. Any radio-check ack received
 					// during the wait decides the result, and that ack may come from a different
 					// radio.
-					isOnline = ack.Result == RCPResultCode.Success;
+					isOnline = ack.Result == RCPResultCode.OK;
 					signal.Set();
 				};
 
