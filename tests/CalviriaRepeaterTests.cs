@@ -122,3 +122,130 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    public class CalviriaHstrpTests
+    {
+        class Clock : ITimeSource
+        {
+            public DateTime Now { get; set; } = DateTime.UtcNow;
+        }
+
+        /// <summary>
+        /// The connection's socket, in memory: what the connection sends is kept, and packets are
+        /// handed to it as if they came from the repeater.
+        /// </summary>
+        class MemorySocket : ICalviriaRepeaterServiceSocket
+        {
+            public readonly List<HSTRPPacket> Sent = new List<HSTRPPacket>();
+            public readonly List<VoicePacket> Voice = new List<VoicePacket>();
+            public event ReceivedAudio AudioReceived;
+            public event ReceivedHstrpPacket PacketReceived;
+
+            public void SendTo(HSTRPPacket packet, IPEndPoint endpoint) { lock (Sent) Sent.Add(packet); }
+            public void SendAudioTo(VoicePacket voicePacket, IPEndPoint endpoint) { Voice.Add(voicePacket); }
+            public void Receive(HSTRPPacket packet, IPEndPoint from) { PacketReceived(this, packet, from); }
+            public int Count(Func<HSTRPPacket, bool> match) { lock (Sent) return Sent.Count(match); }
+            public void Dispose() { }
+        }
+
+        static readonly IPEndPoint Repeater = new IPEndPoint(IPAddress.Parse("127.0.0.9"), 30001);
+
+        static HSTRPPacket Packet(HSTRPType type, ushort sequence, object payload = null, uint? repeaterId = null)
+        {
+            var header = new HSTRPHeader(type, sequence);
+            if (repeaterId != null)
+                header.Options[HSTRPHeaderOption.RepeaterId] = new[] { (byte)(repeaterId >> 24), (byte)(repeaterId >> 16), (byte)(repeaterId >> 8), (byte)repeaterId };
+            return new HSTRPPacket(header, payload);
+        }
+
+        [Fact]
+        public void PacketsFrameTheirHeaderOptionsAndServiceMessage()
+        {
+            var serializer = new HSTRPPacketSerializer();
+            var packet = Packet(HSTRPType.Connect, 0x0102, null, 7);
+            packet.Header.Options[HSTRPHeaderOption.SlotId] = new byte[] { 2 };
+            Assert.Equal(new byte[] { 0x32, 0x42, 0x00, 0x24, 0x01, 0x02, 0x83, 4, 0, 0, 0, 7, 0x04, 1, 2 }, serializer.Serialize(packet));
+            var read = serializer.Unserialize(serializer.Serialize(packet));
+            Assert.Equal(HSTRPType.Connect, read.Header.Type);
+            Assert.Equal(new byte[] { 2 }, read.Header.Options[HSTRPHeaderOption.SlotId]);
+            Assert.Null(read.Payload);
+
+            byte[] data = serializer.Serialize(Packet(HSTRPType.None, 9, new AlertCall(20)));
+            Assert.Equal(new byte[] { 0x32, 0x42, 0x00, 0x00, 0x00, 0x09, 0x02, 0x35, 0x08 }, data.Take(9));
+            Assert.Equal(20u, ((AlertCall)serializer.Unserialize(data).Payload).RadioId);
+            // A broken option or a datagram that is not HSTRP is refused.
+            Assert.Throws<ArgumentException>(() => serializer.Unserialize(new byte[] { 0x32, 0x42, 0x00, 0x20, 0, 1, 0x03, 4, 0 }));
+            Assert.Throws<ArgumentException>(() => serializer.Unserialize(new byte[] { 0x80, 0x00, 0, 0, 0, 0 }));
+        }
+
+        [Fact]
+        public void ConnectionAcksRejectsDropsRepeatsResendsAndTimesOut()
+        {
+            var socket = new MemorySocket();
+            var clock = new Clock();
+            using (var connection = new CalviriaRepeaterServiceConnection(socket, clock, new CalviriaRepeaterServiceConnection.ConnectionInfo(7, 1, ServiceType.RadioControlProtocol)))
+            {
+                var changes = new List<bool>();
+                var received = new List<object>();
+                connection.ConnectionStateChanged += c => changes.Add(c.IsConnected);
+                connection.PacketReceived += (c, p) => received.Add(p.Payload);
+                Assert.Throws<IOException>(() => connection.SendPacket(HSTRPType.None, new AlertCall(1)));
+
+                // Another repeater is rejected; this one is acked and connected.
+                socket.Receive(Packet(HSTRPType.Connect, 1, null, 8), Repeater);
+                Assert.Equal(HSTRPType.Reject, socket.Sent.Last().Header.Type);
+                Assert.False(connection.IsConnected);
+                socket.Receive(Packet(HSTRPType.Connect, 2, null, 7), Repeater);
+                Assert.Equal(new object[] { HSTRPType.Ack, (ushort)2 }, new object[] { socket.Sent.Last().Header.Type, socket.Sent.Last().Header.SequenceNumber });
+                Assert.Equal(new[] { true }, changes);
+
+                // Data is acked each time and raised once; a stranger gets nothing.
+                socket.Receive(Packet(HSTRPType.None, 5, new AlertCall(3)), Repeater);
+                socket.Receive(Packet(HSTRPType.None, 5, new AlertCall(3)), Repeater);
+                socket.Receive(Packet(HSTRPType.None, 6, new AlertCall(4)), new IPEndPoint(IPAddress.Parse("127.0.0.10"), 30001));
+                Assert.Equal(2, socket.Count(p => p.Header.Type == HSTRPType.Ack && p.Header.SequenceNumber == 5));
+                Assert.Equal(0, socket.Count(p => p.Header.SequenceNumber == 6));
+                Assert.Single(received);
+
+                // Sent data goes again until acked, at most three times; voice goes as audio.
+                connection.SendPacket(HSTRPType.None, new AlertCall(10));
+                connection.SendPacket(HSTRPType.None, new AlertCall(11));
+                var first = socket.Sent.Single(p => p.Payload is AlertCall && ((AlertCall)p.Payload).RadioId == 10).Header.SequenceNumber;
+                socket.Receive(Packet(HSTRPType.Ack, first), Repeater);
+                Func<uint, int> sends = id => socket.Count(p => p.Payload is AlertCall && ((AlertCall)p.Payload).RadioId == id);
+                // The repeater's heartbeats keep the connection while the clock runs.
+                Assert.True(Net.WaitFor(() => { clock.Now += TimeSpan.FromSeconds(1); socket.Receive(Packet(HSTRPType.Heartbeat, 7), Repeater); return sends(11) == 3; }, 5000));
+                Thread.Sleep(600);
+                Assert.Equal(new[] { 1, 3 }, new[] { sends(10), sends(11) });
+                connection.SendPacket(HSTRPType.None, new VoicePacket(new byte[320], true, 1, 5, CallType.Group));
+                Assert.Single(socket.Voice);
+
+                // Nothing heard for the timeout: disconnected.
+                clock.Now += CalviriaRepeaterServiceConnection.Timeout + TimeSpan.FromSeconds(1);
+                Assert.True(Net.WaitFor(() => !connection.IsConnected, 5000));
+                Assert.Equal(new[] { true, false }, changes);
+            }
+        }
+
+        [Fact]
+        public void VoiceGoesIn20MsPcmuPacketsWithTheCallExtension()
+        {
+            var session = new CalviriaRTPSession();
+            var pcm = AudioTests.Bytes(Enumerable.Range(0, 350).Select(i => (short)(4000 * Math.Sin(i / 3.0))).ToArray());
+            var packets = session.Serialize(new VoicePacket(pcm, true, 2, 0x01020304, CallType.Group));
+            var read = packets.Select(p => new RTPProtocol.RTPSerializer().Unserialize(p.PacketData)).ToList();
+            Assert.Equal(new[] { 160, 160, 30 }, read.Select(p => p.Audio.Length));
+            Assert.All(read, p => Assert.Equal(new object[] { 0, (ushort)0x15, (ushort)3 }, new object[] { (int)p.Header.PayloadType, p.Extension.ProfileDefined, p.Extension.LengthIn32BitWords }));
+            Assert.Equal(new byte[] { 2, 0, (byte)CallType.Group, 0, 0, 0, 0, 0, 1, 2, 3, 4 }, read[0].Extension.Data);
+            Assert.Equal(new byte[] { 0, 0, 1 }, read.Select(p => p.Extension.Data[1]));
+
+            // Back through the session: mu-law decoded to 16-bit PCM close to what went in.
+            byte[] decoded = null;
+            session.AudioReceived += (audio, from) => decoded = audio;
+            session.Unserialize(packets[0].PacketData, Repeater);
+            Assert.True(AudioTests.Correlation(AudioTests.Samples(pcm).Take(160).ToArray(), AudioTests.Samples(decoded)) > 0.99);
+        }
+    }
+}
