@@ -14,6 +14,7 @@ namespace TurboVUi.Radio_Adapters.GenericRadio { }
 namespace TurboVUi.Radio_Adapters.Kenwood { }
 namespace TurboVUi.Radio_Adapters.Calviria.Mobile { }
 namespace TurboVUi_Client { }
+namespace TurboVUi.Configuration { }
 namespace mototrbo_lib.library { }
 namespace ValneTia.DSPUtility.WaveLibMixer { }
 namespace ValneTia.AudioUtility { }

@@ -4,6 +4,7 @@ using TurboVUi.Radio_Adapters;
 using System.Net;
 using WCF_IPProxyService;
 using TurboVUi.Radio_Adapters.Analog4Wire;
+using TurboVUi.Radio_Adapters.Calviria.Mobile;
 using TurboVUi.Radio_Adapters.Calviria.Repeater;
 using TurboVUi.Radio_Adapters.EmptyAdapter;
 using TurboVUi.Radio_Adapters.Kenwood;
@@ -105,6 +106,8 @@ namespace TurboVUi
                     return new KenwoodRadioFactory().Create(settings.GenericRadio, settings.KenwoodRadio);
                 case RadioConnectionType.CalviriaRepeater:
                     return CalviriaRepeaterRadio.CreateFromSettings(settings.CalviriaRepeater);
+                case RadioConnectionType.CalviriaMobile:
+                    return CalviriaMobileRadio.CreateMobileRadio(settings.CalviriaMobile);
                 default:
                     return new EmptyRadio(new PCMAudioFormat(AudioSettings.SamplesPerSecond, AudioSettings.BitsPerSample, AudioFormatCompression.None));
             }

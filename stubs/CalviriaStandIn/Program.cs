@@ -2,8 +2,11 @@
 // [GATEWAY_IP [REPEATER_ID [CAI_NETWORK [SLOT]]]] connects to the gateway's repeater ports of the
 // slot (40001-40012 as in its settings) and reads commands on standard input:
 // register ID | call SOURCE GROUP | text SOURCE TEXT | gps ID LAT LON.
+// CalviriaStandIn.exe mobile RADIO_ID CAI_NETWORK [RCP_PORT RRS_PORT TMS_PORT] answers HRNP on the
+// radio's address (its id in the CAI network) and reads: register ID | text SOURCE TEXT.
 using System;
 using System.Net;
+using Calviria;
 using Calviria.Repeater;
 
 namespace CalviriaStandIn
@@ -12,9 +15,12 @@ namespace CalviriaStandIn
     {
         static int Main(string[] args)
         {
+            if (args.Length >= 3 && args[0] == "mobile")
+                return Mobile(args);
             if (args.Length < 1 || args[0] != "repeater")
             {
                 Console.Error.WriteLine("usage: CalviriaStandIn.exe repeater [GATEWAY_IP [REPEATER_ID [CAI_NETWORK [SLOT]]]]");
+                Console.Error.WriteLine("       CalviriaStandIn.exe mobile RADIO_ID CAI_NETWORK [RCP_PORT RRS_PORT TMS_PORT]");
                 return 2;
             }
             var gateway = IPAddress.Parse(args.Length > 1 ? args[1] : "127.0.0.1");
@@ -46,6 +52,27 @@ namespace CalviriaStandIn
                     {
                         Console.Error.WriteLine("bad command: " + line);
                     }
+                }
+            }
+            return 0;
+        }
+
+        static int Mobile(string[] args)
+        {
+            int[] ports = args.Length >= 6 ? new[] { int.Parse(args[3]), int.Parse(args[4]), int.Parse(args[5]) } : new[] { 3005, 3002, 5016 };
+            using (var radio = new CalviriaMobileStandIn(uint.Parse(args[1]), byte.Parse(args[2]), ports[0], ports[1], ports[2]))
+            {
+                Console.WriteLine("Calviria mobile radio " + args[1] + " at " + CalviriaUtil.RadioIdToIp(uint.Parse(args[1]), byte.Parse(args[2])));
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    var words = line.Split(new[] { ' ' }, 3);
+                    if (words[0] == "register" && words.Length == 2)
+                        radio.Register(uint.Parse(words[1]));
+                    else if (words[0] == "text" && words.Length == 3)
+                        radio.Text(uint.Parse(words[1]), words[2]);
+                    else
+                        Console.Error.WriteLine("bad command: " + line);
                 }
             }
             return 0;

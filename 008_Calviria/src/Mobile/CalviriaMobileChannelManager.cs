@@ -350,7 +350,9 @@ namespace Calviria.Mobile
             else
             {
                 LogError("No reply to BroadcastStatusConfigRequest!");
-                ThreadPool.QueueUserWorkItem(new WaitCallback(asyncConfigBroadcastReports));
+                // Without a session the request is not even sent; the next session configures again.
+                if (socket.IsConnected())
+                    ThreadPool.QueueUserWorkItem(new WaitCallback(asyncConfigBroadcastReports));
             }
         }
 

@@ -48,7 +48,7 @@ namespace TurboVUi.Radio_Adapters.Calviria.Mobile
 
             Call = new CalviriaMobileRadioCallAdapter(this, server.CallManager, server.RadioControl);
 
-            AudioInput = PriroDex.DirectSoundAudioInput.CreateRecorder("Microphone");
+            AudioInput = DirectSoundAudioInput.CreateRecorder("Microphone");
 
             #endregion
         }

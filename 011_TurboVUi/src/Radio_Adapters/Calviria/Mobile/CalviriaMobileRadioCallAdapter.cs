@@ -120,15 +120,15 @@ namespace TurboVUi.Radio_Adapters.Calviria.Mobile
 			{
 				case CallType.Group:
 				case CallType.AllCall:
-				case CallType.Emergency:
-				case CallType.GroupAck:
-				case CallType.Test:
+				case CallType.EmergencyGroup:
+				case CallType.PriorityGroup:
+				case CallType.PriorityAllCall:
 					return RadioIdType.Group;
 				case CallType.Private:
-				case CallType.PrivateAck:
-				case CallType.RemoteMicStart:
+				case CallType.PriorityPrivate:
+				case CallType.RemoteMonitor:
 					return RadioIdType.Private;
-				case CallType.RemoteListen:
+				case CallType.Reserve:
 					return RadioIdType.Group;
 				default:
 					throw new ArgumentException("unhandled call type " + type);

@@ -265,10 +265,10 @@ namespace TurboVUi.Radio_Adapters.Calviria.Mobile
             switch (power)
             {
                 case RadioPowerLevel.High:
-                    return radioControl.SetRadioPowerLevel(CalviriaMobileRadioControl.CalviriaRadioPowerLevel.HIGH);
+                    return radioControl.SetRadioPowerLevel(CalviriaMobileRadioControl.CalviriaRadioPowerLevel.High);
 
                 case RadioPowerLevel.Low:
-                    return radioControl.SetRadioPowerLevel(CalviriaMobileRadioControl.CalviriaRadioPowerLevel.LOW);
+                    return radioControl.SetRadioPowerLevel(CalviriaMobileRadioControl.CalviriaRadioPowerLevel.Low);
 
                 default:
                     throw new ArgumentException("unhandled power level " + power);
@@ -283,10 +283,10 @@ namespace TurboVUi.Radio_Adapters.Calviria.Mobile
             var powerLevel = radioControl.GetRadioPowerLevel();
             switch (powerLevel)
             {
-                case CalviriaMobileRadioControl.CalviriaRadioPowerLevel.HIGH:
+                case CalviriaMobileRadioControl.CalviriaRadioPowerLevel.High:
                     return RadioPowerLevel.High;
 
-                case CalviriaMobileRadioControl.CalviriaRadioPowerLevel.LOW:
+                case CalviriaMobileRadioControl.CalviriaRadioPowerLevel.Low:
                     return RadioPowerLevel.Low;
 
                 default:
