@@ -31,7 +31,7 @@ namespace Tests
         public void Dispose()
         {
             foreach (var d in disposables)
-                d.Dispose();
+                try { d.Dispose(); } catch (Exception e) { Console.WriteLine(e); }
         }
 
         CalviriaRepeaterStandIn StandIn()
@@ -65,7 +65,7 @@ namespace Tests
             server.StartRadio(RadioConnectionType.CalviriaRepeater);
             var radio = TurboVUi_Gateway_Server.iRadioProxy;
             disposables.Insert(0, (IDisposable)radio.IRadio);
-            Assert.True(Net.WaitFor(() => radio.Connection.IsRadioConnected(), 15000), "not connected");
+            Assert.True(Net.WaitFor(() => radio.Connection.IsRadioConnected() && standIn.IsConnected, 15000), "not connected");
             Assert.True(Net.WaitFor(() => radio.Functions.GetCurrentChan().Name == "CH 1" && radio.Connection.GetRadioModel() == "RD985", 5000));
 
             var online = new List<uint>();

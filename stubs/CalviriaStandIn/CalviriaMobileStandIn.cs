@@ -138,7 +138,10 @@ namespace CalviriaStandIn
             var button = message as ButtonAndKeyboardOperationRequest;
             var info = message as RadioMessageQueryRequest;
             var text = message as PrivateMessageTransmission;
-            if (alias != null)
+            var ack = RadioAnswers.RemoteControl(message, Registered);
+            if (ack != null)
+                yield return ack;
+            else if (alias != null)
                 yield return new ChannelAliasReply(Alias(alias.ZoneNumber, alias.ChannelNumber) != null, alias.ZoneNumber, alias.ChannelNumber, Alias(alias.ZoneNumber, alias.ChannelNumber) ?? "");
             else if (zoneChannel != null)
             {
@@ -157,7 +160,7 @@ namespace CalviriaStandIn
             else if (message is AnalogBroadcastStatusConfigRequest)
                 yield return new AnalogBroadcastStatusConfigReply(true);
             else if (info != null)
-                yield return new RadioMessageQueryReply(true, info.Target, Encoding.ASCII.GetBytes(new[] { Model, SerialNumber, Firmware }[info.Target % 3]));
+                yield return RadioAnswers.Identity(info, Model, SerialNumber, Firmware);
             else if (function != null)
             {
                 if (function.Target == FunctionEnableDisable.FuncTarget.Scan)
@@ -185,21 +188,11 @@ namespace CalviriaStandIn
                         Keyed = null;
                 }
             }
-            else if (message is AlertCall)
-                yield return new AlertCallAck(Result(((AlertCall)message).RadioId), ((AlertCall)message).RadioId);
-            else if (message is RemoteMonitor)
-                yield return new RemoteMonitorAck(Result(((RemoteMonitor)message).RadioId), ((RemoteMonitor)message).RadioId);
-            else if (message is RadioEnable)
-                yield return new RadioEnableAck(Result(((RadioEnable)message).RadioId), ((RadioEnable)message).RadioId);
-            else if (message is RadioDisable)
-                yield return new RadioDisableAck(Result(((RadioDisable)message).RadioId), ((RadioDisable)message).RadioId);
-            else if (message is RadioCheck)
-                yield return new RadioCheckAck(Result(((RadioCheck)message).RadioId), ((RadioCheck)message).RadioId);
             else if (text != null)
             {
                 var to = CalviriaUtil.RadioIdFromIp(text.DestinationIp);
                 lock (Texts) Texts.Add(to + ": " + text.TextMessage);
-                yield return new PrivateMessageAck(text.SequenceId, text.SourceIp, text.DestinationIp, Result(to) == RCPResultCode.OK ? TmsResultCode.OK : TmsResultCode.NoContact);
+                yield return new PrivateMessageAck(text.SequenceId, text.SourceIp, text.DestinationIp, RadioAnswers.Result(to, Registered) == RCPResultCode.OK ? TmsResultCode.OK : TmsResultCode.NoContact);
             }
             else if (message is GroupMessageTransmission)
                 lock (Texts) Texts.Add("group " + ((GroupMessageTransmission)message).GroupId + ": " + ((GroupMessageTransmission)message).TextMessage);
@@ -207,10 +200,6 @@ namespace CalviriaStandIn
                 lock (TextAcks) TextAcks.Add(((PrivateMessageAck)message).SequenceId);
         }
 
-        private RCPResultCode Result(uint id)
-        {
-            lock (Registered) return Registered.Contains(id) ? RCPResultCode.OK : RCPResultCode.NoContact;
-        }
 
         /// <summary>A plain service frame to one of the gateway's receive-only ports.</summary>
         private void SendFrame(int port, object payload)

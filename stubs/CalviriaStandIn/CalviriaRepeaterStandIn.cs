@@ -3,7 +3,8 @@
 // its repeater id and slot, heartbeat every 2 s, ack every data packet) and answers call
 // control, text, location, registration and remote control from its own state: its zone,
 // channel and alias, its model, serial number and firmware, the radios registered through it,
-// and the call the gateway keyed. Voice goes both ways as RTP (G.711 mu-law).
+// and the call the gateway keyed. Voice goes both ways as RTP (G.711 mu-law). Each link sends
+// from the gateway's port less 10000 (30001-30012 for slot 1), as a field repeater's ports are.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -77,7 +78,7 @@ namespace CalviriaStandIn
 
         private void Add(ServiceType service, IPAddress gateway, ushort port)
         {
-            var link = new Link { Service = service, Udp = new UdpClient(new IPEndPoint(gateway, 0)), Gateway = new IPEndPoint(gateway, port) };
+            var link = new Link { Service = service, Udp = new UdpClient(new IPEndPoint(gateway, port - 10000)), Gateway = new IPEndPoint(gateway, port) };
             links[service] = link;
             new Thread(() => Receive(link)) { IsBackground = true }.Start();
         }
@@ -172,7 +173,10 @@ namespace CalviriaStandIn
             var trigger = message as ConditionTriggeredReportingRequest;
             var zoneChannel = message as ZoneAndChannelOperationRequest;
             var info = message as RadioMessageQueryRequest;
-            if (message is BroadcastStatusConfigRequest)
+            var ack = RadioAnswers.RemoteControl(message, Registered);
+            if (ack != null)
+                yield return ack;
+            else if (message is BroadcastStatusConfigRequest)
                 yield return new BroadcastStatusConfigReply(true);
             else if (message is AnalogBroadcastStatusConfigRequest)
                 yield return new AnalogBroadcastStatusConfigReply(true);
@@ -190,7 +194,7 @@ namespace CalviriaStandIn
             else if (message is RadioIdAndIpQuery)
                 yield return new RadioIdAndIpReply(true, RadioIdAndIpQuery.Target.RadioIP, 0, CalviriaUtil.RadioIdToIp(repeaterId, caiNetwork));
             else if (info != null)
-                yield return new RadioMessageQueryReply(true, info.Target, Encoding.ASCII.GetBytes(new[] { Model, SerialNumber, Firmware }[info.Target % 3]));
+                yield return RadioAnswers.Identity(info, Model, SerialNumber, Firmware);
             else if (message is CallRequest)
             {
                 Keyed = (CallRequest)message;
@@ -204,20 +208,10 @@ namespace CalviriaStandIn
                         button.Operation == ButtonAndKeyboardOperationRequest.ButtonOperation.Press ? RepeaterBroadcastTxStatus.RepeaterStatus.RepeaterRemotePTTTTx : RepeaterBroadcastTxStatus.RepeaterStatus.RepeaterRemotePTTTTxEnd,
                         RepeaterBroadcastTxStatus.ServiceTypeCode.Voice, Keyed.CallType, Keyed.TargetId, repeaterId);
             }
-            else if (message is AlertCall)
-                yield return new AlertCallAck(Result(((AlertCall)message).RadioId), ((AlertCall)message).RadioId);
-            else if (message is RemoteMonitor)
-                yield return new RemoteMonitorAck(Result(((RemoteMonitor)message).RadioId), ((RemoteMonitor)message).RadioId);
-            else if (message is RadioEnable)
-                yield return new RadioEnableAck(Result(((RadioEnable)message).RadioId), ((RadioEnable)message).RadioId);
-            else if (message is RadioDisable)
-                yield return new RadioDisableAck(Result(((RadioDisable)message).RadioId), ((RadioDisable)message).RadioId);
-            else if (message is RadioCheck)
-                yield return new RadioCheckAck(Result(((RadioCheck)message).RadioId), ((RadioCheck)message).RadioId);
             else if (privateText != null)
             {
                 lock (Texts) Texts.Add(CalviriaUtil.RadioIdFromIp(privateText.DestinationIp) + ": " + privateText.TextMessage);
-                bool known = Result(CalviriaUtil.RadioIdFromIp(privateText.DestinationIp)) == RCPResultCode.OK;
+                bool known = RadioAnswers.Result(CalviriaUtil.RadioIdFromIp(privateText.DestinationIp), Registered) == RCPResultCode.OK;
                 yield return new PrivateMessageAck(privateText.SequenceId, privateText.SourceIp, privateText.DestinationIp, known ? TmsResultCode.OK : TmsResultCode.NoContact);
             }
             else if (groupText != null)
@@ -230,7 +224,7 @@ namespace CalviriaStandIn
             else if (message is RadioOnlineStatusCheckRequest)
             {
                 var ip = ((RadioOnlineStatusCheckRequest)message).RadioIp;
-                yield return new RadioOnlineStatusCheckAnswer(ip, Result(CalviriaUtil.RadioIdFromIp(ip)) == RCPResultCode.OK);
+                yield return new RadioOnlineStatusCheckAnswer(ip, RadioAnswers.Result(CalviriaUtil.RadioIdFromIp(ip), Registered) == RCPResultCode.OK);
             }
             else if (location != null)
                 yield return new StandardLocationImmediateReport(location.RequestId, location.RadioIp, GPSResultCode.OK, Position(0, 0));
@@ -238,10 +232,6 @@ namespace CalviriaStandIn
                 yield return new ConditionTriggeredLocationReportReply(trigger.RequestId, trigger.RadioIp, GPSResultCode.OK);
         }
 
-        private RCPResultCode Result(uint radioId)
-        {
-            lock (Registered) return Registered.Contains(radioId) ? RCPResultCode.OK : RCPResultCode.NoContact;
-        }
 
         private static GPSData Position(double lat, double lon)
         {

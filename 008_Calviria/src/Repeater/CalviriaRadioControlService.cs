@@ -27,13 +27,13 @@ namespace Calviria.Repeater
 
         public bool IsConnected { get { return connection.IsConnected; } }
 
-        public void RemoteMonitorAsync(uint radioId) { Send(new RemoteMonitor(radioId)); }
+        public void RemoteMonitorAsync(uint radioId) { connection.SendLogged(new RemoteMonitor(radioId), this); }
 
-        public void RemoteEnableAsync(uint radioId) { Send(new RadioEnable(radioId)); }
+        public void RemoteEnableAsync(uint radioId) { connection.SendLogged(new RadioEnable(radioId), this); }
 
-        public void RemoteDisableAsync(uint radioId) { Send(new RadioDisable(radioId)); }
+        public void RemoteDisableAsync(uint radioId) { connection.SendLogged(new RadioDisable(radioId), this); }
 
-        public void RemoteRadioCheck(uint radioId) { Send(new RadioCheck(radioId)); }
+        public void RemoteRadioCheck(uint radioId) { connection.SendLogged(new RadioCheck(radioId), this); }
 
         private void connection_PacketReceived(ICalviriaRepeaterServiceConnection sender, HSTRPPacket packet)
         {
@@ -49,17 +49,6 @@ namespace Calviria.Repeater
                 handler(this, ack);
         }
 
-        private void Send(object message)
-        {
-            try
-            {
-                connection.SendPacket(HSTRPType.None, message);
-            }
-            catch (Exception ex)
-            {
-                CalviriaLogger.Error("CalviriaRadioControlService: " + ex.Message);
-            }
-        }
 
         public void Dispose()
         {

@@ -39,12 +39,14 @@ namespace Calviria.Repeater
             CurrentChannelInfo = new ChannelInfo(0, 0, "");
             connection.ConnectionStateChanged += connection_ConnectionStateChanged;
             connection.PacketReceived += connection_PacketReceived;
+            // The repeater may have connected before this manager was made.
+            connection_ConnectionStateChanged(connection);
         }
 
         private void connection_ConnectionStateChanged(ICalviriaRepeaterServiceConnection sender)
         {
             if (sender.IsConnected)
-                Send(new ZoneAndChannelOperationRequest(ZoneAndChannelOperationRequest.Operation.Read, 0, 0));
+                connection.SendLogged(new ZoneAndChannelOperationRequest(ZoneAndChannelOperationRequest.Operation.Read, 0, 0), this);
         }
 
         private void connection_PacketReceived(ICalviriaRepeaterServiceConnection sender, HSTRPPacket packet)
@@ -53,7 +55,7 @@ namespace Calviria.Repeater
             var alias = packet.Payload as ChannelAliasReply;
             if (zoneChannel != null && zoneChannel.ResultCode == ZoneAndChannelOperationReply.Result.Success)
             {
-                Send(new ChannelAliasRequest(zoneChannel.Zone, zoneChannel.Channel));
+                connection.SendLogged(new ChannelAliasRequest(zoneChannel.Zone, zoneChannel.Channel), this);
             }
             else if (alias != null && alias.Success)
             {
@@ -63,17 +65,6 @@ namespace Calviria.Repeater
             }
         }
 
-        private void Send(object message)
-        {
-            try
-            {
-                connection.SendPacket(HSTRPType.None, message);
-            }
-            catch (Exception ex)
-            {
-                CalviriaLogger.Error("CalviriaRepeaerChannelManager: " + ex.Message);
-            }
-        }
 
         public void Dispose()
         {

@@ -43,17 +43,17 @@ namespace Calviria.Repeater
 
         public void SendImmediateLocationRequest(IPAddress radioIp)
         {
-            Send(new StandardLocationImmediateRequest(NextRequestId(), radioIp));
+            connection.SendLogged(new StandardLocationImmediateRequest(NextRequestId(), radioIp), this);
         }
 
         public void RequestPeriodicReporting(IPAddress radioIp, uint distance, TimeSpan interval)
         {
-            Send(new ConditionTriggeredReportingRequest(NextRequestId(), radioIp, distance, interval));
+            connection.SendLogged(new ConditionTriggeredReportingRequest(NextRequestId(), radioIp, distance, interval), this);
         }
 
         public void CancelPeriodicReporting(IPAddress radioIp)
         {
-            Send(new ConditionTriggeredReportingRequest(NextRequestId(), radioIp, 0, TimeSpan.Zero));
+            connection.SendLogged(new ConditionTriggeredReportingRequest(NextRequestId(), radioIp, 0, TimeSpan.Zero), this);
         }
 
         private void connection_PacketReceived(ICalviriaRepeaterServiceConnection sender, HSTRPPacket packet)
@@ -80,17 +80,6 @@ namespace Calviria.Repeater
                 return ++requestId;
         }
 
-        private void Send(object message)
-        {
-            try
-            {
-                connection.SendPacket(HSTRPType.None, message);
-            }
-            catch (Exception ex)
-            {
-                CalviriaLogger.Error("CalviriaRepeaterGPSService: " + ex.Message);
-            }
-        }
 
         public void Dispose()
         {

@@ -35,6 +35,8 @@ namespace Calviria.Repeater
             ModelNumber = SerialNumber = FirmwareVersion = "";
             connection.ConnectionStateChanged += connection_ConnectionStateChanged;
             connection.PacketReceived += connection_PacketReceived;
+            // The repeater may have connected before this manager was made.
+            connection_ConnectionStateChanged(connection);
         }
 
         private void connection_ConnectionStateChanged(ICalviriaRepeaterServiceConnection sender)

@@ -17,7 +17,6 @@ namespace Calviria.Repeater
         public event RadioOnlineUpdateHandler RadioStatusUpdate;
 
         private readonly ICalviriaRepeaterServiceConnection connection;
-        private readonly byte caiNetworkId;
         private readonly Timer pollTimer;
         /// <summary>
         /// Online radios, each with whether its last status check is still unanswered.
@@ -29,7 +28,6 @@ namespace Calviria.Repeater
             if (connection == null) throw new ArgumentNullException("connection");
 
             this.connection = connection;
-            this.caiNetworkId = caiNetworkId;
             connection.PacketReceived += connection_PacketReceived;
             if (frequency > TimeSpan.Zero)
                 pollTimer = new Timer(poll, null, frequency, frequency);
@@ -42,12 +40,12 @@ namespace Calviria.Repeater
             var check = packet.Payload as RadioOnlineStatusCheckAnswer;
             if (registration != null)
             {
-                Send(new RadioOnlineRegistrationAnswer(registration.RadioIp, true));
+                connection.SendLogged(new RadioOnlineRegistrationAnswer(registration.RadioIp, true), this);
                 SetOnline(registration.RadioIp, true);
             }
             else if (offline != null)
             {
-                Send(new RadioOfflineRequest(offline.RadioIp));
+                connection.SendLogged(new RadioOfflineRequest(offline.RadioIp), this);
                 SetOnline(offline.RadioIp, false);
             }
             else if (check != null)
@@ -70,7 +68,7 @@ namespace Calviria.Repeater
             foreach (var ip in stale)
                 SetOnline(ip, false);
             foreach (var ip in check)
-                Send(new RadioOnlineStatusCheckRequest(ip));
+                connection.SendLogged(new RadioOnlineStatusCheckRequest(ip), this);
         }
 
         private void SetOnline(IPAddress radioIp, bool isOnline)
@@ -88,17 +86,6 @@ namespace Calviria.Repeater
                 RadioStatusUpdate(this, radioIp, isOnline);
         }
 
-        private void Send(object message)
-        {
-            try
-            {
-                connection.SendPacket(HSTRPType.None, message);
-            }
-            catch (Exception ex)
-            {
-                CalviriaLogger.Error("CalviriaRepeaterRadioRegistrationService (CAI network " + caiNetworkId + "): " + ex.Message);
-            }
-        }
 
         public void Dispose()
         {

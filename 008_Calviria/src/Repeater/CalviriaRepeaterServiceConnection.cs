@@ -258,4 +258,23 @@ namespace Calviria.Repeater
 
         public void Dispose() { }
     }
+
+    /// <summary>
+    /// How the repeater services send: a message that cannot go is logged under the service's
+    /// name and dropped.
+    /// </summary>
+    public static class RepeaterServiceSending
+    {
+        public static void SendLogged(this ICalviriaRepeaterServiceConnection connection, object message, object service)
+        {
+            try
+            {
+                connection.SendPacket(HSTRPType.None, message);
+            }
+            catch (Exception ex)
+            {
+                CalviriaLogger.Error(service.GetType().Name + ": " + ex.Message);
+            }
+        }
+    }
 }
