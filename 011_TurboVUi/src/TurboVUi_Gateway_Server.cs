@@ -58,11 +58,12 @@ namespace TurboVUi
                 StartPersistentPatch();
             Listener.Start(GlobalServerSettings.ServerSettings.ServerPort);
 
-            proxyServiceController = new IpProxyServiceController();
             StartRadio(settingsManager.GetRadioConnectionType());
             icu = new ICU(this);
             // New settings: the radio part again, for the licensed type.
             icu.OnApplyICUSettings += () => StartRadio(settingsManager.GetRadioConnectionType());
+            proxyServiceController = new IpProxyServiceController();
+            ConfigureProxy(settingsManager.GetRadioConnectionType());
             USB_Update.Init();
             if (settingsManager.AllowVoiceRecorder() && GlobalServerSettings.ServerSettings.RTPSettings.RTPEnabled)
                 StartRecorderFeed();
@@ -81,15 +82,24 @@ namespace TurboVUi
         internal void StartRadio(RadioConnectionType type)
         {
             IRadio radio = CreateRadio(type);
-            // Only a repeater is reached through the proxy service.
+            iRadioProxy = new ProxyRadio(radio, new DemoDataGpsAdapter(radio.GPS, DemoPaths()));
+            JoinRadio(iRadioProxy);
+            // At the start the proxy service is set later, once ICU is up.
+            if (proxyServiceController != null)
+                ConfigureProxy(type);
+        }
+
+        /// <summary>
+        /// Only a repeater is reached through the proxy service.
+        /// </summary>
+        void ConfigureProxy(RadioConnectionType type)
+        {
             var repeater = GlobalServerSettings.ServerSettings.CalviriaRepeater;
             if (type == RadioConnectionType.CalviriaRepeater)
                 proxyServiceController.ConfigureCalviriaSettings(repeater.NetworkSettings.SlotTarget == FileRepeaterSlot.Slot2 ? CalviriaProxySlot.Slot2 : CalviriaProxySlot.Slot1,
                     IPAddress.Parse(repeater.RepeaterIp), IPAddress.Parse(repeater.SecondaryGatewayIp));
             else
                 proxyServiceController.DisableProxy();
-            iRadioProxy = new ProxyRadio(radio, new DemoDataGpsAdapter(radio.GPS, DemoPaths()));
-            JoinRadio(iRadioProxy);
         }
 
         IRadio CreateRadio(RadioConnectionType type)
