@@ -44,8 +44,8 @@ namespace Tests
         }
 
         /// <summary>
-        /// How much of the signal is a tone of the given frequency (1 for a pure tone). The
-        /// resampling on the way may shift the pitch a little, so it is measured over 0.1 s.
+        /// How much of the signal is a tone of the given frequency (1 for a pure tone); over a
+        /// second, a pitch 1 Hz off gives almost nothing.
         /// </summary>
         internal static double ToneShare(short[] samples, double frequency, int rate)
         {
@@ -92,7 +92,7 @@ namespace Tests
                 short[] heard;
                 lock (standIn.Voice) heard = AudioTests.Samples(standIn.Voice.ToArray());
                 Assert.True(heard.Length >= 8000 * 0.5, "only " + heard.Length + " samples");
-                Assert.True(ToneShare(heard.Skip(800).Take(800).ToArray(), 440, 8000) > 0.7);
+                Assert.True(ToneShare(heard, 440, 8000) > 0.7);
 
                 // A call from a radio: Rx with its caller id, and its audio to the client.
                 var tone = Enumerable.Range(0, 8000).Select(i => (short)(6000 * Math.Sin(2 * Math.PI * 440 * i / 8000))).ToArray();
@@ -102,7 +102,7 @@ namespace Tests
                 var begin = client.Wait<AudioStreamBeginMsg>(5000);
                 rx.Join();
                 var received = AudioTests.Samples(Call.Received(client, begin.aid));
-                Assert.True(received.Length > 11025 / 2 && ToneShare(received.Skip(1100).Take(1100).ToArray(), 440, 11025) > 0.9);
+                Assert.True(received.Length > 11025 / 2 && ToneShare(received, 440, 11025) > 0.9);
 
                 // Texts both ways, each acked.
                 client.Connection.SendObject(new SendTextMsg(User.CreateRadioId(XCMP_CALLCTRL_REMOTE_ADDR_TYPE.RADIO, 20, ""), "hello"));

@@ -26,6 +26,8 @@ namespace Calviria.Mobile
             this.socket = socket;
             RadioModel = SerialNumber = Firmware = "";
             socket.ConnectionChange += socket_ConnectionChange;
+            // The session may have opened before this manager was made.
+            socket_ConnectionChange(socket);
         }
 
         private void socket_ConnectionChange(ICalviriaMobileSocket connection)

@@ -1,3 +1,4 @@
+using System;
 using NAudio.Wave;
 using NAudio.Wave.SampleProviders;
 
@@ -14,6 +15,7 @@ namespace RTPProtocol
         private readonly PCMFormat output;
         private readonly BufferedWaveProvider pending;
         private readonly IWaveProvider resampled;
+        private long samplesIn, samplesOut;
 
         public PCMConverter(PCMFormat input, PCMFormat output)
         {
@@ -33,17 +35,24 @@ namespace RTPProtocol
             return Convert(pcm);
         }
 
+        /// <summary>
+        /// Asks the resampler for just the output that all input so far is due (the resampler
+        /// drops the fraction of a sample when it reads its input dry), so no sample is lost
+        /// between chunks and the pitch stays.
+        /// </summary>
         private byte[] Convert(byte[] pcm)
         {
             if (input.SampleRate == output.SampleRate)
                 return pcm;
             pending.AddSamples(pcm, 0, pcm.Length);
-            var result = new System.IO.MemoryStream();
-            byte[] buffer = new byte[4096];
-            int read;
-            while ((read = resampled.Read(buffer, 0, buffer.Length)) > 0)
-                result.Write(buffer, 0, read);
-            return result.ToArray();
+            samplesIn += pcm.Length / 2 / input.Channels;
+            var result = new byte[(samplesIn * output.SampleRate / input.SampleRate - samplesOut) * 2 * output.Channels];
+            int got = 0, read;
+            while (got < result.Length && (read = resampled.Read(result, got, result.Length - got)) > 0)
+                got += read;
+            samplesOut += got / 2 / output.Channels;
+            Array.Resize(ref result, got);
+            return result;
         }
     }
 }
