@@ -79,9 +79,11 @@ namespace Tests
             var calls = new List<Tuple<KenwoodRadioId, KenwoodRadioId, bool>>();
             transceiver.CallerIdChanged += (s, from, to, type, active, incoming) => { lock (calls) calls.Add(Tuple.Create(from, to, active)); };
             radio.Unsolicited("dB1G00010U00020");
-            Assert.True(Net.WaitFor(() => calls.Count > 0, 3000));
-            Assert.Equal(20, calls[0].Item1.DigitalUnitId);
-            Assert.Equal(DigitalIdType.Group, calls[0].Item2.DigitalUnitIdType);
+            // The radio's mute report after the dekey may still come first, with no caller.
+            Func<Tuple<KenwoodRadioId, KenwoodRadioId, bool>> call = () => { lock (calls) return calls.FirstOrDefault(c => c.Item1 != null && c.Item3); };
+            Assert.True(Net.WaitFor(() => call() != null, 3000));
+            Assert.Equal(20, call().Item1.DigitalUnitId);
+            Assert.Equal(DigitalIdType.Group, call().Item2.DigitalUnitIdType);
             Assert.Equal(SoundState.Receiving, transceiver.State);
 
             string text = null;
