@@ -105,9 +105,14 @@ namespace Calviria.Mobile
                 number = packetNumber++;
                 lastSent = DateTime.UtcNow;
             }
+            Transmit(opCode, number, payload);
+            return number;
+        }
+
+        private void Transmit(HRNPOpCode opCode, ushort number, object payload)
+        {
             var data = serializer.Serialize(0, opCode, HRNPHeader.UnassignedSourceID, number, payload);
             socket.SendTo(data, 0, data.Length, radio);
-            return number;
         }
 
         private void socket_DataReceived(byte[] data, IPEndPoint from)
@@ -144,22 +149,16 @@ namespace Calviria.Mobile
                     CalviriaLogger.Error("CalviriaMobileSocket: " + radio + " rejected the session");
                     break;
                 case HRNPOpCode.Close:
-                    SendAck(HRNPOpCode.CloseAck, header.PacketNumber);
+                    Transmit(HRNPOpCode.CloseAck, header.PacketNumber, null);
                     SetConnected(false);
                     break;
                 case HRNPOpCode.Data:
                     if (connected)
-                        SendAck(HRNPOpCode.DataAck, header.PacketNumber);
+                        Transmit(HRNPOpCode.DataAck, header.PacketNumber, null);
                     break;
             }
             if (raise && DataReceived != null)
                 DataReceived(this, header, payload);
-        }
-
-        private void SendAck(HRNPOpCode opCode, ushort number)
-        {
-            var data = serializer.Serialize(0, opCode, HRNPHeader.UnassignedSourceID, number, null);
-            socket.SendTo(data, 0, data.Length, radio);
         }
 
         private void timer_Tick(object state)

@@ -8,7 +8,7 @@ namespace Calviria.Mobile
 {
     /// <summary>
     /// The radio's model, serial number and firmware, asked each time the session opens with
-    /// RadioMessageQueryRequest, as the repeater's info manager does (messages 0, 1 and 2, ASCII).
+    /// RadioMessageQueryRequest, with the repeater info manager's message numbers (ASCII).
     /// Empty until the radio answers.
     /// </summary>
     public class RadioInformationManager : IDisposable
@@ -35,9 +35,9 @@ namespace Calviria.Mobile
             if (connection.IsConnected())
                 ThreadPool.QueueUserWorkItem(_ =>
                 {
-                    RadioModel = Query(0) ?? RadioModel;
-                    SerialNumber = Query(1) ?? SerialNumber;
-                    Firmware = Query(2) ?? Firmware;
+                    RadioModel = Query(Repeater.CalviriaRepeaterInfoManager.ModelNumberMessage) ?? RadioModel;
+                    SerialNumber = Query(Repeater.CalviriaRepeaterInfoManager.SerialNumberMessage) ?? SerialNumber;
+                    Firmware = Query(Repeater.CalviriaRepeaterInfoManager.FirmwareVersionMessage) ?? Firmware;
                 });
         }
 
