@@ -25,9 +25,6 @@ namespace Tests
         public GatewayProcess() : this("") { }
 
         /// <summary>
-        /// settings: lines added to the shipped ServerSettings.cfg.
-        /// </summary>
-        /// <summary>
         /// settings: lines added to the shipped ServerSettings.cfg; ns: a network namespace to run
         /// it in.
         /// </summary>
@@ -41,8 +38,12 @@ namespace Tests
                 ["LD_LIBRARY_PATH"] = Path.Combine(Programs.RepoRoot(), "stubs", "native"),
                 ["WDINTERFACE_LOG"] = Path.Combine(Dir, "wd.log"),
             };
-            xvfbRun = ns == null ? Programs.Start("xvfb-run", "-a mono " + exe, Dir, env) : Programs.Start("ip", "netns exec " + ns.Name + " xvfb-run -a mono " + exe, Dir, env);
-            Assert.True(Net.WaitFor(() => ns == null ? Listening() : ns.Run(Listening), 30000), "gateway is not listening");
+            // Sprite starts last but one in the gateway's start (the box's stand-in says so), so a
+            // Ctrl+C from a test cannot land in the middle of the start.
+            bool started = false;
+            Action<string> output = line => started |= line.StartsWith("Sprite box:");
+            xvfbRun = ns == null ? Programs.Start("xvfb-run", "-a mono " + exe, Dir, env, output) : Programs.Start("ip", "netns exec " + ns.Name + " xvfb-run -a mono " + exe, Dir, env, output);
+            Assert.True(Net.WaitFor(() => started && (ns == null ? Listening() : ns.Run(Listening)), 30000), "gateway is not listening");
         }
 
         public static bool Listening()

@@ -112,6 +112,9 @@ namespace Tests
             try
             {
                 Assert.True(Net.WaitFor(() => said.Contains("Proxy service started successfully"), 20000));
+                // The service disables the proxy at its own start too: only what it says later counts.
+                string line;
+                while (said.TryDequeue(out line)) { }
                 // The service says what it runs (its log line).
                 using (var gateway = new GatewayProcess())
                     Assert.True(Net.WaitFor(() => said.Contains("Running no proxy."), 20000));

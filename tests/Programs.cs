@@ -31,7 +31,10 @@ namespace Tests
             return dir;
         }
 
-        public static Process Start(string file, string args, string workDir, Dictionary<string, string> env = null)
+        /// <summary>
+        /// output: given each line the program writes to stdout.
+        /// </summary>
+        public static Process Start(string file, string args, string workDir, Dictionary<string, string> env = null, Action<string> output = null)
         {
             var info = new ProcessStartInfo(file, args)
             {
@@ -44,7 +47,7 @@ namespace Tests
                 foreach (var kv in env)
                     info.EnvironmentVariables[kv.Key] = kv.Value;
             var p = Process.Start(info);
-            p.OutputDataReceived += (s, e) => { };
+            p.OutputDataReceived += (s, e) => { if (e.Data != null && output != null) output(e.Data); };
             p.ErrorDataReceived += (s, e) => { };
             p.BeginOutputReadLine();
             p.BeginErrorReadLine();
