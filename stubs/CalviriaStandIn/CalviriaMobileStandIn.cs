@@ -119,7 +119,9 @@ namespace CalviriaStandIn
 
         private void Send(object payload)
         {
-            Send(HRNPOpCode.Data, packetNumber++, payload);
+            // Text acks go out from a timer, alongside the answers.
+            lock (rcp)
+                Send(HRNPOpCode.Data, packetNumber++, payload);
         }
 
         private string Alias(ushort zone, ushort channel)
@@ -192,7 +194,8 @@ namespace CalviriaStandIn
             {
                 var to = CalviriaUtil.RadioIdFromIp(text.DestinationIp);
                 lock (Texts) Texts.Add(to + ": " + text.TextMessage);
-                yield return new PrivateMessageAck(text.SequenceId, text.SourceIp, text.DestinationIp, RadioAnswers.Result(to, Registered) == RCPResultCode.OK ? TmsResultCode.OK : TmsResultCode.NoContact);
+                var textAck = new PrivateMessageAck(text.SequenceId, text.SourceIp, text.DestinationIp, RadioAnswers.Result(to, Registered) == RCPResultCode.OK ? TmsResultCode.OK : TmsResultCode.NoContact);
+                RadioAnswers.AfterAirTime(() => Send(textAck));
             }
             else if (message is GroupMessageTransmission)
                 lock (Texts) Texts.Add("group " + ((GroupMessageTransmission)message).GroupId + ": " + ((GroupMessageTransmission)message).TextMessage);

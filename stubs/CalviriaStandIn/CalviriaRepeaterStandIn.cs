@@ -212,7 +212,8 @@ namespace CalviriaStandIn
             {
                 lock (Texts) Texts.Add(CalviriaUtil.RadioIdFromIp(privateText.DestinationIp) + ": " + privateText.TextMessage);
                 bool known = RadioAnswers.Result(CalviriaUtil.RadioIdFromIp(privateText.DestinationIp), Registered) == RCPResultCode.OK;
-                yield return new PrivateMessageAck(privateText.SequenceId, privateText.SourceIp, privateText.DestinationIp, known ? TmsResultCode.OK : TmsResultCode.NoContact);
+                var textAck = new PrivateMessageAck(privateText.SequenceId, privateText.SourceIp, privateText.DestinationIp, known ? TmsResultCode.OK : TmsResultCode.NoContact);
+                RadioAnswers.AfterAirTime(() => Send(ServiceType.TMS, textAck));
             }
             else if (groupText != null)
             {

@@ -1,7 +1,9 @@
 // What both Calviria stand-ins answer alike: remote control and alerts of the radios registered
 // through them, and the device's identity.
+using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Threading.Tasks;
 using Calviria.Services.RadioControl;
 
 namespace CalviriaStandIn
@@ -25,6 +27,15 @@ namespace CalviriaStandIn
             if (message is RadioDisable disable) return new RadioDisableAck(Result(disable.RadioId, registered), disable.RadioId);
             if (message is RadioCheck check) return new RadioCheckAck(Result(check.RadioId, registered), check.RadioId);
             return null;
+        }
+
+        /// <summary>
+        /// A radio confirms a text over the air, so its ack goes out a moment after the text came,
+        /// never at once.
+        /// </summary>
+        public static void AfterAirTime(Action send)
+        {
+            Task.Delay(300).ContinueWith(t => send());
         }
 
         /// <summary>
