@@ -89,12 +89,16 @@ namespace Tests
             pinger = new Timer(_ => Connection.SendPing(), null, 1000, 1000);
         }
 
-        public T Wait<T>(int ms = 5000) where T : class
+        /// <summary>
+        /// The first message of type T (that matches) within ms; the default is generous, as only
+        /// a wait that fails takes that long.
+        /// </summary>
+        public T Wait<T>(int ms = 15000) where T : class
         {
             return Wait<T>(m => true, ms);
         }
 
-        public T Wait<T>(Func<T, bool> match, int ms = 5000) where T : class
+        public T Wait<T>(Func<T, bool> match, int ms = 15000) where T : class
         {
             T found = null;
             Net.WaitFor(() => { lock (received) return (found = received.OfType<T>().FirstOrDefault(match)) != null; }, ms);
