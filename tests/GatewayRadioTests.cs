@@ -99,7 +99,9 @@ namespace Tests
             {
                 client.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-r");
                 Assert.True(client.Wait<RadioStateChangeMsg>().connected);
-                Assert.True(client.Wait<UpdateRadioStateMsg>().scanState);
+                // Connected before it has read its scan state: a later state (on the change, or the
+                // refresh) shows scan on.
+                Assert.NotNull(client.Wait<UpdateRadioStateMsg>(m => m.scanState));
 
                 client.Connection.SendObject(new ChannelZoneStateMsg(1, 2));
                 Assert.NotNull(client.Wait<RadioDisplayMsg>(m => m.PlainText == "CH B1" && m.region == DISPLAY_REGION.LINE_2));
