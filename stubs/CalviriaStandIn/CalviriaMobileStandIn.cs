@@ -191,12 +191,7 @@ namespace CalviriaStandIn
                 }
             }
             else if (text != null)
-            {
-                var to = CalviriaUtil.RadioIdFromIp(text.DestinationIp);
-                lock (Texts) Texts.Add(to + ": " + text.TextMessage);
-                var textAck = new PrivateMessageAck(text.SequenceId, text.SourceIp, text.DestinationIp, RadioAnswers.Result(to, Registered) == RCPResultCode.OK ? TmsResultCode.OK : TmsResultCode.NoContact);
-                RadioAnswers.AfterAirTime(() => Send(textAck));
-            }
+                RadioAnswers.DeliverText(text, Texts, Registered, Send);
             else if (message is GroupMessageTransmission)
                 lock (Texts) Texts.Add("group " + ((GroupMessageTransmission)message).GroupId + ": " + ((GroupMessageTransmission)message).TextMessage);
             else if (message is PrivateMessageAck)

@@ -209,12 +209,7 @@ namespace CalviriaStandIn
                         RepeaterBroadcastTxStatus.ServiceTypeCode.Voice, Keyed.CallType, Keyed.TargetId, repeaterId);
             }
             else if (privateText != null)
-            {
-                lock (Texts) Texts.Add(CalviriaUtil.RadioIdFromIp(privateText.DestinationIp) + ": " + privateText.TextMessage);
-                bool known = RadioAnswers.Result(CalviriaUtil.RadioIdFromIp(privateText.DestinationIp), Registered) == RCPResultCode.OK;
-                var textAck = new PrivateMessageAck(privateText.SequenceId, privateText.SourceIp, privateText.DestinationIp, known ? TmsResultCode.OK : TmsResultCode.NoContact);
-                RadioAnswers.AfterAirTime(() => Send(ServiceType.TMS, textAck));
-            }
+                RadioAnswers.DeliverText(privateText, Texts, Registered, reply => Send(ServiceType.TMS, reply));
             else if (groupText != null)
             {
                 lock (Texts) Texts.Add("group " + groupText.GroupId + ": " + groupText.TextMessage);

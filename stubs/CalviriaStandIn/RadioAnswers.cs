@@ -1,10 +1,12 @@
 // What both Calviria stand-ins answer alike: remote control and alerts of the radios registered
-// through them, and the device's identity.
+// through them, private texts to them, and the device's identity.
 using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
+using Calviria;
 using Calviria.Services.RadioControl;
+using Calviria.Services.TextMessaging;
 
 namespace CalviriaStandIn
 {
@@ -30,12 +32,16 @@ namespace CalviriaStandIn
         }
 
         /// <summary>
-        /// A radio confirms a text over the air, so its ack goes out a moment after the text came,
-        /// never at once.
+        /// A private text to a radio, noted in texts ("id: text"). Its ack (OK for a registered
+        /// radio) is handed to send a moment later, never at once: a radio confirms a text over
+        /// the air.
         /// </summary>
-        public static void AfterAirTime(Action send)
+        public static void DeliverText(PrivateMessageTransmission text, List<string> texts, HashSet<uint> registered, Action<object> send)
         {
-            Task.Delay(300).ContinueWith(t => send());
+            uint to = CalviriaUtil.RadioIdFromIp(text.DestinationIp);
+            lock (texts) texts.Add(to + ": " + text.TextMessage);
+            var ack = new PrivateMessageAck(text.SequenceId, text.SourceIp, text.DestinationIp, Result(to, registered) == RCPResultCode.OK ? TmsResultCode.OK : TmsResultCode.NoContact);
+            Task.Delay(300).ContinueWith(t => send(ack));
         }
 
         /// <summary>
