@@ -116,10 +116,34 @@ namespace Tests
                     wav.WriteSample((float)(0.5 * Math.Sin(2 * Math.PI * 440 * i / 11025)));
 
             var quiet = StartRadio(IOActiveState.Low, voxThresholdDb: -3);
+            Assert.False(WaitDirection(quiet, RadioCallDirection.Rx));
             var loud = StartRadio(IOActiveState.Low, voxThresholdDb: -20);
             Assert.True(WaitDirection(loud, RadioCallDirection.Rx));
-            Assert.Equal(RadioCallDirection.None, quiet.Call.GetCurrentCallInfo().CallDirection);
             Assert.True(WaitDirection(loud, RadioCallDirection.None));
+        }
+
+        /// <summary>
+        /// A radio started again (as an ICU apply does) replaces the one before: one COR change gives
+        /// one display and one stream.
+        /// </summary>
+        [Fact]
+        public void ARadioStartedAgainReplacesTheOneBefore()
+        {
+            Inputs(0);
+            StartRadio(IOActiveState.Low);
+            StartRadio(IOActiveState.Low);
+            using (var client = new GatewaySession())
+            {
+                client.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-w");
+                Assert.NotNull(client.Wait<PCUserExAvailableMsg>());
+                client.Clear();
+                Inputs(1);
+                Assert.NotNull(client.Wait<AudioStreamBeginMsg>(10000));
+                Thread.Sleep(1000);
+                Assert.Single(client.Received().OfType<RadioDisplayMsg>(), m => m.region == mototrbo_lib.XCMP.DISPLAY_REGION.LINE_1);
+                Assert.Single(client.Received().OfType<AudioStreamBeginMsg>());
+                Inputs(0);
+            }
         }
     }
 }

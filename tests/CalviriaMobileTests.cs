@@ -42,7 +42,7 @@ namespace Tests
                 var mobile = standIn();
                 gatewayNs.Run(() => { server.StartRadio(RadioConnectionType.CalviriaMobile); return 0; });
                 var radio = TurboVUi_Gateway_Server.iRadioProxy;
-                using ((IDisposable)radio.IRadio)
+                try
                 {
                     try
                     {
@@ -93,6 +93,10 @@ namespace Tests
                     {
                         mobile.Dispose();
                     }
+                }
+                finally
+                {
+                    server.StartRadio(RadioConnectionType.None);
                 }
             }
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Threading;
 using Calviria;
 using Calviria.Repeater;
@@ -64,7 +65,6 @@ namespace Tests
             var standIn = StandIn();
             server.StartRadio(RadioConnectionType.CalviriaRepeater);
             var radio = TurboVUi_Gateway_Server.iRadioProxy;
-            disposables.Insert(0, (IDisposable)radio.IRadio);
             Assert.True(Net.WaitFor(() => radio.Connection.IsRadioConnected() && standIn.IsConnected, 15000), "not connected");
             Assert.True(Net.WaitFor(() => radio.Functions.GetCurrentChan().Name == "CH 1" && radio.Connection.GetRadioModel() == "RD985", 5000));
 
@@ -119,6 +119,11 @@ namespace Tests
             Assert.True(Net.WaitFor(() => !radio.Connection.IsRadioConnected(), 10000), "still connected");
             StandIn();
             Assert.True(Net.WaitFor(() => radio.Connection.IsRadioConnected(), 10000), "not reconnected");
+
+            // Replaced: its ports are free.
+            server.StartRadio(RadioConnectionType.None);
+            var slot1 = GlobalServerSettings.ServerSettings.CalviriaRepeater.NetworkSettings.DigitalSlot1;
+            Assert.DoesNotContain(IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners(), e => e.Port == slot1.CallControlPort || e.Port == slot1.VoicePort);
         }
     }
 }

@@ -72,7 +72,6 @@ namespace Tests
     {
         readonly TurboVUi_Gateway_Server server;
         readonly List<Process> processes = new List<Process>();
-        readonly List<IDisposable> radios = new List<IDisposable>();
 
         public GatewayRadioTests(InProcessGateway gateway)
         {
@@ -81,8 +80,7 @@ namespace Tests
 
         public void Dispose()
         {
-            foreach (var radio in radios)
-                radio.Dispose();
+            server.StartRadio(RadioConnectionType.None);
             foreach (var p in processes)
                 Programs.Stop(p);
             File.Delete("ComPortConfig.dat");
@@ -93,12 +91,15 @@ namespace Tests
         public void ClientDrivesTheRadioAndGetsItsStateDisplayAndEmergencies()
         {
             var standIn = KenwoodRadioTests.StandIn("com7", processes);
-            var radio = KenwoodRadioTests.StartRadio(server, "com7", radios);
-            Assert.True(Net.WaitFor(() => radio.Connection.IsRadioConnected(), 30000), "not connected");
             using (var client = new GatewaySession())
             {
                 client.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-r");
-                Assert.True(client.Wait<RadioStateChangeMsg>().connected);
+                Assert.NotNull(client.Wait<PCUserExAvailableMsg>());
+                client.Clear();
+                // Logged in before the radio connects: its display and state come on the connect.
+                KenwoodRadioTests.StartRadio(server, "com7");
+                Assert.NotNull(client.Wait<RadioStateChangeMsg>(m => m.connected, 30000));
+                Assert.NotNull(client.Wait<RadioDisplayMsg>(m => m.PlainText == "CH A1" && m.region == DISPLAY_REGION.LINE_2, 5000));
                 // Connected before it has read its scan state: a later state (on the change, or the
                 // refresh) shows scan on.
                 Assert.NotNull(client.Wait<UpdateRadioStateMsg>(m => m.scanState));

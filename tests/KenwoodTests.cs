@@ -147,7 +147,6 @@ namespace Tests
     public class KenwoodRadioTests : IClassFixture<InProcessGateway>, IDisposable
     {
         readonly List<Process> processes = new List<Process>();
-        readonly List<IDisposable> radios = new List<IDisposable>();
         readonly TurboVUi_Gateway_Server server;
 
         public KenwoodRadioTests(InProcessGateway gateway)
@@ -157,8 +156,7 @@ namespace Tests
 
         public void Dispose()
         {
-            foreach (var radio in radios)
-                radio.Dispose();
+            server.StartRadio(RadioConnectionType.None);
             foreach (var p in processes)
                 Programs.Stop(p);
             File.Delete("ComPortConfig.dat");
@@ -166,17 +164,16 @@ namespace Tests
 
         ProxyRadio StartRadio(string port)
         {
-            return StartRadio(server, port, radios);
+            return StartRadio(server, port);
         }
 
         /// <summary>
         /// The server's radio part started as Kenwood (past the licence check) on the port.
         /// </summary>
-        internal static ProxyRadio StartRadio(TurboVUi_Gateway_Server server, string port, List<IDisposable> radios)
+        internal static ProxyRadio StartRadio(TurboVUi_Gateway_Server server, string port)
         {
             File.WriteAllText("ComPortConfig.dat", "Voice=" + port + "\n");
             server.StartRadio(RadioConnectionType.Kenwood);
-            radios.Add((IDisposable)TurboVUi_Gateway_Server.iRadioProxy.IRadio);
             return TurboVUi_Gateway_Server.iRadioProxy;
         }
 

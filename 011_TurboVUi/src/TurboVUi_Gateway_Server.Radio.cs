@@ -47,14 +47,23 @@ namespace TurboVUi
         void OnUserAvailable(UserInformation info)
         {
             var to = info.Sockconn;
-            Listener.SendObjectTo(to, new RadioStateChangeMsg(iRadioProxy.Connection.IsRadioConnected()));
-            foreach (var msg in DisplayMessages())
+            foreach (var msg in RadioMessages(iRadioProxy.Connection.IsRadioConnected()))
                 Listener.SendObjectTo(to, msg);
-            Listener.SendObjectTo(to, IndicatorsMessage());
-            Listener.SendObjectTo(to, RadioState());
             Listener.SendObjectTo(to, new UserStatusChangeMsgV2(UserAvailabilityManager.GetAllUserStatusV2(), true));
             var others = Listener.GetDispatchConnections().Where(c => c != to);
             Listener.SendObjectTo(others.Concat(new[] { to }).ToArray(), new PCUserExAvailableMsg(Listener.GetAllClientUsers(), true));
+        }
+
+        /// <summary>
+        /// What a client gets of the radio at its login, and the dispatchers when it connects.
+        /// </summary>
+        IEnumerable<object> RadioMessages(bool connected)
+        {
+            yield return new RadioStateChangeMsg(connected);
+            foreach (var msg in DisplayMessages())
+                yield return msg;
+            yield return IndicatorsMessage();
+            yield return RadioState();
         }
 
         void SendToDispatchers(object msg)
@@ -66,7 +75,7 @@ namespace TurboVUi
         {
             JoinRadioAudio(radio);
             JoinRadioText(radio);
-            radio.Connection.Connected += r => SendToDispatchers(new RadioStateChangeMsg(true));
+            radio.Connection.Connected += r => { foreach (var msg in RadioMessages(true)) SendToDispatchers(msg); };
             radio.Connection.Disconnected += r => SendToDispatchers(new RadioStateChangeMsg(false));
             radio.Functions.OnDisplayChange += r => { foreach (var msg in DisplayMessages()) SendToDispatchers(msg); };
             radio.Functions.OnIndicatorUpdate += (r, ids, states) =>

@@ -77,13 +77,17 @@ namespace TurboVUi
 
         /// <summary>
         /// The part of the start past the licence check: the radio of the given type (Start passes
-        /// the licensed one) behind iRadioProxy.
+        /// the licensed one) behind iRadioProxy, in place of the one it replaces.
         /// </summary>
         internal void StartRadio(RadioConnectionType type)
         {
+            if (iRadioProxy != null)
+                iRadioProxy.Dispose();
             IRadio radio = CreateRadio(type);
             iRadioProxy = new ProxyRadio(radio, new DemoDataGpsAdapter(radio.GPS, DemoPaths()));
             JoinRadio(iRadioProxy);
+            // The call state is the new radio's: a receive of the one replaced ends.
+            OnCallInfoChange();
             // At the start the proxy service is set later, once ICU is up.
             if (proxyServiceController != null)
                 ConfigureProxy(type);

@@ -11,7 +11,7 @@ namespace TurboVUi.Radio_Adapters
     /// Wraps a real IRadioGPS. Radios that have a demo path get simulated positions, and every
     /// other event and request goes through to the wrapped object with this adapter as the sender.
     /// </summary>
-    public class DemoDataGpsAdapter : IRadioGPS
+    public class DemoDataGpsAdapter : IRadioGPS, IDisposable
     {
         private enum DemoGpsLocationType
         {
@@ -415,5 +415,17 @@ namespace TurboVUi.Radio_Adapters
         }
 
         #endregion
+
+        /// <summary>
+        /// Stops the demo timers.
+        /// </summary>
+        public void Dispose()
+        {
+            lock (triggeredDemoTimers)
+                foreach (uint radioId in new List<uint>(triggeredDemoTimers.Keys))
+                    StopTriggeredDemoTimer(radioId);
+            if (testTimer != null)
+                testTimer.Dispose();
+        }
     }
 }

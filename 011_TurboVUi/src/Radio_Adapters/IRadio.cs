@@ -129,7 +129,7 @@ namespace TurboVUi
     /// <summary>
     /// Tells whether audio is being received (COR line or voice level).
     /// </summary>
-    public interface IAudioDetection
+    public interface IAudioDetection : IDisposable
     {
         event Action OnStateChange;
         bool IsReceiving();

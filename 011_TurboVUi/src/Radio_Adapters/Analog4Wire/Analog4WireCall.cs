@@ -10,7 +10,7 @@ namespace TurboVUi.Radio_Adapters.Analog4Wire
     /// <summary>
     /// Drives PTT through a watchdog output and reports receive state from VOX or COR detection.
     /// </summary>
-    public class Analog4WireCall : IRadioCall
+    public class Analog4WireCall : IRadioCall, IDisposable
     {
         public event IRadioDel OnCurrentCallInfoChange;
         Analog4WireRadio radio;
@@ -63,6 +63,16 @@ namespace TurboVUi.Radio_Adapters.Analog4Wire
 
             // Ensures the transmitter is unkeyed at start-up.
             SetTransmitState(false);
+        }
+
+        /// <summary>
+        /// Stops the COR polarity timer and the detection, and leaves the watchdog.
+        /// </summary>
+        public void Dispose()
+        {
+            watchdog.OnAfterInitialize -= watchdog_OnAfterInitialize;
+            checkIOStateTimer.Dispose();
+            iAudioDetection.Dispose();
         }
 
         void iAudioDetection_OnStateChange()

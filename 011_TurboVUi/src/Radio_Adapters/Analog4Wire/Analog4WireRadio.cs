@@ -60,12 +60,10 @@ namespace TurboVUi.Radio_Adapters.Analog4Wire
 
         public IRadioGPS GPS { get; private set; }
 
-        /// <summary>
-        /// Nothing is released here. The timer and watchdog handlers held by the call stay active.
-        /// </summary>
         public void Dispose()
         {
-            
+            call.Dispose();
+            ((IDisposable)AudioInput).Dispose();
         }
 
         public PriroDex.IAudioOutputStreamFactory IAudioOutputStreamFactory

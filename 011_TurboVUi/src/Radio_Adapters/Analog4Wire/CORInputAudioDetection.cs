@@ -58,5 +58,10 @@ namespace TurboVUi.Radio_Adapters.Analog4Wire
         {
             return lastRxState;
         }
+
+        public void Dispose()
+        {
+            receiveTimer.Dispose();
+        }
     }
 }

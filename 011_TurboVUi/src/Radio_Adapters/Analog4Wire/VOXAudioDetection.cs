@@ -13,6 +13,7 @@ namespace TurboVUi.Radio_Adapters.Analog4Wire
         public event Action OnStateChange = () => { };
         bool isReceiving = false;
         float threshold = 0;
+        TurboVUiRecorder rec;
 
         public VOXAudioDetection(float threshold)
         {
@@ -20,7 +21,7 @@ namespace TurboVUi.Radio_Adapters.Analog4Wire
             // recorder is created.
             var items = DSRecorder.GetDevices();//force it, get the GUIDs 
             this.threshold = threshold;
-            TurboVUiRecorder rec = DirectSoundAudioInput.CreateRecorder(
+            rec = DirectSoundAudioInput.CreateRecorder(
                 DirectSoundAudioInput.GetRecordingDevice(),
                 TimeSpan.FromMilliseconds(200),
                 DirectSoundAudioInput.Format);
@@ -45,6 +46,11 @@ namespace TurboVUi.Radio_Adapters.Analog4Wire
         public bool IsReceiving()
         {
             return isReceiving;
+        }
+
+        public void Dispose()
+        {
+            rec.Dispose();
         }
     }
 }

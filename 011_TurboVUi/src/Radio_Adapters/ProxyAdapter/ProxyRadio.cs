@@ -1,3 +1,4 @@
+using System;
 using PriroDex;
 
 namespace TurboVUi.Radio_Adapters.ProxyAdapter
@@ -5,10 +6,12 @@ namespace TurboVUi.Radio_Adapters.ProxyAdapter
     /// <summary>
     /// The radio the gateway talks to: each part of the wrapped radio behind its Proxy* part, so
     /// that its events come with this radio as sender and its exceptions are logged, not thrown.
-    /// GPS goes through the demo-data adapter over the radio's GPS.
+    /// GPS goes through the demo-data adapter over the radio's GPS. Both end with it.
     /// </summary>
-    public class ProxyRadio : IRadio
+    public class ProxyRadio : IRadio, IDisposable
     {
+        readonly DemoDataGpsAdapter demoGps;
+
         public IRadio IRadio { get; private set; }
 
         public IRadioConnection Connection { get; private set; }
@@ -37,6 +40,15 @@ namespace TurboVUi.Radio_Adapters.ProxyAdapter
             RemoteRadioControl = new ProxyRemoteControl(this, radio.RemoteRadioControl);
             TextMsg = new ProxyTextMessage(radio.TextMsg);
             GPS = new ProxyGps(gps);
+            demoGps = gps;
+        }
+
+        public void Dispose()
+        {
+            demoGps.Dispose();
+            var radio = IRadio as IDisposable;
+            if (radio != null)
+                radio.Dispose();
         }
     }
 }
