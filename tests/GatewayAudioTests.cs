@@ -48,43 +48,6 @@ namespace Tests
         }
     }
 
-    public class GatewayAudioTests
-    {
-        [Fact]
-        public void ClientCallAudioReachesTheOtherClientsRawOrGsm()
-        {
-            using (var gateway = new GatewayProcess())
-            using (var sender = new GatewaySession())
-            using (var raw = new GatewaySession())
-            using (var gsm = new GatewaySession())
-            {
-                sender.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-s");
-                raw.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-p");
-                gsm.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-g", AudioFormatCompression.MSGSM610);
-
-                // Data of a stream that never began is dropped.
-                var stray = new AudioID { SourceMAC = "00005E005301", SourceStreamId = 99 };
-                sender.Connection.SendObject(new AudioStreamDataMsg(stray, 0, new byte[640]));
-
-                var aid = new AudioID { SourceMAC = "00005E005301", SourceStreamId = 7 };
-                var reply = Call.Request(sender, aid);
-                // The unlicensed gateway's radio (none) does not key; the rate is the gateway's.
-                Assert.False(reply.success);
-                Assert.Equal(11025, reply.sampleRate);
-                Call.Stream(sender, aid);
-
-                Assert.Equal(AudioTests.Bytes(Call.Tone), Call.Received(raw, aid));
-                Assert.Equal(AudioFormatCompression.MSGSM610, gsm.Wait<AudioStreamBeginMsg>().audioFormat.compression);
-                byte[] coded = Call.Received(gsm, aid);
-                Assert.Equal(20 * ACM.BlockBytes, coded.Length);
-                var pcm = new ACM_Native.WaveFormatEx { wFormatTag = ACM_Native.WAVE_FORMAT_PCM, nChannels = 1, nSamplesPerSec = 11025, wBitsPerSample = 16, nBlockAlign = 2, nAvgBytesPerSec = 22050 };
-                using (var decoder = new ACMConvertStream(ACM.FormatSuggest(pcm, (ushort)ACM_Native.WAVE_FORMAT_GSM610), pcm))
-                    Assert.True(AudioTests.Correlation(Call.Tone, AudioTests.Samples(decoder.ConvertData(coded))) > 0.9);
-                Assert.DoesNotContain(raw.Received(), m => m is AudioStreamDataMsg && stray.Equals(((AudioStreamDataMsg)m).aid));
-            }
-        }
-    }
-
     /// <summary>
     /// The analog radio past the licence check, with its sound on the file stand-in and its lines
     /// on the watchdog board stand-in.
@@ -150,6 +113,81 @@ namespace Tests
         }
 
         [Fact]
+        public void ClientCallAudioReachesTheOtherClientsRawOrGsm()
+        {
+            server.StartRadio(RadioConnectionType.Analog4Wire);
+            using (var sender = new GatewaySession())
+            using (var raw = new GatewaySession())
+            using (var gsm = new GatewaySession())
+            {
+                sender.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-s");
+                raw.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-p");
+                gsm.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-g", AudioFormatCompression.MSGSM610);
+
+                // Data of a stream that never began is dropped.
+                var stray = new AudioID { SourceMAC = "00005E005301", SourceStreamId = 99 };
+                sender.Connection.SendObject(new AudioStreamDataMsg(stray, 0, new byte[640]));
+
+                var aid = new AudioID { SourceMAC = "00005E005301", SourceStreamId = 7 };
+                var reply = Call.Request(sender, aid);
+                Assert.True(reply.success);
+                Assert.Equal(11025, reply.sampleRate);
+                Call.Stream(sender, aid);
+
+                Assert.Equal(AudioTests.Bytes(Call.Tone), Call.Received(raw, aid));
+                Assert.Equal(AudioFormatCompression.MSGSM610, gsm.Wait<AudioStreamBeginMsg>(m => aid.Equals(m.aid)).audioFormat.compression);
+                byte[] coded = Call.Received(gsm, aid);
+                Assert.Equal(20 * ACM.BlockBytes, coded.Length);
+                var pcm = new ACM_Native.WaveFormatEx { wFormatTag = ACM_Native.WAVE_FORMAT_PCM, nChannels = 1, nSamplesPerSec = 11025, wBitsPerSample = 16, nBlockAlign = 2, nAvgBytesPerSec = 22050 };
+                using (var decoder = new ACMConvertStream(ACM.FormatSuggest(pcm, (ushort)ACM_Native.WAVE_FORMAT_GSM610), pcm))
+                    Assert.True(AudioTests.Correlation(Call.Tone, AudioTests.Samples(decoder.ConvertData(coded))) > 0.9);
+                Assert.DoesNotContain(raw.Received(), m => m is AudioStreamDataMsg && stray.Equals(((AudioStreamDataMsg)m).aid));
+            }
+        }
+
+        /// <summary>
+        /// A call is its client's: another's end or data for it changes nothing; a refused request
+        /// keeps no call; the radio dekeys when the last call ends.
+        /// </summary>
+        [Fact]
+        public void CallsBelongToTheirClientsAndTheLastEndDekeys()
+        {
+            string input = Path.Combine(dir, "input");
+            server.StartRadio(RadioConnectionType.Analog4Wire);
+            using (var s = new GatewaySession())
+            using (var r = new GatewaySession())
+            {
+                s.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-s");
+                r.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-r");
+                // COR up: r is refused.
+                File.WriteAllText(input, "1");
+                Assert.True(Net.WaitFor(() => TurboVUi_Gateway_Server.iRadioProxy.Call.GetCurrentCallInfo().CallDirection == RadioCallDirection.Rx, 5000));
+                Assert.False(Call.Request(r, new AudioID { SourceMAC = "00005E005302", SourceStreamId = 1 }).success);
+                File.WriteAllText(input, "0");
+                Assert.True(Net.WaitFor(() => TurboVUi_Gateway_Server.iRadioProxy.Call.GetCurrentCallInfo().CallDirection == RadioCallDirection.None, 5000));
+
+                var sAid = new AudioID { SourceMAC = "00005E005301", SourceStreamId = 1 };
+                Assert.True(Call.Request(s, sAid).success);
+                s.Connection.SendObject(new AudioStreamBeginMsg(sAid, new PCMAudioFormat(11025, 16, AudioFormatCompression.NONE), default(AudioStreamType), User.CreateUnknownId(), User.CreateUnknownId(), 0, 0));
+                Assert.NotNull(r.Wait<AudioStreamBeginMsg>(m => sAid.Equals(m.aid)));
+                r.Connection.SendObject(new AudioStreamDataMsg(sAid, 0, new byte[640]));
+                r.Connection.SendObject(new AudioStreamEndMsg(sAid));
+                // r's own call, granted once r's messages before it were handled.
+                var rAid = new AudioID { SourceMAC = "00005E005302", SourceStreamId = 2 };
+                Assert.True(Call.Request(r, rAid).success);
+                Assert.True(Ptt());
+                Assert.DoesNotContain(r.Received(), m => m is AudioStreamDataMsg && sAid.Equals(((AudioStreamDataMsg)m).aid) || m is AudioStreamEndMsg && sAid.Equals(((AudioStreamEndMsg)m).aid));
+
+                // s ends: r's call keeps the radio keyed; r ends: it dekeys.
+                s.Connection.SendObject(new AudioStreamEndMsg(sAid));
+                Assert.NotNull(r.Wait<AudioStreamEndMsg>(m => sAid.Equals(m.aid)));
+                Assert.True(Ptt());
+                r.Connection.SendObject(new AudioStreamEndMsg(rAid));
+                Assert.True(Net.WaitFor(() => !Ptt(), 5000), "PTT still keyed");
+            }
+        }
+
+        [Fact]
         public void TransmitTimeoutEndsTheCall()
         {
             GlobalServerSettings.ServerSettings.TransmitTimeout = 1;
@@ -168,11 +206,46 @@ namespace Tests
 
 namespace Tests
 {
+    /// <summary>
+    /// A gateway in an application domain of its own, so that its statics (the radio among them)
+    /// are not the other gateway's: its analog radio and persistent patch started past the
+    /// licence check.
+    /// </summary>
+    public sealed class DomainGateway : MarshalByRefObject
+    {
+        readonly TurboVUi_Gateway_Server server = new TurboVUi_Gateway_Server();
+
+        public static DomainGateway Create()
+        {
+            var domain = AppDomain.CreateDomain("gateway", null, AppDomain.CurrentDomain.SetupInformation);
+            return (DomainGateway)domain.CreateInstanceAndUnwrap(typeof(DomainGateway).Assembly.FullName, typeof(DomainGateway).FullName);
+        }
+
+        public void Start(string adapter, string patchTo)
+        {
+            var s = GlobalServerSettings.ServerSettings;
+            s.NetworkAdapter = adapter;
+            s.Analog4Wire.RxActiveState = IOActiveState.Low;
+            s.Analog4Wire.EnableVOX = false;
+            s.PatchConnections = new[] { patchTo };
+            server.Start();
+            server.StartRadio(RadioConnectionType.Analog4Wire);
+            server.StartPersistentPatch();
+        }
+
+        public void Stop()
+        {
+            server.StartRadio(RadioConnectionType.None);
+            server.Stop();
+        }
+    }
+
     public class GatewayPatchTests
     {
         /// <summary>
-        /// Gateway A (the program) and gateway B (in this process, its analog radio started past the
-        /// licence check), each in a network namespace of its own with its own adapter.
+        /// Gateway A (in a domain of its own, patched to B) and gateway B (in this process), each
+        /// with its analog radio on the board stand-in, in a network namespace of its own with its
+        /// own adapter.
         /// </summary>
         [Fact]
         public void PatchCarriesACallToTheOtherGatewaysClients()
@@ -183,6 +256,7 @@ namespace Tests
             File.WriteAllText(Path.Combine(dir, "input"), "0");
             string adapter = GlobalServerSettings.ServerSettings.NetworkAdapter;
             var b = new TurboVUi_Gateway_Server();
+            var a = DomainGateway.Create();
             using (var nsA = new Netns("tvpa"))
             using (var nsB = new Netns("tvpb"))
             {
@@ -194,27 +268,33 @@ namespace Tests
                     GlobalServerSettings.ServerSettings.Analog4Wire.RxActiveState = IOActiveState.Low;
                     GlobalServerSettings.ServerSettings.Analog4Wire.EnableVOX = false;
                     b.StartRadio(RadioConnectionType.Analog4Wire);
-                    using (var a = new GatewayProcess("NetworkAdapter = \"va\"\n", nsA))
-                    using (var atA = nsB.Run(() => new GatewaySession(IPAddress.Parse("10.78.0.1"))))
                     using (var atB = nsB.Run(() => new GatewaySession()))
                     {
                         atB.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-b");
-                        atA.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-a");
-                        atA.Connection.SendObject(new PatchUpdateMsg(5, new[] { "10.78.0.2" }));
-                        // A's patch logs in to B.
-                        Assert.True(Net.WaitFor(() => b.Listener.GetLoggedInUserCount() == 2, 15000), "no patch login");
-
-                        var aid = new AudioID { SourceMAC = "00005E005301", SourceStreamId = 3 };
-                        Call.Request(atA, aid);
-                        // B's radio keys for the patched call, and B grants it.
-                        Assert.True(Net.WaitFor(() => File.ReadAllLines(Path.Combine(dir, "wd.log")).Last(l => l.StartsWith("SetWdBits")).EndsWith("32"), 5000), "B's radio not keyed");
-                        Call.Stream(atA, aid, 200);
-                        var begin = atB.Wait<AudioStreamBeginMsg>(10000);
-                        Assert.NotNull(begin);
-                        byte[] received = Call.Received(atB, begin.aid);
-                        byte[] tone = AudioTests.Bytes(Call.Tone);
-                        Assert.True(received.Length >= 3 * 2560, "received " + received.Length);
-                        Assert.Equal(tone.Skip(tone.Length - received.Length), received);
+                        nsA.Run(() => { a.Start("va", "10.78.0.2"); return 0; });
+                        try
+                        {
+                            // A's patch logs in to B.
+                            Assert.True(Net.WaitFor(() => b.Listener.GetLoggedInUserCount() == 2, 15000), "no patch login");
+                            using (var atA = nsB.Run(() => new GatewaySession(IPAddress.Parse("10.78.0.1"))))
+                            {
+                                atA.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-a");
+                                var aid = new AudioID { SourceMAC = "00005E005301", SourceStreamId = 3 };
+                                Assert.True(Call.Request(atA, aid).success);
+                                // B grants the patched call, and its clients get it.
+                                Call.Stream(atA, aid, 200);
+                                var begin = atB.Wait<AudioStreamBeginMsg>(10000);
+                                Assert.NotNull(begin);
+                                byte[] received = Call.Received(atB, begin.aid);
+                                byte[] tone = AudioTests.Bytes(Call.Tone);
+                                Assert.True(received.Length >= 3 * 2560, "received " + received.Length);
+                                Assert.Equal(tone.Skip(tone.Length - received.Length), received);
+                            }
+                        }
+                        finally
+                        {
+                            a.Stop();
+                        }
                     }
                 }
                 finally

@@ -46,11 +46,15 @@ namespace Tests
                     new RTPDesintationFileSettings("127.0.0.1:" + ((IPEndPoint)l16Recorder.Client.LocalEndPoint).Port, RTPEncodingType.CT_16HI),
                 };
                 server.StartRecorderFeed();
+                // A radio that keys for the call: analog, its COR line (the board stand-in's, 0) idle.
+                GlobalServerSettings.ServerSettings.Analog4Wire.RxActiveState = IOActiveState.Low;
+                GlobalServerSettings.ServerSettings.Analog4Wire.EnableVOX = false;
+                server.StartRadio(RadioConnectionType.Analog4Wire);
                 using (var client = new GatewaySession())
                 {
                     client.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-r");
                     var aid = new AudioID { SourceMAC = "00005E005301", SourceStreamId = 9 };
-                    Call.Request(client, aid);
+                    Assert.True(Call.Request(client, aid).success);
                     Call.Stream(client, aid);
 
                     // 16-bit: the samples as sent, big-endian; sequence and timestamp advance.

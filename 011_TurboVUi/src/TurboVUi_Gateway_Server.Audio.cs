@@ -52,7 +52,7 @@ namespace TurboVUi
             // In order: the default dispatch is asynchronous.
             l.RegisterObject<AudioStreamBeginMsg>(OnAudioStreamBegin, false);
             l.RegisterObject<AudioStreamDataMsg>(OnAudioStreamData, false);
-            l.RegisterObject<AudioStreamEndMsg>((c, m, d) => EndTxCall(m.aid), false);
+            l.RegisterObject<AudioStreamEndMsg>((c, m, d) => EndTxCall(m.aid, c), false);
             l.RegisterObject<CallAlertMsg>((c, m, d) => l.SendObjectTo(c, new CallAlertReplyMsg(iRadioProxy.Call.CallAlert((uint)m.user.id))));
             l.RegisterObject<ExitCallAlertMsg>((c, m, d) => iRadioProxy.Call.EndCall());
             l.RegisterObject<PatchUpdateMsg>((c, m, d) => patchManager.UpdatePatch(m.patchId, m.connections));
@@ -164,7 +164,8 @@ namespace TurboVUi
 
         /// <summary>
         /// The radio call for the user: none named is the default call, a group a group call, id 0
-        /// the all-call, else a private call. The reply gives the rate the radio plays.
+        /// the all-call, else a private call. The reply gives the rate the radio plays; a call the
+        /// radio refused is not kept.
         /// </summary>
         void OnRequestToSendAudio(SocketConnection c, RequestToSendAudioMsg m, ReceiveMessageData<RequestToSendAudioMsg> d)
         {
@@ -172,10 +173,16 @@ namespace TurboVUi
             var to = m.user;
             bool keyed = to == null || to.IsUnknown ? call.DefaultCall() : to.isGroup ? call.GroupCall((uint)to.id) : to.id == 0 ? call.AllCall() : call.PrivateCall((uint)to.id);
             var timeout = TimeSpan.FromSeconds(GlobalServerSettings.ServerSettings.TransmitTimeout);
-            lock (txCalls)
-                txCalls[m.audioId] = new TxCall { Source = c, Timeout = new Timer(Logged(() => EndTxCall(m.audioId)), null, timeout, Timeout.InfiniteTimeSpan) };
+            if (keyed)
+                lock (txCalls)
+                {
+                    TxCall replaced;
+                    if (txCalls.TryGetValue(m.audioId, out replaced))
+                        replaced.Timeout.Dispose();
+                    txCalls[m.audioId] = new TxCall { Source = c, Timeout = new Timer(Logged(() => EndTxCall(m.audioId, c)), null, timeout, Timeout.InfiniteTimeSpan) };
+                }
             Listener.SendObjectTo(c, new RequestToSendAudioReplyMsg(keyed, AudioSettings.SamplesPerSecond, m.audioDir, to, m.audioId));
-            if (!FromPatch(c))
+            if (keyed && !FromPatch(c))
                 patchManager.PatchCallBegin(m.audioId);
         }
 
@@ -191,13 +198,13 @@ namespace TurboVUi
         }
 
         /// <summary>
-        /// Data of a stream that has not begun is dropped.
+        /// Data of a stream that has not begun, or of another client's, is dropped.
         /// </summary>
         void OnAudioStreamData(SocketConnection c, AudioStreamDataMsg m, ReceiveMessageData<AudioStreamDataMsg> d)
         {
             TxCall tx;
             lock (txCalls)
-                if (!txCalls.TryGetValue(m.aid, out tx) || tx.Stream == null)
+                if (!txCalls.TryGetValue(m.aid, out tx) || tx.Source != c || tx.Stream == null)
                     return;
             audioManager.AddToPlaybackStream(m.aid, m.data, m.idx);
             StreamData(tx.Stream, m.aid, m.idx, m.data);
@@ -207,19 +214,23 @@ namespace TurboVUi
         }
 
         /// <summary>
-        /// The end of a client's call: from its stream end, or TransmitTimeout after its request.
+        /// The end of client c's call: from its stream end, or TransmitTimeout after its request.
+        /// The radio's call ends with the last client call.
         /// </summary>
-        void EndTxCall(AudioID aid)
+        void EndTxCall(AudioID aid, SocketConnection c)
         {
             TxCall tx;
+            bool last;
             lock (txCalls)
             {
-                if (!txCalls.TryGetValue(aid, out tx))
+                if (!txCalls.TryGetValue(aid, out tx) || tx.Source != c)
                     return;
                 txCalls.Remove(aid);
+                last = txCalls.Count == 0;
             }
             tx.Timeout.Dispose();
-            iRadioProxy.Call.EndCall();
+            if (last)
+                iRadioProxy.Call.EndCall();
             if (tx.Stream != null)
             {
                 audioManager.EndAudio(aid);
