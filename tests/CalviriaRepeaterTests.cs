@@ -112,6 +112,9 @@ namespace Tests
                 var text = client.Wait<ReceiveTextMsg>();
                 Assert.Equal(new object[] { 20ul, "hi there" }, new object[] { text.user.id, text.text });
                 Assert.True(Net.WaitFor(() => { lock (standIn.TextAcks) return standIn.TextAcks.Count == 1; }, 5000), "text not acked");
+                // A radio that never registered: the repeater reports no contact, and the text fails.
+                client.Connection.SendObject(new SendTextMsg(User.CreateRadioId(XCMP_CALLCTRL_REMOTE_ADDR_TYPE.RADIO, 21, ""), "anyone"));
+                Assert.False(client.Wait<AckTextMsg>(m => m.user.id == 21, 20000).success);
             }
 
             // The repeater gone: disconnected; back: connected again.

@@ -26,9 +26,10 @@ namespace Tests
 
         /// <summary>
         /// settings: lines added to the shipped ServerSettings.cfg; ns: a network namespace to run
-        /// it in.
+        /// it in; stick: a folder mounted (on itself) in a mount namespace of the gateway's own, as
+        /// a USB stick is.
         /// </summary>
-        internal GatewayProcess(string settings, Netns ns = null)
+        internal GatewayProcess(string settings, Netns ns = null, string stick = null)
         {
             string exe = Programs.Exe("011_TurboVUi", "TurboVUi.exe");
             File.WriteAllText(Path.Combine(Dir, "ServerSettings.cfg"), File.ReadAllText(Path.Combine(Path.GetDirectoryName(exe), "ServerSettings.cfg")) + "\n" + settings);
@@ -42,7 +43,10 @@ namespace Tests
             // Ctrl+C from a test cannot land in the middle of the start.
             bool started = false;
             Action<string> output = line => started |= line.StartsWith("Sprite box:");
-            xvfbRun = ns == null ? Programs.Start("xvfb-run", "-a mono " + exe, Dir, env, output) : Programs.Start("ip", "netns exec " + ns.Name + " xvfb-run -a mono " + exe, Dir, env, output);
+            string run = "xvfb-run -a mono " + exe;
+            xvfbRun = ns != null ? Programs.Start("ip", "netns exec " + ns.Name + " " + run, Dir, env, output)
+                : stick != null ? Programs.Start("unshare", "-m sh -c \"mount --bind " + stick + " " + stick + " && exec " + run + "\"", Dir, env, output)
+                : Programs.Start("xvfb-run", "-a mono " + exe, Dir, env, output);
             Assert.True(Net.WaitFor(() => started && (ns == null ? Listening() : ns.Run(Listening)), 30000), "gateway is not listening");
         }
 
@@ -208,6 +212,18 @@ namespace Tests
             string log = File.ReadAllText(Directory.GetFiles(Path.Combine(gateway.Dir, "logs"), "Log *.txt").Single());
             Assert.Contains("Gateway started: radio None", log);
             Assert.Contains("Gateway stopped", log);
+        }
+
+        [Fact]
+        public void SettingsAtTheRootOfAMountedStickAreImported()
+        {
+            string stick = Programs.NewTempDir();
+            // A configured gateway's address (settings still at the default one are not saved).
+            File.WriteAllText(Path.Combine(stick, "ServerSettings.cfg"), "GatewayName = \"From the stick\"\nNetworkInfo.IpAddress = \"192.168.1.50\"\n");
+            using (var gateway = new GatewayProcess("", null, stick))
+                // Imported, the stick's file renamed, the gateway's own saved (it then ends itself).
+                Assert.True(Net.WaitFor(() => File.Exists(Path.Combine(stick, "ServerSettings_Installed.cfg"))
+                    && File.ReadAllText(Path.Combine(gateway.Dir, "ServerSettings.cfg")).Contains("From the stick"), 30000), "not imported");
         }
     }
 }

@@ -29,12 +29,12 @@ namespace Tests
                 sender.Connection.SendObject(new SendTextMsg(User.CreateRadioId(XCMP_CALLCTRL_REMOTE_ADDR_TYPE.RADIO, 101, ""), "hello"));
                 var queued = sender.Wait<OnSendTextMsg>();
                 Assert.Equal("hello", queued.text);
-                // The unlicensed radio takes the text and no ack is awaited: the queue reports success.
-                var ack = sender.Wait<AckTextMsg>(10000);
+                // The unlicensed radio (none) sends nothing: three tries, 15 s apart, then the failure.
+                var ack = sender.Wait<AckTextMsg>(60000);
                 Assert.Equal(queued.tmsid, ack.tmsid);
-                Assert.True(ack.success);
+                Assert.False(ack.success);
                 Assert.NotNull(other.Wait<GWTextHistoryEvent>(m => m.id == queued.tmsid && m.status == GwTMSSStatus.tmsstSending));
-                Assert.NotNull(other.Wait<GWTextHistoryEvent>(m => m.id == queued.tmsid && m.status == GwTMSSStatus.tmsstSuccess));
+                Assert.NotNull(other.Wait<GWTextHistoryEvent>(m => m.id == queued.tmsid && m.status == GwTMSSStatus.tmsstFail));
             }
         }
 
@@ -54,6 +54,14 @@ namespace Tests
                 var settings = admin.Wait<GetGatewaySettingsMsg>();
                 Assert.Equal(new[] { "admin" }, settings.accounts.Select(a => a.user));
                 Assert.Equal(0, settings.GatewayLicenses);
+                // The date an admin sets (within the demo logins' 30 minutes) is the next get's.
+                var date = DateTime.UtcNow.AddMinutes(10);
+                admin.Connection.SendObject(new SetGatewaySettingsMsg { RadioId = settings.RadioId, NetworkInfo = settings.NetworkInfo, CAINetwork = settings.CAINetwork, CAIGroupNetwork = settings.CAIGroupNetwork,
+                    ARSPort = settings.ARSPort, TMSPort = settings.TMSPort, AudioTx = settings.AudioTx, AudioRx = settings.AudioRx, DateTime = date, accounts = settings.accounts, aliases = settings.aliases });
+                Assert.Equal(GatewaySettingsReplyEnum.SUCCESS, admin.Wait<GatewaySettingsReplyMsg>().response);
+                admin.Clear();
+                admin.Connection.SendObject(new GetGatewaySettingsMsg());
+                Assert.InRange(admin.Wait<GetGatewaySettingsMsg>().DateTime, date, date.AddMinutes(1));
                 admin.Connection.SendObject(new ConfigUserAccountsMsg(new[] { new UserAccount("dispatcher", "pw", false) }));
                 Assert.Equal(SERVER_REPLY.SUCCESS, admin.Wait<ServerReplyMsg>().reply);
                 Assert.Contains("\"dispatcher\"", File.ReadAllText(Path.Combine(gateway.Dir, "ServerSettings.cfg")));
@@ -83,7 +91,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// A radio's text part that the test drives: sends fail while Fail is set, and an ack follows
+    /// A radio's text part that the test drives: sends fail (false) while Fail is set, and an ack follows
     /// a private send only while Ack is set.
     /// </summary>
     class FakeTextMsg : EmptyTextMsg, IRadioTextMsg
@@ -95,9 +103,12 @@ namespace Tests
 
         bool IRadioTextMsg.SendPrivateTextMessage(uint privateId, string text, out ushort tmsId)
         {
-            tmsId = ++next;
             if (Fail)
-                throw new InvalidOperationException("radio busy");
+            {
+                tmsId = 0;
+                return false;
+            }
+            tmsId = ++next;
             lock (Sent) Sent.Add(text);
             ushort id = tmsId;
             if (Ack)

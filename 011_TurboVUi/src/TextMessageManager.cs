@@ -338,10 +338,10 @@ namespace TurboVUi
       {
         try
         {
-          bool expectAck = this.proxyRadio.TextMsg.SendPrivateTextMessage((uint)messageToSend.ToUser.id, messageToSend.Message, out tmsID);
-          // A sent private message reports a fail-ack-timeout status unless its ack arrives within
-          // AckTimeout (10 s) of the send.
-          return new SendMessageResult { ExpectAck = expectAck, SentSuccess = true };
+          // False: the radio did not send it. A sent private message reports a fail-ack-timeout
+          // status unless its ack arrives within AckTimeout (10 s) of the send.
+          bool sent = this.proxyRadio.TextMsg.SendPrivateTextMessage((uint)messageToSend.ToUser.id, messageToSend.Message, out tmsID);
+          return new SendMessageResult { ExpectAck = sent, SentSuccess = sent };
         }
         catch (Exception e)
         {

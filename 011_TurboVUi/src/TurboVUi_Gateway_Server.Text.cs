@@ -38,6 +38,14 @@ namespace TurboVUi
             l.RegisterObject<SetGatewaySettingsMsg>((c, m, d) =>
             {
                 var s = GlobalServerSettings.ServerSettings;
+                // As ICU checks and sets them (the settings hold no radio address for RadioIp).
+                if (!NetworkManagement.IsNetworkValid(m.NetworkInfo))
+                {
+                    l.SendObjectTo(c, new GatewaySettingsReplyMsg(GatewaySettingsReplyEnum.FAILED));
+                    return;
+                }
+                s.NetworkInfo = m.NetworkInfo;
+                SettingsManager.SetDateTime(m.DateTime);
                 s.RadioId = m.RadioId;
                 s.CAINetwork = m.CAINetwork;
                 s.CAIGroupNetwork = m.CAIGroupNetwork;

@@ -50,8 +50,8 @@ namespace TurboVUi
 
         private static void SearchForServerSettings(DriveInfo drive)
         {
-            string serverFile = drive.RootDirectory.Name + "ServerSettings.cfg";
-            string serverFileCopy = drive.RootDirectory.Name + "ServerSettings_Installed.cfg";
+            string serverFile = Path.Combine(drive.RootDirectory.FullName, "ServerSettings.cfg");
+            string serverFileCopy = Path.Combine(drive.RootDirectory.FullName, "ServerSettings_Installed.cfg");
 
             if (File.Exists(serverFile))
             {

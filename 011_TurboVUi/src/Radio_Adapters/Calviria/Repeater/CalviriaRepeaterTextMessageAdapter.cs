@@ -47,8 +47,7 @@ namespace TurboVUi.Radio_Adapters.Calviria.Repeater
                 var radioId = CalviriaUtil.RadioIdFromIp(info.To);
                 var radio = new RadioId(radioId, RadioIdType.Private, RadioIdDisplayType.Dec);
 
-                // The first argument is always true here, whatever wasAcknowledged reports.
-                OnReceiveTextMessageAck(true, radio, id);    
+                OnReceiveTextMessageAck(wasAcknowledged, radio, id);    
             }
         }
 
