@@ -56,7 +56,7 @@ namespace Tests
                 Assert.Equal(0, settings.GatewayLicenses);
                 // The date an admin sets (within the demo logins' 30 minutes) is the next get's.
                 var date = DateTime.UtcNow.AddMinutes(10);
-                admin.Connection.SendObject(new SetGatewaySettingsMsg { RadioId = settings.RadioId, NetworkInfo = settings.NetworkInfo, CAINetwork = settings.CAINetwork, CAIGroupNetwork = settings.CAIGroupNetwork,
+                admin.Connection.SendObject(new SetGatewaySettingsMsg { RadioId = settings.RadioId, NetworkInfo = new NetworkInfo(false, "192.168.1.50", "255.255.255.0", "", ""), CAINetwork = settings.CAINetwork, CAIGroupNetwork = settings.CAIGroupNetwork,
                     ARSPort = settings.ARSPort, TMSPort = settings.TMSPort, AudioTx = settings.AudioTx, AudioRx = settings.AudioRx, DateTime = date, accounts = settings.accounts, aliases = settings.aliases });
                 Assert.Equal(GatewaySettingsReplyEnum.SUCCESS, admin.Wait<GatewaySettingsReplyMsg>().response);
                 admin.Clear();
