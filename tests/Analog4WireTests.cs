@@ -57,7 +57,7 @@ namespace Tests
             return (int.Parse(last.Split(' ')[1]) & 0x20) != 0;
         }
 
-        static bool WaitDirection(ProxyRadio radio, RadioCallDirection direction)
+        internal static bool WaitDirection(ProxyRadio radio, RadioCallDirection direction)
         {
             return Net.WaitFor(() => radio.Call.GetCurrentCallInfo().CallDirection == direction, 5000);
         }

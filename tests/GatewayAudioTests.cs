@@ -161,10 +161,10 @@ namespace Tests
                 r.Login(LICENSE_TYPE.CONSOLE, "admin", "admin", 8, "licence-r");
                 // COR up: r is refused.
                 File.WriteAllText(input, "1");
-                Assert.True(Net.WaitFor(() => TurboVUi_Gateway_Server.iRadioProxy.Call.GetCurrentCallInfo().CallDirection == RadioCallDirection.Rx, 5000));
+                Assert.True(Analog4WireTests.WaitDirection(TurboVUi_Gateway_Server.iRadioProxy, RadioCallDirection.Rx));
                 Assert.False(Call.Request(r, new AudioID { SourceMAC = "00005E005302", SourceStreamId = 1 }).success);
                 File.WriteAllText(input, "0");
-                Assert.True(Net.WaitFor(() => TurboVUi_Gateway_Server.iRadioProxy.Call.GetCurrentCallInfo().CallDirection == RadioCallDirection.None, 5000));
+                Assert.True(Analog4WireTests.WaitDirection(TurboVUi_Gateway_Server.iRadioProxy, RadioCallDirection.None));
 
                 var sAid = new AudioID { SourceMAC = "00005E005301", SourceStreamId = 1 };
                 Assert.True(Call.Request(s, sAid).success);
