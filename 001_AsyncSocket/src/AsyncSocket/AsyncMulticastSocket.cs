@@ -132,7 +132,6 @@ namespace AsyncSocket
             {
                 skt = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                 Log.Debug("Multicast Socket joining group: " + EndPoint.Address);
-                skt.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, new MulticastOption(EndPoint.Address));
                 skt.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 skt.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastLoopback, true);
                 Log.Debug("Multicast Socket TTL=" + ttl + " for " + EndPoint.Address);
@@ -142,6 +141,7 @@ namespace AsyncSocket
                 {
                     Log.Debug("Multicast Socket connecting to: " + EndPoint);
                     skt.Bind(new IPEndPoint(IPAddress.Any, EndPoint.Port));
+                    skt.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, new MulticastOption(EndPoint.Address));
                 }
             }
             catch (Exception exc)
@@ -149,7 +149,13 @@ namespace AsyncSocket
                 Log.Error("Multicast socket failed, " + exc);
                 if (skt != null)
                 {
-                    skt.Shutdown(SocketShutdown.Both);
+                    try
+                    {
+                        skt.Shutdown(SocketShutdown.Both);
+                    }
+                    catch (SocketException)
+                    {
+                    }
                     skt.Close();
                     skt = null;
                 }
@@ -168,7 +174,13 @@ namespace AsyncSocket
                 socket = null;
                 if (tempSock != null)
                 {
-                    tempSock.Shutdown(SocketShutdown.Both);
+                    try
+                    {
+                        tempSock.Shutdown(SocketShutdown.Both);
+                    }
+                    catch (SocketException)
+                    {
+                    }
                     tempSock.Close();
                 }
             }
