@@ -134,7 +134,10 @@ namespace AsyncSocket
 			RemoveWaitEvent(headerId);
 
 			var evt = new WaitEvent();
-			waitEvents[headerId] = evt;
+			lock(waitEvents)
+			{
+				waitEvents[headerId] = evt;
+			}
 
 			SendObject(obj, headerId, false);
 
