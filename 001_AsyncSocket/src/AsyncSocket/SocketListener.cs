@@ -161,7 +161,7 @@ namespace AsyncSocket
 		public void Dispose()
 		{
 			GC.SuppressFinalize(this);
-			server.Dispose();
+			if (server != null) server.Dispose();
 			
 			hash.Clear();
 		}
