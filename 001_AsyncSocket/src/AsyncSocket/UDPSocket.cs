@@ -28,7 +28,7 @@ namespace AsyncSocket
 
 		public event OnUDPAsyncSocketReceiveDataDel OnReceiveData = null;
 		/// <summary>
-		/// Null means the socket is never bound explicitly (see TryConnnect).
+		/// Null means the socket is bound to a system-chosen port on any interface (see TryConnnect).
 		/// </summary>
 		private IPEndPoint receiveEndPoint = null;
 
@@ -187,6 +187,8 @@ namespace AsyncSocket
             {
                 if (receiveEndPoint != null)
                     socket.Bind(receiveEndPoint);
+                else
+                    socket.Bind(new IPEndPoint(IPAddress.Any, 0));
 
                 // Multicast datagrams sent from this socket may cross at most 16 routers.
                 socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastTimeToLive, 16);
