@@ -44,8 +44,7 @@ namespace AsyncSocket4.Proxy
             }
             else
             {
-                //throw away receive data until connection is made
-                byte[] data = GetData(FromSocket);
+                //keep receive data buffered until connection is made
             }
         }
         void ToSocket_OnReceiveData(TCPAsyncSocket asyncSocket)
@@ -71,6 +70,10 @@ namespace AsyncSocket4.Proxy
             if(!ToSocket.Connected)
             {
                 CloseConnection();
+            }
+            else if(FromSocket.ReceiveStream.Length > 0)
+            {
+                FromSocket_OnReceiveData(FromSocket);
             }
         }
 
