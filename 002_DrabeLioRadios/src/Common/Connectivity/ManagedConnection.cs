@@ -33,9 +33,9 @@ namespace DrabeLio.Radios.Common.Connectivity
             this.conn.DataSent += conn_DataSent;
             this.conn.DataReceived += conn_DataReceived;
             this.conn.ByteDataSent += conn_ByteDataSent;
-            ByteDataReceived += ManagedConnection_ByteDataReceived;
-            DataErrorOccurred += ManagedConnection_DataErrorOccurred;
-            DataParseErrorOccurred += ManagedConnection_DataParseErrorOccurred;
+            this.conn.ByteDataReceived += ManagedConnection_ByteDataReceived;
+            this.conn.DataErrorOccurred += ManagedConnection_DataErrorOccurred;
+            this.conn.DataParseErrorOccurred += ManagedConnection_DataParseErrorOccurred;
 
             is_disposed = false;
             // Created stopped; Open and each valid Send arm it.
