@@ -170,7 +170,11 @@ namespace DrabeLio.Radios.Common
 
             //if there's no model info, throw an exception
             if (voiceModelInfo == null)
+            {
+                voiceConnection.ConnectedChanged -= connection_ConnectedChanged;
+                if (dataConnection != null) dataConnection.ConnectedChanged -= connection_ConnectedChanged;
                 throw new GenericRadioException("Unable to communicate with the voice radio.");
+            }
 
         }
 
