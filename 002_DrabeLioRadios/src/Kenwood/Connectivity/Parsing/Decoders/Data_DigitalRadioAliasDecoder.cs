@@ -32,7 +32,7 @@ namespace DrabeLio.Radios.Kenwood.Connectivity.Parsing.Decoders
             string message = (string)KenwoodObjectDecoder.DecodeObject(data.Crop(12), typeof(string));
             message = message.TrimEnd(' ');
 
-            KenwoodRxPacket packet = new Data_DigitalTextMessagePacket(idType1, remoteId, idType2, localId, message);
+            KenwoodRxPacket packet = new Data_DigitalRadioAliasPacket(idType1, remoteId, message);
 
             return packet;
         }
