@@ -1,15 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using DrabeLio.Radios.Common.DataTypes;
 using DrabeLio.Radios.Common.Models;
 using DrabeLio.Radios.Common.RadioFeatures;
 using DrabeLio.Radios.Kenwood;
 using DrabeLio.Radios.Kenwood.Connectivity;
+using DrabeLio.Radios.Kenwood.Connectivity.Parsing.Decoders;
 using DrabeLio.Radios.Kenwood.DataTypes;
 using DrabeLio.Radios.Kenwood.Exceptions;
 using DrabeLio.Radios.Kenwood.Models;
+using DrabeLio.Radios.Kenwood.Protocol.Incoming.BasePackets;
 using Stubs;
 using Xunit;
 
@@ -126,6 +129,19 @@ namespace Tests
             var silent = Radio();
             silent.Silent = true;
             Assert.Throws<KenwoodConnectionException>(() => Transceiver(silent));
+        }
+
+        [Fact]
+        public void GpsDegreesEndTwoDigitsBeforeThePointAndNoFixIsNoPosition()
+        {
+            Func<string, Gps_ResponsePacket> decode = sentence =>
+            {
+                string command = "";
+                return (Gps_ResponsePacket)new Gps_ResponseDecoder().Decode(ref command, typeof(Gps_ResponsePacket), Encoding.ASCII.GetBytes(sentence));
+            };
+            var fix = decode("PKNDS,123519,A,4807.0380,N,01131.000,E,022.4,084.4,230394,003.1,W,U00042,001,V,*6A");
+            Assert.Equal(new[] { 48.1173, 11.5167 }, new[] { Math.Round(fix.Latitude, 4), Math.Round(fix.Longitude, 4) });
+            Assert.False(decode("PKNDS,123519,V,,,,,,,230394,,,U00042,001,V,*6A").HasPosition);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using ValneTia.Logging;
 using DrabeLio.Radios.Kenwood.DataTypes;
 using DrabeLio.Radios.Kenwood.Exceptions;
@@ -109,7 +110,7 @@ namespace DrabeLio.Radios.Kenwood.Connectivity.Parsing.Decoders
             longitude = (data[6] == "E") ? longitude : -longitude;
             double speed = -1;
             // Knots to mph, e.g. 10 knots gives 11.5078; an unparsable speed leaves -1.
-            try { speed = Convert.ToDouble(data[7]) * 1.15078; }
+            try { speed = Convert.ToDouble(data[7], CultureInfo.InvariantCulture) * 1.15078; }
             catch { speed = -1; }
 
             return new Gps_ResponsePacket(hasPosition, latitude, longitude, speed);
@@ -173,12 +174,15 @@ namespace DrabeLio.Radios.Kenwood.Connectivity.Parsing.Decoders
 
         private double ParseCoordinateString(string str)
         {
-            // A string longer than 9 characters has 3 degree digits (longitude), otherwise 2; e.g.
-            // "4807.038" is 48 + 7.038/60 = 48.1173.
-            var degreeString = (str.Length > 9) ? str.Substring(0, 3) : str.Substring(0, 2);
+            // The two digits before the decimal point are whole minutes and the digits before them
+            // are degrees; e.g. "4807.038" is 48 + 7.038/60 = 48.1173.
+            if (string.IsNullOrEmpty(str))
+                return 0;
+            var pointIndex = str.IndexOf('.');
+            var degreeString = str.Substring(0, ((pointIndex < 0) ? str.Length : pointIndex) - 2);
             var minuteString = str.Substring(degreeString.Length);
             var degrees = Convert.ToInt32(degreeString);
-            var minutes = Convert.ToDouble(minuteString);
+            var minutes = Convert.ToDouble(minuteString, CultureInfo.InvariantCulture);
 
             return degrees + (minutes / 60.0);
         }
