@@ -29,9 +29,9 @@ namespace DrabeLio.Radios.Kenwood.Connectivity.Parsing.Decoders
         {
             KenwoodRxPacket pkt = null;
 
-            // With offset 7, function bytes 7 to 10 are read; a shorter icon payload throws an
-            // index error.
-            int offset = (packet_type == typeof(Display_IconDataPacket)) ? 7 : 0;
+            // With offset 7, function bytes 7 to 10 are read. An icon-only payload of six bytes
+            // uses offset 0; its function data is decoded but not used.
+            int offset = (packet_type == typeof(Display_IconDataPacket) && data.Length > 6) ? 7 : 0;
 
             Display_Led.LedColor led = Display_Led.LedColor.None;
 
