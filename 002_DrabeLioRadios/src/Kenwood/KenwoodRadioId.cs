@@ -85,8 +85,8 @@ namespace DrabeLio.Radios.Kenwood
                 }
                 else {
                     DigitalUnitIdType = DigitalIdType.Unit;
-                    // The first character is always dropped, so "U00042" gives 42.
-                    DigitalUnitId = System.Convert.ToInt32(value.Substring(1));
+                    // A leading "U" is dropped, so "U00042" and "00042" both give 42.
+                    DigitalUnitId = System.Convert.ToInt32(value.StartsWith("U") ? value.Substring(1) : value);
                 }
             }
         }
