@@ -76,11 +76,19 @@ namespace DrabeLio.Radios.Kenwood
 				throw new Exception("There was an error connecting to the radio.");
 
 			// Verify the protocol version
-			using(KenwoodVersionVerifier verifier = new KenwoodVersionVerifier(comObject))
+			try
 			{
-				Logger.Debug("-Verifying Kenwood protocol version...");
-				verifier.VerifyIsNewVersion();
-				Logger.Debug("    ...Verified!");
+				using(KenwoodVersionVerifier verifier = new KenwoodVersionVerifier(comObject))
+				{
+					Logger.Debug("-Verifying Kenwood protocol version...");
+					verifier.VerifyIsNewVersion();
+					Logger.Debug("    ...Verified!");
+				}
+			}
+			catch
+			{
+				kConnection.Close();
+				throw;
 			}
 
 			// Wrap the connection with a managed connection (more than one connection can send data as long as it's managed.)
