@@ -1268,8 +1268,10 @@ public class KenwoodTransceiver : GenericTransceiver<ESNData_Kenwood, ResponseCo
     protected override bool DoCancelCurrentCommand(KenwoodManagedConnection connection)
     {
         // The result is logged and returned but not checked with ProcessCommandResponse, so a
-        // failed cancel does not throw. This assumes Send returns a non-null response here.
+        // failed cancel does not throw. A null response from Send counts as a failed cancel.
         KenwoodTxPacketResponse response = connection.Send(new Status_CancelCommandPacket());
+        if (response == null)
+            return false;
         Logger.Debug("Cancelling current command... " + response.Response.ToString() + ".");
         return (response.Response == ResponseCode.Success);
     }
@@ -1278,12 +1280,15 @@ public class KenwoodTransceiver : GenericTransceiver<ESNData_Kenwood, ResponseCo
     {
         // As with cancel, a failed reboot only returns false and does not throw.
         KenwoodTxPacketResponse response = connection.Send(new Status_RebootRadioCommandPacket());
+        if (response == null)
+            return false;
         Logger.Debug("Rebooting radio... " + response.Response.ToString() + ".");
         return (response.Response == ResponseCode.Success);
     }
 
     protected override ESNData_Kenwood DoGetModelInfoForConnection(KenwoodManagedConnection connection)
     {
+        modelInfoFetcher = null;
         connection.DataReceived += new Connection<KenwoodRxPacket, KenwoodTxPacket, KenwoodTxPacketResponse>.PacketDataReceivedHandler(connection_DataReceived);
 
         KenwoodTxPacketResponse response = connection.Send(new Status_GetEsnDataPacket(EsnTypeCode.Kenwood));
