@@ -111,6 +111,7 @@ namespace DrabeLio.Radios.Kenwood
             // -1 lets the first number reply fill in the zone number.
             this.current_zone_number = -1;
             this.current_channel_number = -1;
+            this.returned_commands = 0;
 
             foreach (var packet_template in channel_info_commands)
             {
