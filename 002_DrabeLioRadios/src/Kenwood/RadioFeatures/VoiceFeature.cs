@@ -465,8 +465,8 @@ namespace DrabeLio.Radios.Kenwood.RadioFeatures
 			this.State = SoundState.Idle;
 			// Clearing LastCall makes the next default call key the radio instead of responding.
 			this.LastCall = null;
-			// This send does not check the connection, unlike the call methods.
-			this.voiceConnection.Send(new Report_ToggleSquelchPacket());
+			// This send checks only that a connection exists, not that it is open.
+			if (voiceConnection != null) this.voiceConnection.Send(new Report_ToggleSquelchPacket());
 		}
 	}
 }
