@@ -128,6 +128,9 @@ namespace ValneTia.Common
                 // Cancel our current task
                 CancelTask();
 
+                //Clear any signal left over from a timer that was not waiting when it was cancelled
+                resetEvent.Reset();
+
                 //Mark that we are starting a toggle
                 toggleValue = true;
 
@@ -180,6 +183,8 @@ namespace ValneTia.Common
                 {
                     lock (this)
                     {
+                        //A cancel may have arrived just before the lock was taken
+                        reset = reset || cts.IsCancellationRequested;
                         //Change the state if we didn't reset
                         if (!reset)
                         {
