@@ -26,9 +26,9 @@ namespace ValneTia.Common
         public static string GetResourceText(string resource_name)
         {
             Assembly assembly = Assembly.GetCallingAssembly();
-            // Unlike GetResource, the assembly's full name and a dot are put in front of the given
+            // Unlike GetResource, the assembly's simple name and a dot are put in front of the given
             // name here.
-            Stream stream = assembly.GetManifestResourceStream(assembly.FullName + '.' + resource_name);
+            Stream stream = assembly.GetManifestResourceStream(assembly.GetName().Name + '.' + resource_name);
             var reader = new StreamReader(stream);
             string text = reader.ReadToEnd();
             return text;
