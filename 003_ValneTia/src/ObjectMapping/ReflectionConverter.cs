@@ -166,7 +166,7 @@ namespace ValneTia.ObjectMapping
                                     : ObjectMapper.MapFieldFromRoadmapObjectToObject(itemInfo);
 
                     // Get last element 
-                    var propertyInfoOfMappedObject = innerMapInfo.Last();
+                    var propertyInfoOfMappedObject = innerMapInfo != null ? innerMapInfo.LastOrDefault() : null;
 
                     // Convert the nested element
                     convertedValue = (mappingDirection == ObjectMappingDirection.MapTo)
@@ -252,7 +252,7 @@ namespace ValneTia.ObjectMapping
                                 : ObjectMapper.MapFieldFromRoadmapObjectToObject(roadmapPropertyInfo);
 
             // Use the last info from the map to get the type
-            var mappedTypeInfo = mapInfo.Last();
+            var mappedTypeInfo = mapInfo != null ? mapInfo.LastOrDefault() : null;
             // The last member of the map path decides the target collection type. A roadmap member
             // may be a different collection type from the member it maps to.
             if (mappedTypeInfo != null)
@@ -298,7 +298,7 @@ namespace ValneTia.ObjectMapping
                 else
                 {
                     var readOnlyCollectionType = typeof(ReadOnlyCollection<>).MakeGenericType(mappedItemType);
-                    if (mappedItemType != readOnlyCollectionType)
+                    if (!mappedTypeInfo.GetUnderlyingType().IsAssignableFrom(readOnlyCollectionType))
                         retVal = (IList)Activator.CreateInstance(mappedTypeInfo.GetUnderlyingType(), new object[] { workingListArray });
                     else
                         retVal = (IList)Activator.CreateInstance(readOnlyCollectionType, new object[] { workingListArray });
