@@ -16,8 +16,8 @@ namespace ValneTia.Tasks
         /// <param name="body">The code that will run if the lock is obtained.</param>
         public LockWait(Object obj, TimeSpan timeout, Action<bool> body)
         {
-            // When the lock is not taken within the timeout, body is never called, so it always
-            // receives true.
+            // When the lock is not taken within the timeout, body is still called and
+            // receives false.
             bool lockWasTaken = Monitor.TryEnter(obj, timeout);
             if (lockWasTaken)
             {
@@ -30,6 +30,10 @@ namespace ValneTia.Tasks
                     // The lock is released even when body throws.
                     Monitor.Exit(obj);
                 }
+            }
+            else
+            {
+                body(lockWasTaken);
             }
         }
     }
