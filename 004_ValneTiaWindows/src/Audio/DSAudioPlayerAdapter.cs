@@ -92,6 +92,13 @@ namespace ValneTia.Windows.Audio
 
         public void Stop() {
             CheckNotDisposed();
+            // Audio still held back is passed to the player first.
+            if (needsToBuffer && bufferStream.Length > 0) {
+                needsToBuffer = false;
+                var tBytes = new byte[bufferStream.Length];
+                bufferStream.Read(tBytes);
+                player.Write(tBytes);
+            }
             // Stops only after the audio already written has played out.
             player.StopWhenEmpty();
         }
