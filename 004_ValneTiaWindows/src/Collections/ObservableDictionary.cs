@@ -57,10 +57,10 @@ namespace ValneTia.Windows.Collections
 		public void Add(KeyValuePair<TKey, TValue> item)
 		{
 			_dictionary.Add(item);
-			// Actions are raised without items or indices, so listeners have to reread the whole
+			// Actions are raised without indices, so listeners have to reread the whole
 			// collection.
 			if (CollectionChanged != null)
-				CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add));
+				CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item));
 			if (PropertyChanged != null)
 			{
 				PropertyChanged(this, new PropertyChangedEventArgs("Keys"));
@@ -101,7 +101,7 @@ namespace ValneTia.Windows.Collections
 			if (!result)
 				return false;
 			if (CollectionChanged != null)
-				CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove));
+				CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item));
 			if (PropertyChanged != null)
 			{
 				PropertyChanged(this, new PropertyChangedEventArgs("Keys"));
@@ -134,7 +134,7 @@ namespace ValneTia.Windows.Collections
 			// A duplicate key throws before any event is raised.
 			_dictionary.Add(key, value);
 			if (CollectionChanged != null)
-				CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add));
+				CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, new KeyValuePair<TKey, TValue>(key, value)));
 			if (PropertyChanged != null)
 			{
 				PropertyChanged(this, new PropertyChangedEventArgs("Keys"));
@@ -145,11 +145,13 @@ namespace ValneTia.Windows.Collections
 
 		public bool Remove(TKey key)
 		{
+			TValue removedValue;
+			_dictionary.TryGetValue(key, out removedValue);
 			bool result = _dictionary.Remove(key);
 			if (!result)
 				return false;
 			if (CollectionChanged != null)
-				CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove));
+				CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, new KeyValuePair<TKey, TValue>(key, removedValue)));
 			if (PropertyChanged != null)
 			{
 				PropertyChanged(this, new PropertyChangedEventArgs("Keys"));
@@ -171,13 +173,16 @@ namespace ValneTia.Windows.Collections
 			}
 			set
 			{
-				// Throws for an unknown key, so the indexer cannot add entries, and a null stored
-				// value throws on Equals.
-				if (_dictionary[key].Equals(value))
+				// An unknown key adds a new entry; an equal stored value raises no events.
+				TValue oldValue;
+				bool exists = _dictionary.TryGetValue(key, out oldValue);
+				if (exists && EqualityComparer<TValue>.Default.Equals(oldValue, value))
 					return;
 				_dictionary[key] = value;
 				if (CollectionChanged != null)
-					CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace));
+					CollectionChanged(this, exists
+						? new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, new KeyValuePair<TKey, TValue>(key, value), new KeyValuePair<TKey, TValue>(key, oldValue))
+						: new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, new KeyValuePair<TKey, TValue>(key, value)));
 				if (PropertyChanged != null)
 				{
 					PropertyChanged(this, new PropertyChangedEventArgs("Keys"));
