@@ -11,7 +11,7 @@ namespace ValneTia.Windows.Collections
     /// With this stack the pop and push operations are monitored and events are raised based on the interface contracts.
     /// </summary>
     /// <typeparam name="T">The generic parameter for the stack elements.</typeparam>
-    public class ObservableStack<T> : Stack<T>, INotifyPropertyChanged
+    public class ObservableStack<T> : Stack<T>, INotifyCollectionChanged, INotifyPropertyChanged
         where T : class
     {
         /// <summary>
@@ -80,8 +80,8 @@ namespace ValneTia.Windows.Collections
         }
 
         /// <summary>
-        /// The class does not declare INotifyCollectionChanged, so only code that subscribes to
-        /// this event directly is notified.
+        /// The class declares INotifyCollectionChanged, so bindings and direct subscribers to
+        /// this event are notified.
         /// </summary>
         public virtual event NotifyCollectionChangedEventHandler CollectionChanged;
         
@@ -145,7 +145,7 @@ namespace ValneTia.Windows.Collections
         protected virtual bool ThrowOnInvalidPropertyName
         {
             get { return thorwOnInvalidPropertyName; }
-            private set { thorwOnInvalidPropertyName = value; }
+            set { thorwOnInvalidPropertyName = value; }
         }
     }
 }
