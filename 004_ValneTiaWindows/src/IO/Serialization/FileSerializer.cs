@@ -110,6 +110,7 @@ namespace ValneTia.Windows.IO.Serialization
 			object obj = this;
 			object valhls = null;
 			FieldInfo finfo = null;
+			List<Tuple<object, FieldInfo, object>> boxes = new List<Tuple<object, FieldInfo, object>>();
 			foreach (string objname in objnames)
 			{
 				Type type = obj.GetType();
@@ -195,6 +196,8 @@ namespace ValneTia.Windows.IO.Serialization
 					{
 						if (finfo.FieldType == typeof(string))
 							valhls = "";
+						else if (finfo.FieldType == typeof(IPAddress))
+							valhls = new IPAddress(0L);
 						else
 							valhls = Activator.CreateInstance(finfo.FieldType);
 						finfo.SetValue(obj, valhls);
@@ -203,11 +206,16 @@ namespace ValneTia.Windows.IO.Serialization
 					object tval = GetObjectFromType(value, valhls.GetType());
 					if (tval != null)
 						finfo.SetValue(obj, tval);
+					else if (valhls.GetType().IsValueType)
+						boxes.Add(Tuple.Create(obj, finfo, valhls));
 				}
 				// The next path segment is resolved against the element or field value reached
 				// here.
 				obj = valhls;
 			}
+
+			for (int i = boxes.Count - 1; i >= 0; i--)
+				boxes[i].Item2.SetValue(boxes[i].Item1, boxes[i].Item3);
 
 			return finfo;
 		}
