@@ -127,12 +127,13 @@ namespace ValneTia.Windows.IO.Sockets
                     IAsyncResult connectAsync =
                         socket.BeginConnect(hostEP, new AsyncCallback(BeginConnectCallback), socket);
 
-                    connectTimedOut = connectAsync.AsyncWaitHandle.WaitOne(timeout.Milliseconds, true);
+                    connectTimedOut = !connectAsync.AsyncWaitHandle.WaitOne((int)timeout.TotalMilliseconds, true);
                 }
             }
             catch (Exception ex)
             {
                 Debug.WriteLine("Exception in Socket.Connect: " + ex.Message);
+                if (isWaitingForConnectCallback) BeginConnectCallback(null);
             }
         }
 
@@ -357,6 +358,8 @@ namespace ValneTia.Windows.IO.Sockets
                     //Dispose the async operations
                     recvAsyncOp.Dispose();
                     sendAsyncOp.Dispose();
+
+                    if (Socket != null) Socket.Close();
                 }
             }
 
