@@ -116,7 +116,7 @@ namespace ValneTia.Windows.IO.Sockets
         /// <param name="ar">The results of the async operation.</param>
         private void AcceptSocketCallback(IAsyncResult ar)
         {
-            if (isDisposed) throw new ObjectDisposedException("TCPAsyncSocketServer");
+            if (isDisposed) return;
 
             // Uses the listener passed at BeginAcceptSocket, so the accept ends on the instance
             // that started it even after StartListening replaces the field.
@@ -133,7 +133,7 @@ namespace ValneTia.Windows.IO.Sockets
             finally
             {
                 // Re-armed in finally so that one failed accept does not end the accept loop.
-                AcceptSocket();
+                if (!isDisposed) AcceptSocket();
             }
         }
 
@@ -298,7 +298,22 @@ namespace ValneTia.Windows.IO.Sockets
             {
                 if (disposing)
                 {
+                    timer.Stop();
+                    timer.Dispose();
                     if (listener != null) listener.Server.Close();
+
+                    ISocket[] sockets;
+                    lock (connectedSockets)
+                    {
+                        sockets = connectedSockets.ToArray();
+                        connectedSockets.Clear();
+                    }
+                    foreach (ISocket s in sockets)
+                    {
+                        TCPAsyncSocket t = s as TCPAsyncSocket;
+                        if (t != null) t.Closed -= new OnAsyncSocketEventDel(asyncSocket_OnClose);
+                        if (s.Connected) s.Close();
+                    }
                 }
             }
 
