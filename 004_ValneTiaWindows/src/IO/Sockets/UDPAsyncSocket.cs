@@ -42,7 +42,7 @@ namespace ValneTia.Windows.IO.Sockets {
             reconnectTimer_Elapsed(null, null);
 
             // Retries every 5000 ms for the whole life of the object. While the current socket
-            // still holds the endpoint, Bind normally fails and the attempt is dropped. Once
+            // is still open, the attempt is skipped. Once
             // CleanupSocket has closed it, the next tick binds a new socket.
             reconnectTimer.Interval = 5000;
             reconnectTimer.Elapsed += new System.Timers.ElapsedEventHandler(reconnectTimer_Elapsed);
@@ -64,6 +64,9 @@ namespace ValneTia.Windows.IO.Sockets {
         }
 
         private void TryReconnect() {
+            if (Socket != null) {
+                return;
+            }
             var result = TryConnnect();
             if (result != null) {
                 try {
@@ -140,6 +143,7 @@ namespace ValneTia.Windows.IO.Sockets {
                 }
             }
             catch (Exception) { }
+            Socket = null;
 
             // Any cleanup, including one caused by an error, drops every packet still waiting to
             // be sent.
