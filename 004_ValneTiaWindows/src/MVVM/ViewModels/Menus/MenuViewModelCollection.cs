@@ -35,8 +35,10 @@ namespace ValneTia.Windows.MVVM.ViewModels.Menus
 
             // PushFrame blocks this call in a nested message loop until item_RequestClose clears
             // Continue. It must run on a thread with a dispatcher.
+            DispatcherFrame previousFrame = frame;
             frame = new DispatcherFrame();
             Dispatcher.PushFrame(frame);
+            frame = previousFrame;
 
             return item.DialogResult;
         }
