@@ -61,9 +61,14 @@ namespace ValneTia.Windows.MVVM.ViewModels
         private void item_RequestClose(object sender, EventArgs e)
         {
             WorkspaceViewModel item = (WorkspaceViewModel)sender;
-            // Remove raises a Remove action, which detaches this handler from the closed
+            // RemoveAt raises a Remove action, which detaches this handler from the closed
             // workspace.
-            this.Remove(item);
+            for (int i = 0; i < this.Count; i++)
+                if (ReferenceEquals(this[i], item))
+                {
+                    this.RemoveAt(i);
+                    break;
+                }
         }
 
         /// <summary>
