@@ -146,8 +146,9 @@ namespace CustomSerializer
         string str = (string)obj;
         if (str == null)
           str = "";
-        ms.Write(BitConverter.GetBytes((ushort)str.Length), 0, 2);
-        ms.Write(Encoding.Default.GetBytes(str), 0, str.Length);
+        byte[] bytes = Encoding.Default.GetBytes(str);
+        ms.Write(BitConverter.GetBytes((ushort)bytes.Length), 0, 2);
+        ms.Write(bytes, 0, bytes.Length);
       }
 
       else if (type.IsEnum)
@@ -165,7 +166,7 @@ namespace CustomSerializer
           array = Array.CreateInstance(elementType, 0);
 
         // <type><len><elements>
-        ushort elementtype = GetTypeId(elementType);
+        ushort elementtype = GetTypeId(elementType.IsEnum ? Enum.GetUnderlyingType(elementType) : elementType);
         ms.Write(BitConverter.GetBytes(elementtype), 0, 2);
         ushort len = (ushort)array.Length;
         ms.Write(BitConverter.GetBytes(len), 0, 2);
@@ -191,7 +192,7 @@ namespace CustomSerializer
         }
 
         // <type><len><elements>
-        ushort elementtype = GetTypeId(elementType);
+        ushort elementtype = GetTypeId(elementType.IsEnum ? Enum.GetUnderlyingType(elementType) : elementType);
         ms.Write(BitConverter.GetBytes(elementtype), 0, 2);
         ushort len = (ushort)array.Count;
         ms.Write(BitConverter.GetBytes(len), 0, 2);
