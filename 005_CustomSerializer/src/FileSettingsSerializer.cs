@@ -78,6 +78,7 @@ namespace CustomSerializer
       object currentobj = this;
       object valueobj = null;
       FieldInfo fieldinfo = null;
+      List<object[]> writeback = new List<object[]>();
       foreach (string part in parts)
       {
         Type classtype = currentobj.GetType();
@@ -166,9 +167,14 @@ namespace CustomSerializer
           object obj1 = GetObjectFromType(value, valueobj.GetType());
           if (obj1 != null)
             fieldinfo.SetValue(currentobj, obj1);
+          else if (fieldinfo.FieldType.IsValueType)
+            writeback.Add(new object[] { fieldinfo, currentobj, valueobj });
         }
         currentobj = valueobj;
       }
+
+      for (int n = writeback.Count - 1; n >= 0; n--)
+        ((FieldInfo)writeback[n][0]).SetValue(writeback[n][1], writeback[n][2]);
 
       return fieldinfo;
     }
@@ -333,6 +339,8 @@ namespace CustomSerializer
           FieldInfo[] fields = type.GetFields();
           foreach (FieldInfo field in fields)
           {
+            if (field.IsStatic && field.FieldType == type)
+              continue;
             var name = field.Name;
             object value = field.GetValue(obj);
             if (value != null)
