@@ -90,8 +90,8 @@ namespace PriroDex
                 waveFileReader.Close();
             }
 
-            // Only PCM and GSM 6.10 are handled. For any other encoding pcmData stays null and
-            // streaming or seeking will fail.
+            // Only PCM and GSM 6.10 are handled. For any other encoding pcmData is left empty and
+            // nothing is streamed.
             if (nwaveFormat.Encoding == WaveFormatEncoding.Pcm)
             {
                 // no conversion needed
@@ -144,6 +144,10 @@ namespace PriroDex
                         pcmData = convertedBuffer;
                     }
                 }
+                else
+                {
+                    pcmData = new byte[0];
+                }
         }
         #region IAudioInput Members
 
@@ -156,19 +160,25 @@ namespace PriroDex
         {
             SetPosition(pos);
 
-            // Only the seek is applied when a thread is already running. IsStreaming is set inside
-            // the new thread, so two quick calls can start two threads.
-            if (!IsStreaming)
+            // Only the seek is applied when a thread is already running. An older thread that has
+            // not yet exited stops once it is no longer the current one.
+            lock (this)
             {
-                Thread thread = new Thread(FileStreamerThread);
+                if (!IsStreaming)
+                {
+                    IsStreaming = true;
+                    Thread thread = new Thread(FileStreamerThread);
+                    streamerThread = thread;
 
-                thread.Name = "VOIP_Alvas FileStreamerThread";
-                thread.IsBackground = true;
-                thread.Start();
+                    thread.Name = "VOIP_Alvas FileStreamerThread";
+                    thread.IsBackground = true;
+                    thread.Start();
+                }
             }
         }
 
         bool IsStreaming = false;
+        Thread streamerThread = null;
         private void FileStreamerThread(Object obj)
         {
             FileLogLib.FileLog.Debug("Thread Start: FileStreamerThread");
@@ -187,7 +197,7 @@ namespace PriroDex
             float packetMS = 1000 / packetspersec;
             int sleepMS = (int)packetMS;
 
-            while ((recordingPosition < pcmData.Length) && IsStreaming)
+            while ((recordingPosition < pcmData.Length) && IsStreaming && (streamerThread == Thread.CurrentThread))
             {
                 // The sleep comes before each send, so the first chunk is delayed by one packet
                 // interval.
@@ -195,9 +205,10 @@ namespace PriroDex
 
 
                 // The last chunk is shorter when fewer than 4000 bytes are left.
-                uint bytestoCopy = (uint)((sizeInBytesToTx < (pcmData.Length - recordingPosition)) ? sizeInBytesToTx : (pcmData.Length - recordingPosition));
+                uint copyPosition = recordingPosition;
+                uint bytestoCopy = (uint)((sizeInBytesToTx < (pcmData.Length - copyPosition)) ? sizeInBytesToTx : (pcmData.Length - copyPosition));
                 byte[] data = new byte[bytestoCopy];
-                System.Array.Copy(pcmData, recordingPosition, data, 0, bytestoCopy);
+                System.Array.Copy(pcmData, copyPosition, data, 0, bytestoCopy);
                 if (data.Length > 0)
                 {
                     if (OnFileStreamerNewData != null)
@@ -209,8 +220,14 @@ namespace PriroDex
                 recordingPosition += bytestoCopy;
                 packetCounter++;
             }
-            IsStreaming = false;
-            UpdateState();
+            lock (this)
+            {
+                if (streamerThread == Thread.CurrentThread)
+                {
+                    IsStreaming = false;
+                    UpdateState();
+                }
+            }
         }
 
         /// <summary>
