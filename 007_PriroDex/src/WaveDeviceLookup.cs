@@ -18,6 +18,7 @@ namespace PriroDex
         static Timer timer;
         static int lastCount = 0;
         static string MicrosoftSoundMapperStr = "";
+        static string MicrosoftSoundMapperInStr = "";
 
         /// <summary>
         /// The first refresh runs synchronously so the lists are filled before any lookup; the
@@ -67,11 +68,11 @@ namespace PriroDex
                             devInfo.WinMMId = n;
                         }
 
-                        // Both refreshes write this name; whichever runs last, which is output,
-                        // decides the value.
+                        // The input mapper name is kept in its own field, apart from the output
+                        // mapper name.
                         if (n == -1)
                         {
-                            MicrosoftSoundMapperStr = caps.ProductName;
+                            MicrosoftSoundMapperInStr = caps.ProductName;
                         }
                     }
                     catch 
@@ -173,7 +174,7 @@ namespace PriroDex
                 throw new ArgumentNullException("Name cannot be null.");
             }
 
-            if (name.ToLower() == MicrosoftSoundMapperStr.ToLower())
+            if (name.ToLower() == MicrosoftSoundMapperInStr.ToLower())
             {
                 return InputList.Count > 1;
             }
