@@ -115,7 +115,7 @@ namespace PriroDex
                     data.isIntercom = isIntercom;
                     // Counted after this entry is enabled, so >= 2 means another enabled stream
                     // has the same radio id. Only the new stream gets the flag.
-                    data.hasDuplicateFromRadioId = fromRadioId != 0 ? hash.Values.Count(d => d.enabled && d.fromRadioId == fromRadioId) >= 2 : false;
+                    data.hasDuplicateFromRadioId = fromRadioId != 0 ? GetAllPlayers().Count(d => d.enabled && d.fromRadioId == fromRadioId) >= 2 : false;
                     // Runs after the fields above are set, so the handler can base priority and
                     // volume on them.
                     if (OnSetAudioProperties != null) OnSetAudioProperties(data);
