@@ -89,7 +89,7 @@ namespace Tests
             var position = (StandardLocationImmediateReport)Read(Frame(0x08, 0xA002, report, false));
             Assert.Equal(IPAddress.Parse("10.0.0.7"), position.RadioIp);
             Assert.True(position.GPS.GPSAvailable);
-            Assert.Equal(new DateTime(26, 3, 15, 12, 34, 56), position.GPS.Date);
+            Assert.Equal(new DateTime(2026, 3, 15, 12, 34, 56), position.GPS.Date);
             Assert.Equal(-45.5, position.GPS.Latitude, 6);
             Assert.Equal(-73.25, position.GPS.Longitude, 6);
             Assert.Equal(11.51, position.GPS.SpeedMph, 6);

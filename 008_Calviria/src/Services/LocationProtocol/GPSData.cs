@@ -120,9 +120,9 @@ namespace Calviria.Services.LocationProtocol
                 byte day = DigitUtil.ReadDigitsAsByte(reader, 2);
                 byte month = DigitUtil.ReadDigitsAsByte(reader, 2);
                 byte year = DigitUtil.ReadDigitsAsByte(reader, 2);
-                // DateTime throws ArgumentOutOfRangeException for a year, month or day of 00 or
-                // for out-of-range fields, and the year is used as its raw two-digit value.
-                DateTime gps_date = new DateTime(year, month, day, hour, minute, second);
+                // DateTime throws ArgumentOutOfRangeException for a month or day of 00 or
+                // for out-of-range fields, and the two-digit year is taken as being in the 2000s.
+                DateTime gps_date = new DateTime(2000 + year, month, day, hour, minute, second);
                 // The cast does not check the byte, so any value is accepted.
                 CardinalDir dir = (CardinalDir)reader.ReadByte();
                 double latitude  = ReadLatitude(reader);
