@@ -37,7 +37,10 @@ namespace Calviria.Services.RadioControl
                 writer.Write(request.ZoneNumber);
                 writer.Write(request.ChannelNumber);
                 // The radio only supports 16 unicode characters.
-                writer.Write(new byte[32]);
+                var name = request.ChannelName ?? "";
+                var nameBytes = new byte[32];
+                Encoding.Unicode.GetBytes(name, 0, Math.Min(name.Length, 16), nameBytes, 0);
+                writer.Write(nameBytes);
             }
 
             public override ChannelAliasRequest Unserialize(Stream stream)
