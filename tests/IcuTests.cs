@@ -79,11 +79,15 @@ namespace Tests
                     Assert.Equal(0, current.SoloLicenses);
                     Assert.Equal("", current.LicenseKey);
 
-                    // Set: a name and an account, saved; a second set within 5 s goes unanswered.
-                    Assert.Equal(ICU_ERROR.ERROR_NONE, ((ICUSetSettingsResponse)ask(Set(current, "Gateway ICU"))).error);
+                    // Set: a name and an account, saved, with no new admin password (the admin
+                    // keeps the one he logged in with); a second set within 5 s goes unanswered.
+                    var named = Set(current, "Gateway ICU");
+                    named.AdminPassword = "";
+                    Assert.Equal(ICU_ERROR.ERROR_NONE, ((ICUSetSettingsResponse)ask(named)).error);
                     string saved = File.ReadAllText(Path.Combine(gateway.Dir, "ServerSettings.cfg"));
                     Assert.Contains("GatewayName = \"Gateway ICU\"", saved);
                     Assert.Contains("\"dispatcher\"", saved);
+                    Assert.Equal(ICU_ERROR.ERROR_RADIOBUSY, ((ICUGetSettingsResponse)ask(new ICUGetSettings { LoginPassword = "admin" })).error);
                     Assert.Null(ask(Set(current, "Too Soon")));
 
                     // The licence decides: a key the gateway refuses, another radio type.

@@ -436,7 +436,7 @@ namespace TurboVUi
                 if (obj.Accounts != null && obj.Accounts.Length > 0)
                 {
                     TurboVUi_Gateway_Server.accountManager.ClearAccounts();
-                    TurboVUi_Gateway_Server.accountManager.AddUserAccount(new UserAccount("admin", obj.AdminPassword, true), false);
+                    TurboVUi_Gateway_Server.accountManager.AddUserAccount(new UserAccount("admin", string.IsNullOrEmpty(obj.AdminPassword) ? obj.LoginPassword : obj.AdminPassword, true), false);
                     foreach (var a in obj.Accounts)
                         TurboVUi_Gateway_Server.accountManager.AddUserAccount(new UserAccount(a.User, a.Pass, false), false);
 
