@@ -63,8 +63,8 @@ namespace TurboVUi
         }
 
 		/// <summary>
-		/// Each record holds device index, mixer type, line name, mute, selected, control type and
-		/// value. The control name is not included, unlike the eight fields SetMixerState reads.
+		/// Each record holds device index, mixer type, line name, mute, selected, control name,
+		/// control type and value, matching the eight fields SetMixerState reads.
 		/// </summary>
 		public List<object[]> GetMixerState()
 		{
@@ -112,6 +112,7 @@ namespace TurboVUi
 								vals.Add(ln.Name);
 								vals.Add(ln.Mute);
 								vals.Add(ln.Selected);
+								vals.Add(c.Name);
 								vals.Add(ct_Type);
 								vals.Add(ct_Value);
 
