@@ -101,11 +101,12 @@ namespace TurboVUi
         {
             if (this.IsConnectionValid && this.client.IsConnected())
             {
-                // While a call is open, every audio chunk repeats the transmit request before its
+                // While a call is open, the first audio chunk repeats the transmit request before its
                 // data.
                 if (shouldBeTransferring)
                 {
                     client.TransmitRequest(AUDIO_DIRECTION.D2C, User.CreateUnknownId(), aid, null);
+                    shouldBeTransferring = false;
                 }
                 this.client.TransmitData(pcmData);
             }
