@@ -147,6 +147,7 @@ namespace TurboVUi
                 });
 
                 Thread guiThread = new Thread(aThread);
+                guiThread.SetApartmentState(ApartmentState.STA);
                 // As a background thread, the GUI does not keep the process alive once the service
                 // host ends.
                 guiThread.IsBackground = true;
