@@ -104,8 +104,8 @@ namespace TurboVUi.Radio_Adapters.Calviria.Mobile
 			}
 			else if (info.CallStatus == CalviriaMobileCallManager.CallStatus.Receiving)
 			{
-				dst = RadioIdType.Private;
-				src = this.GetRadioIdType(info.CallType);
+				src = RadioIdType.Private;
+				dst = this.GetRadioIdType(info.CallType);
 			}
 
 			var fromRadioId = new RadioId(info.SrcId, src, RadioIdDisplayType.Dec);
