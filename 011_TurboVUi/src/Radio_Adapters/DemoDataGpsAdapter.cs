@@ -241,9 +241,10 @@ namespace TurboVUi.Radio_Adapters
             testCurrentRadio = (testCurrentRadio + 1) % testTotalRadios;
             // This check guards against a tick that arrives after the test has been disabled and
             // the path array emptied.
-            if (testCurrentRadio < radioPaths.Length)
+            CircularRadioPath[] paths = radioPaths;
+            if (testCurrentRadio < paths.Length)
             {
-                LRRPReportDocumentBody location = radioPaths[testCurrentRadio].GetLocation();
+                LRRPReportDocumentBody location = paths[testCurrentRadio].GetLocation();
                 
                 // send out gps event
                 if (innerOnReceiveGPS != null)
@@ -406,12 +407,16 @@ namespace TurboVUi.Radio_Adapters
         }
 
         /// <summary>
-        /// Only demo timers are stopped here. The stop request is not passed on to the wrapped
-        /// IRadioGPS.
+        /// Demo timers are stopped here. For radios without a demo path the stop request is passed
+        /// on to the wrapped IRadioGPS.
         /// </summary>
         public void StopTriggeredPositionUpdates(uint radioId)
         {
             StopTriggeredDemoTimer(radioId);
+            if (!UseDemoDataFor(radioId))
+            {
+                radioGps.StopTriggeredPositionUpdates(radioId);
+            }
         }
 
         #endregion
