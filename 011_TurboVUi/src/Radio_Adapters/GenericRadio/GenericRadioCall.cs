@@ -39,7 +39,7 @@ namespace TurboVUi.Radio_Adapters.GenericRadio
             if (transceiverVoice != null)
                 this.transceiver.TransceiverConnected += transceiver_TransceiverConnected;
             // If already connected, the connect event may not fire again, so hooks are made now.
-            if(transceiver.IsConnected)
+            if(transceiverVoice != null && transceiver.IsConnected)
                 transceiver_TransceiverConnected();
         }
     
@@ -122,8 +122,8 @@ namespace TurboVUi.Radio_Adapters.GenericRadio
 
         private void ProcessCallerId(SoundState state)
         {
-            // Repeated states are dropped, so listeners hear each change only once.
-            if (lastState == state) return;
+            // Repeated states with no new caller ID are dropped, so listeners hear each change only once.
+            if (lastState == state && (state == SoundState.Idle || ReferenceEquals(currentCall, detectedCall))) return;
             // A direct caller-ID update cancels any pending sound-state callback so it cannot undo
             // this change.
             StopDelayedCallback();
