@@ -51,9 +51,9 @@ namespace TurboVUi.Radio_Adapters.GenericRadio
 
             //Register Events
             if (transceiverStatus != null) this.transceiver.TransceiverConnected += new TransceiverConnectionChangeHandler(transceiver_TransceiverConnected);
-            // Unlike the status hook above, this has no null check, so a transceiver without
-            // IDataEnabledRadio throws here.
-            transceiverData.GenericStatusMessageReceived += new GenericStatusMessageReceivedHandler(transceiverData_GenericStatusMessageReceived);
+            // Like the status hook above, this is registered only when the transceiver
+            // implements IDataEnabledRadio.
+            if (transceiverData != null) transceiverData.GenericStatusMessageReceived += new GenericStatusMessageReceivedHandler(transceiverData_GenericStatusMessageReceived);
 
             //Check if the radio is already connected; if it is, the 
             //function that checks for the 'Connected' event won't catch
