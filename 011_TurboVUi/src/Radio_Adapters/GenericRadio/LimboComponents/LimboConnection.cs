@@ -90,10 +90,12 @@ namespace TurboVUi.Radio_Adapters.GenericRadio.LimboComponents
         public void SetComponent(IRadioConnection component)
         {
             // The connection must be assigned before leaving limbo, so events register on the new
-            // component. A previously set connection is replaced without being disposed or
-            // unsubscribed.
+            // component. A previously set connection is unsubscribed and replaced without being
+            // disposed.
+            UnregisterEvents();
             this.connection = component;
-            this.IsInLimbo = false;            
+            isInLimbo = false;
+            RegisterEvents();
         }
 
         #endregion
