@@ -276,6 +276,7 @@ namespace TurboVUi.Radio_Adapters.GenericRadio.LimboComponents
         /// </summary>
         public void SetComponent(IRadioFunctions component)
         {
+            UnregisterEvents(); //Unhook the previous source before it is replaced
             this.functions = component;
             IsInLimbo = false;
         }
