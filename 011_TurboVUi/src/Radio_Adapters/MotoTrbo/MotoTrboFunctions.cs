@@ -61,6 +61,8 @@ namespace TurboVUi.Radio_Adapters.MotoTrbo
 		{
 			#region ReWrite: IndicatorBlinkTick
 			bool SendBlinks = false;
+			IndicatorIdType[] blinkKeys = null;
+			bool[] blinkValues = null;
 			lock (blinkLock)
 			{
 				if (blinkStates.Count > 0)
@@ -72,13 +74,15 @@ namespace TurboVUi.Radio_Adapters.MotoTrbo
 						blinkStates[key.Key] = !key.Value;
 					}
 					SendBlinks = true;
+					blinkKeys = blinkStates.Keys.ToArray();
+					blinkValues = blinkStates.Values.ToArray();
 				}
 			}
 			
-			// The keys and values are read after the lock is released, so a concurrent indicator
-			// update can change them between the two ToArray calls.
+			// The keys and values are copied together under the lock, so a concurrent indicator
+			// update cannot change them between the two ToArray calls.
 			if (SendBlinks && OnIndicatorUpdate != null)
-				OnIndicatorUpdate(iradio, blinkStates.Keys.ToArray(), blinkStates.Values.ToArray());
+				OnIndicatorUpdate(iradio, blinkKeys, blinkValues);
 			#endregion
 		}
 		/// <summary>
