@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading;
 using AsyncSocket;
@@ -152,6 +153,11 @@ namespace Tests
             Assert.False(radio.Call.DefaultCall());
             Assert.False(radio.Functions.SetZoneChan(1, 1));
             Assert.Empty(radio.Functions.GetAllZonesChans());
+            // Replaced, it frees its GPS port.
+            Func<bool> gpsPortBound = () => IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners().Any(e => e.Port == 4001);
+            Assert.True(gpsPortBound());
+            server.StartRadio(RadioConnectionType.None);
+            Assert.True(Net.WaitFor(() => !gpsPortBound(), 5000), "GPS port still bound");
         }
 
         [Fact]

@@ -107,5 +107,8 @@ namespace TurboVUi.Radio_Adapters.MotoTrbo
         public void StopTriggeredPositionUpdates(uint radioId)
         { motoTrboGPS.SendTriggeredLocationStop(radioId); }
 
+        public void Dispose()
+        { motoTrboGPS.Dispose(); }
+
     }
 }

@@ -141,6 +141,7 @@ namespace TurboVUi.Radio_Adapters.MotoTrbo
 			Mototrbo_Controller.Close();
 			tms.Dispose();
 			remoteControl.Dispose();
+			gpsAdapter.Dispose();
 		}
 
 		#endregion
