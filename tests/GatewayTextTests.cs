@@ -133,7 +133,7 @@ namespace Tests
         static TextMessageManager Queue(FakeTextMsg text, List<Tuple<ushort, GwTMSSStatus>> states)
         {
             var radio = new ProxyRadio(new TextRadio(text), new DemoDataGpsAdapter(new EmptyGps(), new DemoDataGpsAdapter.RadioPathAndId[0]));
-            var queue = new TextMessageManager(radio) { ProxyRadio = radio };
+            var queue = new TextMessageManager(radio);
             queue.TmsStatusUpdate += (msg, id, retry, status, client) => { lock (states) states.Add(Tuple.Create(id, status)); };
             return queue;
         }
@@ -173,7 +173,8 @@ namespace Tests
                 queue.AddMessage(Text(group, "group", due));
                 Assert.True(Net.WaitFor(() => { lock (ordered.Sent) return ordered.Sent.Count == 2; }, 15000));
                 Assert.Equal(new[] { "group", "private" }, ordered.Sent);
-                Assert.True(Reached(orderedStates, GwTMSSStatus.tmsstSuccess, 5000));
+                // Both succeed: the group text once sent, the private one once acked.
+                Assert.True(Net.WaitFor(() => { lock (orderedStates) return orderedStates.Count(s => s.Item2 == GwTMSSStatus.tmsstSuccess) == 2; }, 5000));
 
                 // No ack within 10 s.
                 Assert.True(Reached(silentStates, GwTMSSStatus.tmsstWaitingAck, 10000));

@@ -45,7 +45,7 @@ namespace TurboVUi
       if (radio == null)
         throw new ArgumentNullException("radio");
 
-      this.proxyRadio = radio;
+      this.ProxyRadio = radio;
       this.messages = new List<QueuedMessageWrapper>();
       this.receivedAckForTmsID = new AutoResetEvent(false);
       this.stopSignal = new ManualResetEvent(false);
@@ -241,6 +241,7 @@ namespace TurboVUi
         {
           // The out argument writes straight into TmsIDLookingForAckOn, so the ack handler always
           // compares against the ID from the latest attempt. A failed attempt sets it to 0.
+          this.receivedAckForTmsID.Reset();
           result = TrySendPrivateMessage(message, retryAttempt, out TmsIDLookingForAckOn);
         }
 
