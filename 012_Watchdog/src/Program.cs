@@ -61,6 +61,8 @@ namespace Watchdog
                 }
                 catch (Exception)
                 {
+                    try { if (port != null) port.Dispose(); } catch { }
+                    port = null;
                 }
             }
         }
