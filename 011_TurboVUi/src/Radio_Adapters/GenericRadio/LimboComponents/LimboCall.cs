@@ -61,6 +61,7 @@ namespace TurboVUi.Radio_Adapters.GenericRadio.LimboComponents
 
         public void SetComponent(IRadioCall component)
         {
+            UnregisterEvents(); //Unhook the previous source before it is replaced
             call = component;
             IsInLimbo = false;
         }

@@ -171,6 +171,7 @@ namespace TurboVUi.Radio_Adapters.GenericRadio.LimboComponents
         /// </summary>
         public void SetComponent(IRadioGPS component)
         {
+            UnregisterEvents(); //Unhook the previous source before it is replaced
             this.gps = component;
             this.IsInLimbo = false;
         }

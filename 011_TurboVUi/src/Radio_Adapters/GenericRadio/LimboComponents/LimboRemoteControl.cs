@@ -114,6 +114,7 @@ namespace TurboVUi.Radio_Adapters.GenericRadio.LimboComponents
 
 		public void SetComponent(IRadioRemoteControl component)
 		{
+			UnregisterEvents(); //Unhook the previous source before it is replaced
 			this.remote = component;
 			this.IsInLimbo = false;
 		}
