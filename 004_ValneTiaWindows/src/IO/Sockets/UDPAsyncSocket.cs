@@ -92,7 +92,10 @@ namespace ValneTia.Windows.IO.Sockets {
                 return result;
             }
             catch (Exception) {
-                result.Shutdown(SocketShutdown.Both);
+                try {
+                    result.Shutdown(SocketShutdown.Both);
+                }
+                catch (SocketException) { }
                 result.Close();
                 result = null;
             }
@@ -138,7 +141,10 @@ namespace ValneTia.Windows.IO.Sockets {
             try {
                 var socket = Socket;
                 if (socket != null) {
-                    socket.Shutdown(SocketShutdown.Both);
+                    try {
+                        socket.Shutdown(SocketShutdown.Both);
+                    }
+                    catch (SocketException) { }
                     socket.Close();
                 }
             }
