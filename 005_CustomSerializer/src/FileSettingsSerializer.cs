@@ -159,6 +159,8 @@ namespace CustomSerializer
           {
             if(fieldinfo.FieldType == typeof(string))
               valueobj = "";
+            else if(fieldinfo.FieldType == typeof(System.Net.IPAddress))
+              valueobj = new System.Net.IPAddress(0L);
             else
               valueobj = Activator.CreateInstance(fieldinfo.FieldType);
             fieldinfo.SetValue(currentobj, valueobj);
