@@ -406,6 +406,8 @@ namespace ValneTia.Windows.IO.Serialization
 
 					foreach (FieldInfo finfo in fields)
 					{
+						if (finfo.IsStatic && finfo.FieldType == type)
+							continue;
 						string name = finfo.Name;
 						object child = finfo.GetValue(obj);
 						if (child != null)
