@@ -1,4 +1,4 @@
-using PelneRa;
+using MiscUtil;
 using MiscUtil.IO;
 using System;
 using System.Globalization;

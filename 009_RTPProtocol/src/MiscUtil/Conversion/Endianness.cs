@@ -5,6 +5,9 @@ namespace MiscUtil.Conversion
     /// </summary>
     public enum Endianness
     {
+        /// <summary>
+        /// LittleEndian is 0, the default for an unset value.
+        /// </summary>
         LittleEndian,
         BigEndian,
     }

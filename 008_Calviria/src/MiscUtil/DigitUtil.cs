@@ -2,7 +2,7 @@ using System.Globalization;
 using System.Text;
 using MiscUtil.IO;
 
-namespace PelneRa
+namespace MiscUtil
 {
     /// <summary>
     /// Reads numbers written as a fixed count of ASCII characters, such as "045" or "30.5000".
