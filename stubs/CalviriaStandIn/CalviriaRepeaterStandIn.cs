@@ -231,7 +231,7 @@ namespace CalviriaStandIn
 
         private static GPSData Position(double lat, double lon)
         {
-            return new GPSData { GPSAvailable = true, Date = new DateTime(26, 12, 13, 12, 0, 0), Latitude = lat, Longitude = lon, Direction = GPSData.CardinalDir.North };
+            return new GPSData { GPSAvailable = true, Date = new DateTime(2026, 12, 13, 12, 0, 0), Latitude = lat, Longitude = lon, Direction = GPSData.CardinalDir.North };
         }
 
         private void HandleVoice(byte[] data)
