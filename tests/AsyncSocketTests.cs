@@ -71,6 +71,9 @@ namespace Tests
                 data.Reply(new EchoReply { Text = msg.Text + " back", Number = msg.Number + 1 }));
 
             var client = Net.Connect(port);
+            // The listener reads an accepted socket before it joins its connection to it: a
+            // request sent before the join is not seen until more data comes.
+            Assert.True(Net.WaitFor(() => listener.GetActiveConnections().Length == 1, 5000));
             var reply = client.SendObjectToServerWait(new EchoRequest { Text = "hello", Number = 41 }, TimeSpan.FromSeconds(5)) as EchoReply;
 
             Assert.NotNull(reply);
