@@ -94,8 +94,7 @@ namespace TurboVUi.Radio_Adapters.GenericRadio.LimboComponents
             // disposed.
             UnregisterEvents();
             this.connection = component;
-            isInLimbo = false;
-            RegisterEvents();
+            this.IsInLimbo = false;            
         }
 
         #endregion
