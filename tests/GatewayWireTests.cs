@@ -66,6 +66,16 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void NullNestedObjectsAndLongArraysReadBack()
+        {
+            // A reply with no user or account: the fields after them keep their values.
+            var reply = new LoginReply(null, LOGIN_REPLY.DEMO_SUCCESSFUL, null, 3, 4, 5, 6, RadioConnectionType.None, true, MobileMappingMode.LowAccuracy);
+            var got = (LoginReply)CompactSerializer.Deserialize(CompactSerializer.Serialize(reply));
+            Assert.Equal(new object[] { LOGIN_REPLY.DEMO_SUCCESSFUL, (byte)3, 4, 5, 6, true }, new object[] { got.response, got.trialTimeout, got.serverMajorVersion, got.serverMinorVersion, got.serverBuildVersion, got.mobileMappingEnabled });
+            Assert.Equal(new long[] { -1, 1L << 40 }, (long[])CompactSerializer.Deserialize(CompactSerializer.Serialize(new long[] { -1, 1L << 40 })));
+        }
+
         static (SocketListener, int) Gateway()
         {
             int port = Net.FreeTcpPort();

@@ -33,6 +33,7 @@ namespace CustomSerializer
       RegisterType(11, typeof(string), typeof(String));
       RegisterType(12, typeof(Array));
       RegisterType(13, typeof(ENUM_PLACEHOLDER));
+      RegisterType(14, typeof(long), typeof(Int64));
     }
 
     public static void RegisterType(int uid, Type type1)
@@ -199,11 +200,11 @@ namespace CustomSerializer
         for (int n = 0; n < array.Count; n++)
           AddToStream(ms, array[n], elementType, false);
       }
-      // Serialize complex object
-      else if (obj == null)
-        ms.Write(BitConverter.GetBytes(GetTypeId(typeof(NULL_PLACEHOLDER))), 0, 2);
+      // Serialize complex object; a null one is written as a new one, as the reader returns it
       else
       {
+        if (obj == null)
+          obj = Activator.CreateInstance(type);
         System.Reflection.FieldInfo[] fields = type.GetFields();
         for (int n = 0; n < fields.Length; n++)
         {
