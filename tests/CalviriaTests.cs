@@ -76,8 +76,8 @@ namespace Tests
 
             var digitalConfig = new BroadcastStatusConfigRequest(new[] {
                 new BroadcastStatusConfigRequest.BroadcastConfiguration(true, BroadcastStatusConfigRequest.BroadcastConfiguration.Target.RepeaterBroadcastTxStatus),
-                new BroadcastStatusConfigRequest.BroadcastConfiguration(true, BroadcastStatusConfigRequest.BroadcastConfiguration.Target.BroadcastTxStatus) });
-            Assert.Equal(Frame(0x02, 0x10C9, new byte[] { 0x02, 0x02, 0x01, 0x00, 0x01 }, true), serializer.Serialize(digitalConfig));
+                new BroadcastStatusConfigRequest.BroadcastConfiguration(true, BroadcastStatusConfigRequest.BroadcastConfiguration.Target.BroadcastRxStatus) });
+            Assert.Equal(Frame(0x02, 0x10C9, new byte[] { 0x02, 0x02, 0x01, 0x01, 0x01 }, true), serializer.Serialize(digitalConfig));
 
             var tx = (RepeaterBroadcastTxStatus)Read(Frame(0x02, 0xB845, new byte[] { 0, 0, 0x0B, 0, 1, 0, 1, 0, 100, 0, 0, 0, 5, 0, 0, 0 }, true));
             Assert.Equal(RepeaterBroadcastTxStatus.RepeaterStatus.RepeaterLocalPTTTx, tx.Status);

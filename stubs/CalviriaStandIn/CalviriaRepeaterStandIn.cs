@@ -8,6 +8,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -56,6 +57,8 @@ namespace CalviriaStandIn
         private readonly RTPSerializer rtpReader = new RTPSerializer();
         private readonly Timer timer;
         private uint textSequence;
+        /// <summary>Rx status is broadcast once the gateway asks for it.</summary>
+        private volatile bool rxStatus;
 
         public CalviriaRepeaterStandIn(IPAddress gateway, RepeaterNetworkInfo.SlotConfig ports, uint repeaterId, byte slot, byte caiNetwork)
         {
@@ -176,8 +179,11 @@ namespace CalviriaStandIn
             var ack = RadioAnswers.RemoteControl(message, Registered);
             if (ack != null)
                 yield return ack;
-            else if (message is BroadcastStatusConfigRequest)
+            else if (message is BroadcastStatusConfigRequest config)
+            {
+                rxStatus = config.Configuration.Any(c => c.ShouldNotify && c.ConfigTarget == BroadcastStatusConfigRequest.BroadcastConfiguration.Target.BroadcastRxStatus);
                 yield return new BroadcastStatusConfigReply(true);
+            }
             else if (message is AnalogBroadcastStatusConfigRequest)
                 yield return new AnalogBroadcastStatusConfigReply(true);
             else if (zoneChannel != null)
@@ -257,14 +263,16 @@ namespace CalviriaStandIn
         /// <summary>A radio talks to a group: 8 kHz 16-bit PCM, sent in real time.</summary>
         public void Call(uint source, uint group, byte[] pcm)
         {
-            Send(ServiceType.RadioControlProtocol, new BroadcastRxStatus(BroadcastRxStatus.Process.VoiceRx, CallType.Group, group, source));
+            if (rxStatus)
+                Send(ServiceType.RadioControlProtocol, new BroadcastRxStatus(BroadcastRxStatus.Process.VoiceRx, CallType.Group, group, source));
             var voice = links[ServiceType.Voice];
             foreach (var packet in rtp.Serialize(new VoicePacket(pcm, true, slot, group, CallType.Group)))
             {
                 SendRaw(voice, packet.PacketData);
                 Thread.Sleep(20);
             }
-            Send(ServiceType.RadioControlProtocol, new BroadcastRxStatus(BroadcastRxStatus.Process.CallEnd, CallType.Group, group, source));
+            if (rxStatus)
+                Send(ServiceType.RadioControlProtocol, new BroadcastRxStatus(BroadcastRxStatus.Process.CallEnd, CallType.Group, group, source));
         }
 
         /// <summary>A radio sends a text to the gateway.</summary>

@@ -149,7 +149,7 @@ namespace Calviria.Repeater
 
         /// <summary>
         /// Picks the config request that matches the repeater's signal type. Digital asks for both
-        /// repeater Tx status and Tx status broadcasts. A send failure is only logged, and the next
+        /// repeater Tx status and Rx status broadcasts. A send failure is only logged, and the next
         /// tick tries again.
         /// </summary>
         private void SendConfigurationMessages()
@@ -163,7 +163,7 @@ namespace Calviria.Repeater
                             true, BroadcastStatusConfigRequest.BroadcastConfiguration.Target.RepeaterBroadcastTxStatus
                         ),
                         new BroadcastStatusConfigRequest.BroadcastConfiguration(
-                            true, BroadcastStatusConfigRequest.BroadcastConfiguration.Target.BroadcastTxStatus
+                            true, BroadcastStatusConfigRequest.BroadcastConfiguration.Target.BroadcastRxStatus
                         )
                     });
                     break;
