@@ -160,6 +160,28 @@ namespace Tests
 
         static readonly IPEndPoint Repeater = new IPEndPoint(IPAddress.Parse("127.0.0.9"), 30001);
 
+        /// <summary>
+        /// A repeater link that answers a radio check at once, with the checked radio's ack (OK
+        /// for the online radio) and then another radio's OK.
+        /// </summary>
+        class CheckAnsweringConnection : ICalviriaRepeaterServiceConnection
+        {
+            public uint Online;
+            public event AudioReceivedHandler AudioReceived;
+            public event PacketReceivedHandler PacketReceived;
+            public event ConnectionStateChangedHandler ConnectionStateChanged;
+            public ServiceType ServiceType { get { return ServiceType.RadioControlProtocol; } }
+            public bool IsConnected { get { return true; } }
+            public void SendPacket(HSTRPType type, object packet)
+            {
+                var check = packet as RadioCheck;
+                if (check == null) return;
+                PacketReceived(this, Packet(HSTRPType.None, 1, new RadioCheckAck(check.RadioId == Online ? RCPResultCode.OK : RCPResultCode.NoContact, check.RadioId)));
+                PacketReceived(this, Packet(HSTRPType.None, 2, new RadioCheckAck(RCPResultCode.OK, check.RadioId + 100)));
+            }
+            public void Dispose() { }
+        }
+
         static HSTRPPacket Packet(HSTRPType type, ushort sequence, object payload = null, uint? repeaterId = null)
         {
             var header = new HSTRPHeader(type, sequence);
@@ -235,6 +257,16 @@ namespace Tests
                 Assert.True(Net.WaitFor(() => !connection.IsConnected, 5000));
                 Assert.Equal(new[] { true, false }, changes);
             }
+        }
+
+        [Fact]
+        public void RadioCheckTakesItsOwnRadiosAckThoughItComesAtOnce()
+        {
+            var connection = new CheckAnsweringConnection { Online = 20 };
+            var remote = new TurboVUi.Radio_Adapters.Calviria.Repeater.CalviriaRepeaterRemoteControlAdapter(10,
+                new CalviriaRepeaterRadioRegistrationService(connection, TimeSpan.Zero, 10), new CalviriaRadioControlService(connection));
+            Assert.True(remote.RemoteRadioCheck(20));
+            Assert.False(remote.RemoteRadioCheck(21));
         }
 
         [Fact]

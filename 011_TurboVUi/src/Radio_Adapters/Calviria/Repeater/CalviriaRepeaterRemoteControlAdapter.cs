@@ -232,9 +232,8 @@ namespace TurboVUi.Radio_Adapters.Calviria.Repeater
 		public bool RemoteRadioCheck(uint id)
 		{
 			IPAddress ip = CalviriaUtil.RadioIdToIp(id, caiNetworkId);
-			// The check request is sent here and again inside the try block. The handler is
-			// attached only after the second send, so an ack that arrives before the handler is
-			// subscribed is lost and the call then waits the full timeout.
+			// The check request is sent here and again inside the try block, after the handler is
+			// attached, so an ack that comes back at once is not missed.
 			this.radioControlService.RemoteRadioCheck(id);
 
 			bool isOnline = false;
@@ -243,17 +242,18 @@ namespace TurboVUi.Radio_Adapters.Calviria.Repeater
 			{
 				Action<CalviriaRadioControlService, RadioCheckAck> del = (rcs, ack) =>
 				{
-					// This handler does not filter on ack.RadioId. Any radio-check ack received
-					// during the wait decides the result, and that ack may come from a different
-					// radio.
-					isOnline = ack.Result == RCPResultCode.OK;
-					signal.Set();
+					// Acks for other radios are ignored, as in the other remote operations.
+					if (ack.RadioId == id)
+					{
+						isOnline = ack.Result == RCPResultCode.OK;
+						signal.Set();
+					}
 				};
 
 				try
 				{
-					this.radioControlService.RemoteRadioCheck(id);
 					this.radioControlService.RemoteRadioCheckAckReceived += del;
+					this.radioControlService.RemoteRadioCheck(id);
 					signal.WaitOne(WaitTimeForRemoteRadioCheck);
 				}
 				finally
