@@ -33,7 +33,7 @@ namespace Calviria.Services.RadioControl
         public class Serializer : CalviriaPayloadSerializer<RadioStatusReport>
         {
             public Serializer()
-                : base(0x02, 0xB090)
+                : base(0x02, 0xB0C8)
             {
             }
 
